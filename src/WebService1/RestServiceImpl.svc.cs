@@ -359,11 +359,6 @@ namespace RestService
             return words;
         }
 
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         private static string SqlNumberList(string value)
         {
             if (value == null)

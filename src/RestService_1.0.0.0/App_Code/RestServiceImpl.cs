@@ -395,6 +395,22 @@ namespace RestService
         }
         #endregion
 
+        #region BindImage2: the student's fee heads, one row each, for GetFeeDetails and CalculateAmount
+        protected DataTable BindImage2(string StudentId, string ClassId)
+        {
+            IUD.Query = @"SELECT '1' AS Status, Class_Wise_Fee_Structure.FeeCode, Class_Wise_Fee_Structure.FeeType, FEE_DETAILS_STUDENTS.Fee, FEE_DETAILS_STUDENTS.FTime,
+                         FEE_DETAILS_STUDENTS.FREC_AMT AS REC, FEE_DETAILS_STUDENTS.F_ADJ AS ADJ, FEE_DETAILS_STUDENTS.FBAL_AMT AS BAL, '0' AS BTotal, '0' AS DepAdj, '0' AS DepFee,
+                         FEE_DETAILS_STUDENTS.FDID, FEE_DETAILS_STUDENTS.SWFID, FEE_STUDENT_MASTER.StudentId, Student.ScholarNo
+                         FROM FEE_STUDENT_MASTER INNER JOIN
+                         FEE_DETAILS_STUDENTS ON FEE_STUDENT_MASTER.SWFID = FEE_DETAILS_STUDENTS.SWFID INNER JOIN
+                         Student ON FEE_STUDENT_MASTER.StudentId = Student.StudentId INNER JOIN
+                         Class_Wise_Fee_Structure ON FEE_DETAILS_STUDENTS.FeeStrAutoId = Class_Wise_Fee_Structure.FeeStrAutoId
+                         WHERE (FEE_STUDENT_MASTER.StudentId = '" + EscapeSql(StudentId) + "') AND (FEE_STUDENT_MASTER.MCSID = '" + EscapeSql(ClassId) + @"')
+                         ORDER BY FEE_DETAILS_STUDENTS.FDID";
+            return IUD.FetchToDataBase();
+        }
+        #endregion
+
         private static string EscapeSql(string value)
         {
             return value == null ? "" : value.Replace("'", "''");
