@@ -143,6 +143,9 @@ namespace RestService
         RestServiceImpl.Success PostUserEditProfile(RestServiceImpl.A_SignUp SignUp);
 
         [OperationContract]
+        RestServiceImpl.A_StudentFeeDepositDetail PostFeeDeposit(RestServiceImpl.A_StudentFeeMaster FeeMaster);
+
+        [OperationContract]
         RestServiceImpl.UploadedFile Upload(Stream Uploading);
 
         [OperationContract]

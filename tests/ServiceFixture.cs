@@ -113,6 +113,7 @@ public class ServiceFixture : IDisposable
         INSERT INTO FEE_STUDENT_MASTER VALUES (201, 101, 11, 1500);
         INSERT INTO FEE_DETAILS_STUDENTS (FDID, SWFID, StudentId, FeeStrAutoId, Fee, FTime, FTotal, FBAL_AMT)
           VALUES (301, 201, 101, 1, 100, 10, 1000, 1000), (302, 201, 101, 2, 500, 1, 500, 500);
+        INSERT INTO MobileByHomeWork VALUES (5, true, true);
         """;
 }
 

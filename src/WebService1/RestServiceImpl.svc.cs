@@ -14,6 +14,13 @@ namespace RestService
 {
     public partial class RestServiceImpl : IRestServiceImpl
     {
+        [WebInvoke(Method = "POST", BodyStyle = WebMessageBodyStyle.Bare, ResponseFormat = WebMessageFormat.Json, RequestFormat = WebMessageFormat.Json, UriTemplate = "PostFeeDeposit")]
+        public A_StudentFeeDepositDetail PostFeeDeposit(A_StudentFeeMaster FeeMaster)
+        {
+            CalculateAmount(BindImage2(FeeMaster.StudentId, FeeMaster.ClassId), FeeMaster.DepAmt, FeeMaster.DisAmt, FeeMaster.clgId, FeeMaster.Remark);
+            return GetFeeDepositDetailsForReceipt(FeeMaster.StudentId);
+        }
+
         protected void CalculateAmount(DataTable dtfee, string DepAmt, string DepAdjAmt, string ClgId, string Remark)
         {
             double Amount = 0.0;

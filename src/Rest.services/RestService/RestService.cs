@@ -83,7 +83,7 @@ namespace RestService
                 Fillobj.SubjectCode = dt.Rows[j]["Sub_Code"].ToString().Trim();
                 Fillobj.Ext = "JPG";
                 Fillobj.Title = dt.Rows[j]["Text"].ToString().Trim();
-                Fillobj.LinkUrl = dt.Rows[j]["Text"].ToString().Trim();
+                Fillobj.LinkUrl = dt.Rows[j]["LinkUrl"].ToString().Trim();
                 if (!string.IsNullOrEmpty(dt.Rows[j]["BaseImage"].ToString()))
                 {
                     try
@@ -124,7 +124,7 @@ namespace RestService
                         " WHERE  (UploadVideoByApp.SchoolId = '"+EscapeSqlLiteral(SchoolId)+"') And (UploadVideoByApp.Visibility = 'True') And (UploadVideoByApp.VHWDate Between '"+Convert.ToDateTime(FDate).ToString("dd-MMM-yyyy")+"' And '"+Convert.ToDateTime(ToDate).ToString("dd-MMM-yyyy")+"') ";
             if (SchoolCode.Length == 10)
             {
-                query = query + "  AND (UploadVideoByApp.USER_ID='" + EscapeSqlLiteral(SchoolCode) + "') ";
+                IUD.Query = IUD.Query + "  AND (UploadVideoByApp.USER_ID='" + EscapeSqlLiteral(SchoolCode) + "') ";
             }
             if (ClassID != "0")
             {
@@ -372,11 +372,11 @@ namespace RestService
 
                     if (dtIST > StartTime && dtIST < EndTime)
                     {
-                        Fillobj.Status = "Upcoming";
+                        Fillobj.Status = "Current";
                     }
                     else if(dtIST < StartTime)
                     {
-                        Fillobj.Status = "Current";
+                        Fillobj.Status = "Upcoming";
                     }
                     else if(dtIST > EndTime)
                     {

@@ -83,6 +83,8 @@ namespace RestService
                     DataTable dtSec = IUD.FetchToDataBase();
                     for (int i = 0; i < dtSec.Rows.Count; i++)
                     {
+                        IUD.Query = "INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID,Section, Subject, Type, Text, LinkUrl, BaseImage,HWDate,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent,Visible) VALUES ('" + imageData.SchoolId + "','" + imageData.ClassID + "','" + dtSec.Rows[i]["SectionID"].ToString() + "','" + imageData.Subject + "','" + imageData.Type + "',N'" + imageData.Text.Replace("'", "@123") + "','" + imageData.Hyperlink + "','" + imageData.Base64 + "','" + imageData.HWDate + "','" + USER_ID + "','" + PASSWORD + "','" + version + "','" + PHONE_NO + "','" + User_Agent + "','" + VE.ToString() + "')";
+                        r = IUD.Insert();
                     }
 
                 }
@@ -213,6 +215,7 @@ namespace RestService
 
             IUD.Query = "SELECT MobileByHomeWork.HWByPass, tbl_college.Clg_Code FROM MobileByHomeWork INNER JOIN  tbl_college ON MobileByHomeWork.ClgId = tbl_college.ClgId WHERE  (tbl_college.Clg_Code = N'" + imageData.SchoolId + "')";
             DataTable dtHWForm = IUD.FetchToDataBase();
+            int VE = dtHWForm.Rows.Count > 0 && dtHWForm.Rows[0]["HWByPass"].ToString().ToUpper() == "TRUE" ? 1 : 0;
 
             try
             {
@@ -241,6 +244,8 @@ namespace RestService
                     DataTable dtSec = IUD.FetchToDataBase();
                     for (int i = 0; i < dtSec.Rows.Count; i++)
                     {
+                        IUD.Query = "INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID,Section, Subject, Type, Text, LinkUrl, BaseImage,HWDate,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent,Visible) VALUES ('" + imageData.SchoolId + "','" + imageData.ClassID + "','" + dtSec.Rows[i]["SectionID"].ToString() + "','" + imageData.Subject + "','" + imageData.Type + "',N'" + imageData.Text.Replace("'", "@123") + "','" + imageData.Hyperlink + "','" + imageData.Base64 + "','" + imageData.HWDate + "','" + USER_ID + "','" + PASSWORD + "','" + version + "','" + PHONE_NO + "','" + User_Agent + "','" + VE.ToString() + "')";
+                        r = IUD.Insert();
                     }
 
                 }
@@ -249,6 +254,8 @@ namespace RestService
                     String[] SectionNo = imageData.Section.ToString().Replace("::", ":").Split(':');
                     for (int i = 0; i < SectionNo.Length; i++)
                     {
+                        IUD.Query = "INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID,Section, Subject, Type, Text, LinkUrl, BaseImage,HWDate,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent,Visible) VALUES ('" + imageData.SchoolId + "','" + imageData.ClassID + "','" + SectionNo[i].ToString() + "','" + imageData.Subject + "','" + imageData.Type + "',N'" + imageData.Text.Replace("'", "@123") + "','" + imageData.Hyperlink + "','" + imageData.Base64 + "','" + imageData.HWDate + "','" + USER_ID + "','" + PASSWORD + "','" + version + "','" + PHONE_NO + "','" + User_Agent + "','" + VE.ToString() + "')";
+                        r = IUD.Insert();
                     }
                 }
                 if (r != 0)
@@ -354,7 +361,7 @@ namespace RestService
                if (imageData.H_W_ID.Contains("V"))
                     {
                         IUD.Query = "INSERT INTO UploadVideoByAppSubmitByStudents (VH_W_ID,StudentId,SchoolId, ClassID,Section, Subject, Text, BaseImage,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent) VALUES (" + imageData.H_W_ID.Replace("V","") + "," + imageData.StudentId + ",'" + imageData.SchoolId + "','" + imageData.ClassID + "','" + imageData.Section + "','" + imageData.Subject + "',N'" + imageData.Text.Replace("'", "@123") + "','" + imageData.Base64 + "','" + USER_ID + "','" + PASSWORD + "','" + version + "','" + PHONE_NO + "','" + User_Agent + "');  " +
-                            "UPDATE UploadVideoByAppSubmitByStudents SET SchoolId = UploadVideoByApp.SchoolId, ClassID = UploadVideoByApp.ClassID, Section = UploadVideoByApp.Section, Subject = UploadVideoByApp.Subject FROM UploadVideoByApp INNER JOIN UploadVideoByAppSubmitByStudents ON UploadVideoByApp.VH_W_ID = UploadVideoByAppSubmitByStudents.VH_W_ID WHERE (UploadVideoByAppSubmitByStudents.StuRet_H_W_ID = " + imageData.H_W_ID + "); ";
+                            "UPDATE UploadVideoByAppSubmitByStudents SET SchoolId = UploadVideoByApp.SchoolId, ClassID = UploadVideoByApp.ClassID, Section = UploadVideoByApp.Section, Subject = UploadVideoByApp.Subject FROM UploadVideoByApp INNER JOIN UploadVideoByAppSubmitByStudents ON UploadVideoByApp.VH_W_ID = UploadVideoByAppSubmitByStudents.VH_W_ID WHERE (UploadVideoByAppSubmitByStudents.VH_W_ID = " + imageData.H_W_ID.Replace("V","") + "); ";
                     }
                     else
                     {
@@ -377,7 +384,7 @@ namespace RestService
                         con.Close();
                         for (int i = 0; i < dt.Rows.Count; i++)
                         {
-                            if (r > 1)
+                            if (r == 1)
                             {
                                 sucessfully.Status = "Success";
                                 sucessfully.Message = "Update Successfully";

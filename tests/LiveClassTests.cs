@@ -1,0 +1,23 @@
+using Xunit;
+
+namespace RestService.Tests;
+
+[Collection("service")]
+public class LiveClassTests(ServiceFixture service)
+{
+    [Fact]
+    public void LiveClassInProgressIsCurrentAndALaterOneUpcoming()
+    {
+        var now = DateTime.Now;
+        string at(double hours) => now.AddHours(hours).ToString("yyyy-MM-dd HH:mm:ss");
+        service.Sql($"""
+            INSERT INTO OnlineLiveStream (SchoolId, ClassID, Section, Subject, Live_Class_Date, Title, Stram_Url, StaffID, StartTime, EndTime)
+              VALUES ('105', 11, 21, 41, '{now:yyyy-MM-dd}', 'running', 'http://live/1', 61, '{at(-1)}', '{at(1)}'),
+                     ('105', 11, 21, 41, '{now:yyyy-MM-dd}', 'later', 'http://live/2', 61, '{at(2)}', '{at(3)}');
+            """);
+        var classes = service.Get($"GetStudentWiseLiveStream/SchoolId=105,StudentId=101,Date={now:yyyy-MM-dd}").AsArray();
+        Assert.Equal("Current", (string)classes.Single(c => (string)c["Text"] == "running")["Status"]);
+        Assert.Equal("Upcoming", (string)classes.Single(c => (string)c["Text"] == "later")["Status"]);
+        Assert.Equal("Meena", (string)classes[0]["StaffID"]);
+    }
+}
