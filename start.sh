@@ -1,10 +1,14 @@
 #!/usr/bin/env bash
 # Starts the service: starts PostgreSQL and makes the database when missing (db/setup.sh), builds the service,
+# makes its working folder run/, starts the SMS gateway stand-in (stubs/sms-gateway, outbox run/sms-outbox.txt),
 # then runs RestService.exe under Mono at the address set in App.config.
 set -euo pipefail
 cd "$(dirname "$0")"
 pg_isready -q -h 127.0.0.1 || service postgresql start
 db/setup.sh
 dotnet build RestService.csproj
-cd bin/Debug/net48
-exec mono RestService.exe
+./make-workdir.sh run
+cd run
+python3 ../stubs/sms-gateway/sms_gateway.py 8025 sms-outbox.txt &
+trap 'kill $!' EXIT
+mono ../bin/Debug/net48/RestService.exe

@@ -40,5 +40,6 @@ public class FeeTests(ServiceFixture service)
             service.Rows("SELECT FDID, FREC_AMT, F_ADJ, FBAL_AMT FROM FEE_DETAILS_STUDENTS WHERE SWFID = 204 ORDER BY FDID"));
         var ledger = Assert.Single(service.Rows("SELECT StudentID, VouchNum, VouchAmt, FeeDepositMstID = (SELECT AutoID FROM FEE_DepositMaster WHERE StudentId = 104) FROM E_LedgerTrans"));
         Assert.Equal(new[] { "104", "1", "650", "True" }, ledger);
+        Assert.Contains("650", (string)Assert.Single(service.Sms("9876543214"))["text"]);
     }
 }

@@ -5,15 +5,50 @@ namespace RestService.Tests;
 [Collection("service")]
 public class HomeworkTests(ServiceFixture service)
 {
-    static object Homework(string section, string text) => new
+    record Homework(string Section, string Text, string SchoolId = "105", string ClassID = "11", string Subject = "41", string Type = "Text",
+        string HWDate = "2026-12-09", string Base64 = "", string Hyperlink = "");
+
+    [Fact]
+    public void HomeworkPictureComesBackAndNoPictureGivesThePlaceholder()
     {
-        SchoolId = "105", ClassID = "11", Section = section, Subject = "41", Type = "Text", Text = text, HWDate = "2026-12-09", Base64 = "", Hyperlink = ""
-    };
+        byte[] picture = File.ReadAllBytes(Path.Combine(service.Root, "img/LiveClass.png"));
+        var sent = new Homework("21", "with picture");
+        var id = (string)service.Post("SENDASSIGNMENTDATA", sent with { Base64 = Convert.ToBase64String(picture) })["Id"];
+        var homework = service.Get("GetASSIGNMENTDATA/H_W_ID=" + id);
+        Assert.Equal("with picture", (string)homework["Text"]);
+        Assert.Equal("09-Dec-2026", (string)homework["HWDate"]);
+        Assert.Equal(Convert.ToBase64String(picture).Replace('+', '-').Replace('/', '_'), (string)homework["BaseImage"]);
+        Assert.EndsWith("/Homework/" + id + ".jpg", (string)homework["Url"]);
+
+        id = (string)service.Post("SENDASSIGNMENTDATA", new Homework("21", "no picture"))["Id"];
+        homework = service.Get("GetASSIGNMENTDATA/H_W_ID=" + id);
+        Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(Path.Combine(service.Root, "img/NoDoc.png"))), (string)homework["BaseImage"]);
+        Assert.EndsWith("/Homework/NoDoc.png", (string)homework["Url"]);
+    }
+
+    [Fact]
+    public void UploadsStoreTheBytesTheyWereSent()
+    {
+        byte[] bytes = [1, 2, 3, 0, 255, 13, 10, 45, 45];
+        var reply = service.Http.PostAsync("Upload/", new ByteArrayContent(bytes) { Headers = { ContentType = new("application/octet-stream") } }).Result;
+        var file = System.Text.Json.Nodes.JsonNode.Parse(reply.Content.ReadAsStringAsync().Result);
+        Assert.Equal("Success", (string)file["Status"]);
+        Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(service.WorkDir, (string)file["FilePath"])));
+
+        var form = new MultipartFormDataContent { { new StringContent("clip"), "title" }, { new ByteArrayContent(bytes), "file", "clip.mp4" } };
+        foreach (var (name, value) in new[] { ("SchoolId", "105"), ("ClassID", "11"), ("Section", "21"), ("Subject", "41"), ("VHWDate", "2026-12-09"), ("Title", "clip"), ("Hyperlink", ""), ("FEXT", "mp4") })
+            form.Headers.Add(name, value);
+        reply = service.Http.PostAsync("PostVideoUpload", form).Result;
+        Assert.Equal("true", reply.Content.ReadAsStringAsync().Result);
+        var row = service.Rows("SELECT FileName, FileEXT, Section, Visibility FROM UploadVideoByApp WHERE Title = 'clip'").Single();
+        Assert.Equal(new[] { ".mp4", "21", "True" }, row[1..]);
+        Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(service.WorkDir, @"C:\Solnora Com\eduindialogin\UploadVideoByApp", row[0])));
+    }
 
     [Fact]
     public void HomeworkToAllSectionsIsSavedOncePerSection()
     {
-        var reply = service.Post("SENDASSIGNMENTDATA", Homework("0", "all sections"));
+        var reply = service.Post("SENDASSIGNMENTDATA", new Homework("0", "all sections"));
         Assert.Equal("Success", (string)reply["Status"]);
         var rows = service.Rows("SELECT H_W_ID, Section, Visible FROM HomeWork_Class_DateWise WHERE Text = 'all sections' ORDER BY Section");
         Assert.Equal(new[] { "21", "22" }, rows.Select(r => r[1]));
@@ -24,8 +59,8 @@ public class HomeworkTests(ServiceFixture service)
     [Fact]
     public void HomeworkByFormDataIsSavedPerSection()
     {
-        Assert.Equal("Success", (string)service.Post("SENDASSIGNMENTDATABYFORMDATA", Homework("0", "form all"))["Status"]);
-        Assert.Equal("Success", (string)service.Post("SENDASSIGNMENTDATABYFORMDATA", Homework("21::22", "form list"))["Status"]);
+        Assert.Equal("Success", (string)service.Post("SENDASSIGNMENTDATABYFORMDATA", new Homework("0", "form all"))["Status"]);
+        Assert.Equal("Success", (string)service.Post("SENDASSIGNMENTDATABYFORMDATA", new Homework("21::22", "form list"))["Status"]);
         Assert.Equal(new[] { new[] { "form all", "21", "1" }, new[] { "form all", "22", "1" }, new[] { "form list", "21", "1" }, new[] { "form list", "22", "1" } },
             service.Rows("SELECT Text, Section, Visible FROM HomeWork_Class_DateWise WHERE Text LIKE 'form %' ORDER BY Text, Section"));
     }

@@ -17,7 +17,7 @@ public class ServiceFixture : IDisposable
     public readonly string Root;
     public readonly string WorkDir;
     public readonly HttpClient Http;
-    readonly Process service;
+    readonly Process service, smsGateway;
 
     public ServiceFixture()
     {
@@ -28,20 +28,35 @@ public class ServiceFixture : IDisposable
             File.Copy(file, Path.Combine(WorkDir, Path.GetFileName(file)));
         Sql("CREATE DATABASE " + database, "postgres");
         Sql(File.ReadAllText(Path.Combine(Root, "stubs/sqlserver/tsql.sql")) + File.ReadAllText(Path.Combine(Root, "db/schema.sql")) + Seed);
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
+        Process.Start("bash", [Path.Combine(Root, "make-workdir.sh"), WorkDir]).WaitForExit();
+        int port = FreePort(), smsPort = FreePort();
+        smsGateway = Process.Start("python3", [Path.Combine(Root, "stubs/sms-gateway/sms_gateway.py"), smsPort.ToString(), Path.Combine(WorkDir, "sms-outbox.txt")]);
         string config = File.ReadAllText(Path.Combine(Root, "App.config")).Replace("127.0.0.1:8080", "127.0.0.1:" + port)
-            .Replace("Database=restservice", "Database=" + database);
+            .Replace("127.0.0.1:8025", "127.0.0.1:" + smsPort).Replace("Database=restservice", "Database=" + database);
         File.WriteAllText(Path.Combine(WorkDir, "RestService.exe.config"), config);
-        service = Process.Start(new ProcessStartInfo("mono", "RestService.exe") { WorkingDirectory = WorkDir, RedirectStandardOutput = true });
+        service = Process.Start(new ProcessStartInfo("mono", "RestService.exe") { WorkingDirectory = WorkDir });
         Http = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:" + port + "/RestServiceImpl.svc/") };
         for (int i = 0; ; i++)
         {
             try { Http.GetAsync("GetAllTerm").Result.EnsureSuccessStatusCode(); break; }
             catch when (i < 100) { Thread.Sleep(200); }
         }
+    }
+
+    static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    // The messages the SMS gateway stand-in recorded for a number.
+    public List<JsonNode> Sms(string number)
+    {
+        string outbox = Path.Combine(WorkDir, "sms-outbox.txt");
+        return (File.Exists(outbox) ? File.ReadAllLines(outbox) : []).Select(l => JsonNode.Parse(l)).Where(m => (string)m["number"] == number).ToList();
     }
 
     public JsonNode Get(string path)
@@ -83,6 +98,7 @@ public class ServiceFixture : IDisposable
     {
         service.Kill();
         service.WaitForExit();
+        smsGateway.Kill();
         Directory.Delete(WorkDir, true);
         NpgsqlConnection.ClearAllPools();
         Sql("DROP DATABASE " + database + " WITH (FORCE)", "postgres");
@@ -114,6 +130,7 @@ public class ServiceFixture : IDisposable
         INSERT INTO FEE_DETAILS_STUDENTS (FDID, SWFID, StudentId, FeeStrAutoId, Fee, FTime, FTotal, FBAL_AMT)
           VALUES (301, 201, 101, 1, 100, 10, 1000, 1000), (302, 201, 101, 2, 500, 1, 500, 500);
         INSERT INTO MobileByHomeWork VALUES (5, true, true);
+        INSERT INTO SMSSendActive VALUES (102, true, 5), (103, true, 5), (104, true, 5);
         """;
 }
 
