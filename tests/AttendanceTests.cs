@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace RestService.Tests;
@@ -23,5 +24,55 @@ public class AttendanceTests(ServiceFixture service)
         var sms = Assert.Single(service.Sms("9876543212"));
         Assert.Equal("weberleads.in", (string)sms["gateway"]);
         Assert.StartsWith("Dear Parents, Your ward Chetan of Class VI is absent today.", (string)sms["text"]);
+    }
+
+    [Fact]
+    public void PresentLeaveAndAbsentAreReportedAndARepostUpdates()
+    {
+        JsonNode Post(string type101) => service.Post("PostAttendance", new
+        {
+            SchoolId = "5", SMSLanguage = "English", SMSTo = "None", Type = "Morning", AttendanceDate = "05/11/2026 09:30:00",
+            AttendanceData = new[] { Student("101", "Asha", "9876543210", type101 == "P", type101), Student("102", "Bina", "", false, "L"), Student("103", "Chetan", "", false, "A") }
+        });
+        Assert.Equal("Sucess", (string)Post("P")["Status"]);
+        var day = service.Get("GetAttendance/SchoolId=5,LoginId=77,LoginRole=Teacher,ClassID=11,Section=21,22,AttendanceDate=20261105,Type=Morning,OrderBy=RollNo")["AttendanceData"].AsArray();
+        string Report(string id) { var s = day.Single(d => (string)d["StudentId"] == id); return $"{s["StudentName"]}/{s["IsPresent"]}/{s["Type"]}"; }
+        Assert.Equal(new[] { "Asha (09:30)/true/P", "Bina/false/L", "Chetan/false/A" }, new[] { Report("101"), Report("102"), Report("103") });
+        Assert.Equal("05-Nov-2026/Present", Month("101"));
+        Assert.Equal("05-Nov-2026/Absent", Month("102"));
+
+        Assert.Equal("Sucess", (string)Post("A")["Status"]);
+        Assert.Equal(new[] { "A" }, service.Rows("SELECT Status FROM Attendance WHERE StudentId = 101 AND AttendanceDate::date = '2026-11-05'").Select(r => r[0]));
+        Assert.Equal("05-Nov-2026/Absent", Month("101"));
+    }
+
+    string Month(string studentId)
+    {
+        var day = service.Get("GETALLSTUDENTATTENDANCE/Month=11,StudentId=" + studentId).AsArray().Single();
+        return $"{day["Date"]}/{day["Status"]}";
+    }
+
+    [Fact]
+    public void TeacherAttendanceIsReportedAndARepostUpdates()
+    {
+        string today = DateTime.Now.ToString("yyyyMMdd");
+        JsonNode Post(bool present, string type) => service.Post("PostTeacherAttendance", new
+        {
+            SchoolId = "5", AttendanceDate = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), AttendanceData = new[] { new { TeacherId = "61", DepartmentId = "1", IsPresent = present, Type = type } }
+        });
+        JsonNode Meena() => service.Get($"GetTeacherAttendance/SchoolId=5,LoginId=0,LoginRole=Admin,DepartmentID=1,AttendanceDate={today},OrderBy=Name")["AttendanceData"].AsArray().Single(t => (string)t["TeacherId"] == "61");
+        Assert.Equal("Sucess", (string)Post(true, "P")["Status"]);
+        Assert.Equal(new[] { "true", "P" }, new[] { Meena()["IsPresent"].ToString(), (string)Meena()["Type"] });
+        Assert.Equal("Sucess", (string)Post(false, "L")["Status"]);
+        Assert.Equal(new[] { "false", "L" }, new[] { Meena()["IsPresent"].ToString(), (string)Meena()["Type"] });
+        Assert.Equal(new[] { "L" }, service.Rows("SELECT Status FROM EmpAttandance WHERE Staffid = 61").Select(r => r[0]));
+    }
+
+    [Fact]
+    public void StudentMarksOwnAttendanceOncePerDay()
+    {
+        Assert.Equal("Success", (string)service.Post("Post_Stu_ATTENDANCE", new { StudentId = "102", Att_Date = "" })["Status"]);
+        Assert.Equal("Success", (string)service.Post("Post_Stu_ATTENDANCE", new { StudentId = "102", Att_Date = "" })["Status"]);
+        Assert.Equal(new[] { "P" }, service.Rows("SELECT Status FROM Attendance WHERE StudentId = 102 AND Date = current_date").Select(r => r[0]));
     }
 }

@@ -10,10 +10,8 @@ public class DatabaseTests(ServiceFixture service)
     public void ClassesOfASchoolComeFromThePermissionJoin()
     {
         var classes = service.Get("GETALLClassesSChoolWise/ClgId=5,LoginId=77,LoginRole=Teacher").AsArray();
-        Assert.Single(classes);
-        Assert.Equal("11", (string)classes[0]["Class_Stre_Code"]);
-        Assert.Equal("VI", (string)classes[0]["CName"]);
-        Assert.Empty(service.Get("GETALLClassesSChoolWise/ClgId=5,LoginId=78,LoginRole=Teacher").AsArray());
+        Assert.Equal("VI", (string)classes.Single(c => (string)c["Class_Stre_Code"] == "11")["CName"]);
+        Assert.Empty(service.Get("GETALLClassesSChoolWise/ClgId=5,LoginId=79,LoginRole=Teacher").AsArray());
     }
 
     [Fact]

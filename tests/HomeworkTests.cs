@@ -96,4 +96,61 @@ public class HomeworkTests(ServiceFixture service)
         Assert.StartsWith("V", (string)list[1]["H_W_ID"]);
         Assert.Equal("http://example.org/ch1", (string)list[0]["LinkUrl"]);
     }
+
+    string Submission(string date, string studentId)
+    {
+        string homework = service.Rows($"INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID, Section, Subject, Type, Text, HWDate, Visible) VALUES ('105', 11, 21, 41, 'Text', 'work', '{date}', 1) RETURNING H_W_ID")[0][0];
+        return service.Rows($"INSERT INTO HomeWorkSbmitStudentsWise (H_W_ID, StudentId, SchoolId, ClassID, Section, Subject, Text, HWDate, HFleg) VALUES ({homework}, {studentId}, '105', 11, 21, 41, 'my work', '{date}', 1) RETURNING StuRet_H_W_ID")[0][0];
+    }
+
+    [Fact]
+    public void StudentsHomeworkOfADayListsSubmittedHomeworkAndVideos()
+    {
+        service.Sql("""
+            INSERT INTO Student (StudentId, ClgId, MCSID, Section, Student_name, Roll_No, VillAutoID) VALUES (107, 5, 11, 21, 'Esha', 7, 3);
+            INSERT INTO UploadVideoByApp (SchoolId, ClassID, Section, Subject, VHWDate, Title, FileName, FileEXT, Visibility) VALUES ('105', 11, 21, 41, '2026-10-01', 'oct', 'o.mp4', '.mp4', true);
+            """);
+        Submission("2026-10-01", "107");
+        var list = service.Get("GetASSIGNMENTDATA_AllSubject/SchoolId=5,StudentId=107,Date=2026-10-01").AsArray();
+        Assert.Equal(new[] { "Mathematics/Submitted/True", "Mathematics (MP4)/Incomplete/False" }, list.Select(h => $"{h["SubjectName"]}/{h["Status"]}/{h["IS_SUBMITTED"]}".Replace("true", "True").Replace("false", "False")));
+    }
+
+    [Fact]
+    public void TeacherSeesSubmissionsToCheck()
+    {
+        string id = Submission("2026-10-02", "103");
+        var check = new[] { new { SchoolId = "105", ClassID = "11", Section = "21", Subject = "41", HCheck = "False", FDate = "2026-10-02", TDate = "2026-10-02" } };
+        var waiting = service.Post("StudentCheckHomework", check).AsArray().Single(h => (string)h["Stu_HW_Id"] == id);
+        Assert.Equal(new[] { "Chetan", "02-Oct-2026", "false" }, new[] { (string)waiting["Student_Name"], (string)waiting["HWDate"], waiting["IS_CHECKED"].ToString() });
+        var details = service.Get("StudentCheckHomeworkDetails/Stu_HW_Id=" + id);
+        Assert.Equal("my work", (string)details["Check_Text"]);
+        Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(Path.Combine(service.Root, "img/NoDoc.png"))), (string)details["Check_BaseImage"]);
+    }
+
+    [Fact]
+    public void CheckedHomeworkComesBackToTheStudent()
+    {
+        string id = Submission("2026-10-03", "101");
+        byte[] picture = File.ReadAllBytes(Path.Combine(service.Root, "img/LiveClass.png"));
+        var reply = service.Post("StudentHomeworkChecked", new { Stu_HW_Id = id, Check_Text = "well done", Check_BaseImage = Convert.ToBase64String(picture) });
+        Assert.Equal("Success", (string)reply["Status"]);
+        Assert.Equal(new[] { "2", "well done", "True" }, service.Rows("SELECT HFleg, Tech_Text, Tech_BaseImage FROM HomeWorkSbmitStudentsWise WHERE StuRet_H_W_ID = " + id).Single());
+        var response = service.Get("HOMEWORK_RESPONSE/Stu_HW_Id=" + id);
+        Assert.Equal("well done", (string)response["Check_Text"]);
+        Assert.Equal(Convert.ToBase64String(picture).Replace('+', '-').Replace('/', '_'), (string)response["Check_BaseImage"]);
+    }
+
+    [Fact]
+    public void ColonListsPostOneRowPerSection()
+    {
+        service.Post("SENDASSIGNMENTDATA", new Homework("21::22", "colon homework"));
+        Assert.Equal(new[] { "21", "22" }, service.Rows("SELECT Section FROM HomeWork_Class_DateWise WHERE Text = 'colon homework' ORDER BY Section").Select(r => r[0]));
+        service.Post("PostLiveStream", new { SchoolId = "105", ClassID = "11", Section = "21::22", Subject = "41", HWDate = "2026-12-09", Text = "colon live", Hyperlink = "", StaffID = "61", StartTime = "10:00 AM", EndTime = "11:00 AM" });
+        Assert.Equal(new[] { "21", "22" }, service.Rows("SELECT Section FROM OnlineLiveStream WHERE Title = 'colon live' ORDER BY Section").Select(r => r[0]));
+        var form = new MultipartFormDataContent { { new ByteArrayContent([7]), "file", "c.pdf" } };
+        foreach (var (name, value) in new[] { ("SchoolId", "105"), ("ClassID", "11"), ("Section", "21::22"), ("Subject", "41"), ("VHWDate", "2026-12-09"), ("Title", "colon video"), ("Hyperlink", ""), ("FEXT", ".pdf") })
+            form.Headers.Add(name, value);
+        Assert.Equal("true", service.Http.PostAsync("PostVideoUpload", form).Result.Content.ReadAsStringAsync().Result);
+        Assert.Equal(new[] { "21", "22" }, service.Rows("SELECT Section FROM UploadVideoByApp WHERE Title = 'colon video' ORDER BY Section").Select(r => r[0]));
+    }
 }

@@ -20,4 +20,13 @@ public class LiveClassTests(ServiceFixture service)
         Assert.Equal("Upcoming", (string)classes.Single(c => (string)c["Text"] == "later")["Status"]);
         Assert.Equal("Meena", (string)classes[0]["StaffID"]);
     }
+
+    [Fact]
+    public void PostLiveStreamStoresTheClass()
+    {
+        var reply = service.Post("PostLiveStream", new { SchoolId = "9000000001", ClassID = "11", Section = "22", Subject = "41", HWDate = "2026-12-09", Text = "fractions", Hyperlink = "http://live/f", StaffID = "61", StartTime = "10:00 AM", EndTime = "11:00 AM" });
+        Assert.Equal("Success", (string)reply["Status"]);
+        Assert.Equal(new[] { "105", "22", "2026-12-09", "http://live/f", "10:00 AM" },
+            service.Rows("SELECT SchoolId, Section, to_char(Live_Class_Date, 'YYYY-MM-DD'), Stram_Url, StartTime FROM OnlineLiveStream WHERE Title = 'fractions'").Single());
+    }
 }

@@ -42,4 +42,45 @@ public class StudentTests(ServiceFixture service)
         Assert.Equal("8", (string)terms[7]["TermID"]);
         Assert.Equal("Unit Test IInd", (string)terms[7]["TermText"]);
     }
+
+    static string[] Values(System.Text.Json.Nodes.JsonNode list, string key) => list.AsArray().Select(x => (string)x[key]).ToArray();
+
+    [Fact]
+    public void SchoolListsAnswerTheSchoolsOwnRows()
+    {
+        Assert.Equal(["105-Green School"], Values(service.Get("GETALLSchool"), "Clg_Name"));
+        Assert.Equal(["VI-None"], Values(service.Get("GETALLClasses"), "CName"));
+        Assert.Equal(["TEACHER"], Values(service.Get("GETALLDepartmentSchoolWise/SchoolId=5"), "DepartmentName"));
+        Assert.Equal(["Rampur"], Values(service.Get("GETVillage/SchoolId=105"), "VillName"));
+        Assert.Equal(["A", "B", "ALL"], Values(service.Get("School_Class_Section/SchoolId=5,LoginId=77,LoginRole=Teacher,ClassID=11"), "SectionName"));
+        Assert.Equal(["Asha"], Values(service.Get("GETALLSTUDENTS_SchoolWise/Mob=9876543210,ClgId=105"), "Stu_Name"));
+    }
+
+    [Fact]
+    public void TenDigitTeacherIdStandsForTheTeachersSchool()
+    {
+        Assert.Equal(["MATH"], Values(service.Get("GetAllSubjectClass/SchoolId=9000000001,ClassID=11"), "SubjectCode"));
+        Assert.Equal(["41"], Values(service.Get("GetAllSubjectClass/SchoolId=105,ClassID=11"), "SubjectId"));
+        Assert.Equal(["Meena - Mohan"], Values(service.Get("GETALLTeacher/ClgId=9000000001"), "TeacherName"));
+        Assert.Contains("Meena - Mohan", Values(service.Get("GETALLTeacher/ClgId=105"), "TeacherName"));
+        var students = service.Get("GetStudentsList/SchoolId=9000000001,ClassID=11,Section=21");
+        Assert.Equal(["101", "103"], Values(students, "StudentId").Where(id => id is "101" or "103"));
+        Assert.DoesNotContain("102", Values(students, "StudentId"));
+        Assert.Equal("Green School", (string)students[0]["SchoolName"]);
+    }
+
+    [Fact]
+    public void UrlListsSelectEveryListedItem()
+    {
+        service.Sql("""
+            INSERT INTO Master_Class_Stream VALUES (12, 1, 1, 'VI');
+            INSERT INTO Section VALUES (23, 'C', 12, 5);
+            INSERT INTO MOBILE_APP_CLASS_SECTION_PERMISSION VALUES (5, 12, 23, 77, 'Teacher');
+            INSERT INTO SubjectInfo (SubjectId, Sub_Code, SubjectName, MCSID, ClgId) VALUES (42, 'MATH', 'Mathematics', 12, 5), (43, 'HIN', 'Hindi', 12, 5);
+            """);
+        Assert.Equal(["VI (A)", "VI (B)", "VI (C)", "ALL"], Values(service.Get("School_Class_Section/SchoolId=5,LoginId=77,LoginRole=Teacher,ClassID=11,12"), "SectionName"));
+        Assert.Equal(["HIN", "MATH"], Values(service.Get("GetAllSubjectClass/SchoolId=105,ClassID=11,12"), "SubjectId"));
+        var marks = service.Get("GetSubjectWiseMarks/SchoolId=5,ClassID=11,Section=21,22,TermId=1,2,SubjectId=MATH")[0]["SubjectWiseStudentList"].AsArray();
+        Assert.Superset(new HashSet<string> { "101/1", "101/2", "102/1", "102/2" }, marks.Select(m => $"{m["StudentId"]}/{m["TermId"]}").ToHashSet());
+    }
 }

@@ -337,8 +337,6 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
                 {
                     try
                     {
-                        IUD.Query = "INSERT INTO Attendance  (Class, StudentId, ClgId, LogBy, LogType, type, Time, Status,Date,AttendanceDate) VALUES  ('" + Attendance.AttendanceData[i].ClassId + "','" + Attendance.AttendanceData[i].StudentId + "'," + dtx.Rows[0]["ClgId"].ToString() + ",'" + Attendance.SchoolId + "','SCHOOL','Morning','" + Convert.ToDateTime(Attendance.AttendanceDate).ToString("hh:mm tt") + "','P','" + Attendance.AttendanceDate + "','" + Attendance.AttendanceDate + "')";
-                        IUD.Insert();
 
                         string StatusPL = "";
                         Boolean IsSchoolSMS = false;
