@@ -31,7 +31,7 @@ public class ServiceFixture : IDisposable
         Process.Start("bash", [Path.Combine(Root, "make-workdir.sh"), WorkDir]).WaitForExit();
         int port = FreePort(), smsPort = FreePort();
         smsGateway = Process.Start("python3", [Path.Combine(Root, "stubs/sms-gateway/sms_gateway.py"), smsPort.ToString(), Path.Combine(WorkDir, "sms-outbox.txt")]);
-        string config = File.ReadAllText(Path.Combine(Root, "App.config")).Replace("127.0.0.1:8080", "127.0.0.1:" + port)
+        string config = File.ReadAllText(Path.Combine(WorkDir, "RestService.exe.config")).Replace("127.0.0.1:8080", "127.0.0.1:" + port)
             .Replace("127.0.0.1:8025", "127.0.0.1:" + smsPort).Replace("Database=restservice", "Database=" + database);
         File.WriteAllText(Path.Combine(WorkDir, "RestService.exe.config"), config);
         service = Process.Start(new ProcessStartInfo("mono", "RestService.exe") { WorkingDirectory = WorkDir });
