@@ -215,12 +215,7 @@ namespace System.Data.SqlClient
         {
             using (NpgsqlCommand command = SelectCommand.ToNpgsql())
             {
-                int rows = new NpgsqlDataAdapter(command).Fill(dataTable);
-                foreach (DataColumn column in dataTable.Columns)
-                {
-                    column.ReadOnly = false;
-                }
-                return rows;
+                return new NpgsqlDataAdapter(command).Fill(dataTable);
             }
         }
     }
