@@ -324,7 +324,7 @@ public class InsertUpdateDelete
             try
             {
                 cmd1 = new SqlCommand("INSERT INTO EmpAttandance(Staffid,Deptid,AtDate,Session,Ondate,Status,ClgId,LogBy,Logtype,type)" +
-                       "values(@TeacherId,@Department, @Date,@Session, @AttendanceDate, @Status, @ClgId, @LogBy, @LogType, @type)", con);
+                       "values(@TeacherId,@Department, @AttendanceDate,@Session, @Date, @Status, @ClgId, @LogBy, @LogType, @type)", con);
                 if (con.State == ConnectionState.Open)
                 {
                     con.Close();

@@ -27,6 +27,7 @@ namespace RestService
             binding.MaxBufferSize = int.MaxValue;
             binding.ReaderQuotas = XmlDictionaryReaderQuotas.Max;
             host.AddServiceEndpoint(typeof(IRestServiceImpl), binding, "").Behaviors.Add(new TemplateWebHttpBehavior());
+            host.Description.Behaviors.Find<ServiceBehaviorAttribute>().InstanceContextMode = InstanceContextMode.PerCall;
             host.Open();
             Console.WriteLine("RestService listening on " + address);
             Thread.Sleep(Timeout.Infinite);
@@ -138,8 +139,11 @@ namespace RestService
         {
             WebOperationContext context = OperationContext.Current.Extensions.Find<WebOperationContext>();
             OperationContext.Current.Extensions.Remove(context);
-            DataContractJsonSerializer serializer = new DataContractJsonSerializer(operation.Messages[1].Body.ReturnValue.Type);
-            Message reply = Message.CreateMessage(messageVersion, null, new JsonBodyWriter(serializer, result));
+            WebMessageBodyStyle style = operation.Behaviors.Find<WebInvokeAttribute>().BodyStyle;
+            bool wrapped = style == WebMessageBodyStyle.Wrapped || style == WebMessageBodyStyle.WrappedResponse;
+            Type type = operation.Messages[1].Body.ReturnValue.Type;
+            DataContractJsonSerializer serializer = wrapped ? new DataContractJsonSerializer(type, operation.Name + "Result") : new DataContractJsonSerializer(type);
+            Message reply = Message.CreateMessage(messageVersion, null, new JsonBodyWriter(serializer, result, wrapped));
             reply.Properties.Add(WebBodyFormatMessageProperty.Name, new WebBodyFormatMessageProperty(WebContentFormat.Json));
             HttpResponseMessageProperty response = new HttpResponseMessageProperty();
             response.Headers[System.Net.HttpResponseHeader.ContentType] = "application/json; charset=utf-8";
@@ -152,16 +156,28 @@ namespace RestService
     {
         DataContractJsonSerializer serializer;
         object result;
+        bool wrapped;
 
-        public JsonBodyWriter(DataContractJsonSerializer serializer, object result) : base(true)
+        public JsonBodyWriter(DataContractJsonSerializer serializer, object result, bool wrapped) : base(true)
         {
             this.serializer = serializer;
             this.result = result;
+            this.wrapped = wrapped;
         }
 
+        // A wrapped reply is the object {"<Operation>Result": result}, as WCF writes it.
         protected override void OnWriteBodyContents(XmlDictionaryWriter writer)
         {
+            if (wrapped)
+            {
+                writer.WriteStartElement("root");
+                writer.WriteAttributeString("type", "object");
+            }
             serializer.WriteObject(writer, result);
+            if (wrapped)
+            {
+                writer.WriteEndElement();
+            }
         }
     }
 }

@@ -15,7 +15,7 @@ public class SMS
             {
                 return;
             }
-            msg = msg.Replace(" ", "%20");
+            msg = Uri.EscapeDataString(msg);
             
              string URL = "";
             if (ColID == "1034")

@@ -16,7 +16,7 @@ public class AttendanceTests(ServiceFixture service)
     {
         var reply = service.Post("PostAttendance", new
         {
-            SchoolId = "5", SMSLanguage = "English", SMSTo = "Absent", Type = "Morning", AttendanceDate = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"),
+            SchoolId = "5", SMSLanguage = "English", SMSTo = "Absent", Type = "Morning", AttendanceDate = ServiceFixture.Now.ToString("dd/MM/yyyy HH:mm:ss"),
             AttendanceData = new[] { Student("101", "Asha", "9876543210", true, "P"), Student("103", "Chetan", "9876543212", false, "A") }
         });
         Assert.Equal("Sucess", (string)reply["Status"]);
@@ -53,14 +53,14 @@ public class AttendanceTests(ServiceFixture service)
     }
 
     [Fact]
-    public void TeacherAttendanceIsReportedAndARepostUpdates()
+    public void TeacherAttendanceForADayIsReportedForThatDayAndARepostUpdates()
     {
-        string today = DateTime.Now.ToString("yyyyMMdd");
+        var yesterday = ServiceFixture.Now.AddDays(-1);
         JsonNode Post(bool present, string type) => service.Post("PostTeacherAttendance", new
         {
-            SchoolId = "5", AttendanceDate = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), AttendanceData = new[] { new { TeacherId = "61", DepartmentId = "1", IsPresent = present, Type = type } }
+            SchoolId = "5", AttendanceDate = yesterday.ToString("dd/MM/yyyy HH:mm:ss"), AttendanceData = new[] { new { TeacherId = "61", DepartmentId = "1", IsPresent = present, Type = type } }
         });
-        JsonNode Meena() => service.Get($"GetTeacherAttendance/SchoolId=5,LoginId=0,LoginRole=Admin,DepartmentID=1,AttendanceDate={today},OrderBy=Name")["AttendanceData"].AsArray().Single(t => (string)t["TeacherId"] == "61");
+        JsonNode Meena() => service.Get($"GetTeacherAttendance/SchoolId=5,LoginId=0,LoginRole=Admin,DepartmentID=1,AttendanceDate={yesterday:yyyyMMdd},OrderBy=Name")["AttendanceData"].AsArray().Single(t => (string)t["TeacherId"] == "61");
         Assert.Equal("Sucess", (string)Post(true, "P")["Status"]);
         Assert.Equal(new[] { "true", "P" }, new[] { Meena()["IsPresent"].ToString(), (string)Meena()["Type"] });
         Assert.Equal("Sucess", (string)Post(false, "L")["Status"]);

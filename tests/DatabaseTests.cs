@@ -44,4 +44,12 @@ public class DatabaseTests(ServiceFixture service)
         Assert.Equal("second", (string)receipt["Remark"]);
         Assert.Equal("300", (string)receipt["feeSlipDetails"][0]["RecAmount"]);
     }
+
+    [Fact]
+    public void AQueryThatFailsLeavesTheNextRequestAnswering()
+    {
+        // The school id overflows an integer: the query fails inside Fill, with the connection open.
+        Assert.Equal(System.Net.HttpStatusCode.InternalServerError, service.Http.GetAsync("GetAllSubjectClass/SchoolId=9999900000,ClassID=31").Result.StatusCode);
+        Assert.Equal("105-Green School", (string)service.Get("GETALLSchool")[0]["Clg_Name"]);
+    }
 }

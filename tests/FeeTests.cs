@@ -6,13 +6,13 @@ namespace RestService.Tests;
 [Collection("service")]
 public class FeeTests(ServiceFixture service)
 {
-    // A student (id, and SWFID id + 100) in class VI with fee heads of these balances, FDID id * 10 + 1, 2, ...,
+    // A student (id, and SWFID id + 100) of the school in class VI with fee heads of these balances, FDID id * 10 + 1, 2, ...,
     // Tuition, Exam, Tuition, ... whose fee deposit of depAmt with discount disAmt answers this receipt.
-    JsonNode Deposit(int id, int[] heads, string depAmt, string disAmt)
+    JsonNode Deposit(int id, int[] heads, string depAmt, string disAmt, int school = 5)
     {
         service.Sql($"""
             INSERT INTO Student (StudentId, ClgId, MCSID, Section, Student_name, Fathers_Name, Contact_No, Roll_No, ScholarNo, VillAutoID)
-              VALUES ({id}, 5, 11, 21, 'Dev', 'Kishan', '98765432{id % 100:00}', {id}, 'S{id}', 3);
+              VALUES ({id}, {school}, 11, 21, 'Dev', 'Kishan', '98765432{id % 100:00}', {id}, 'S{id}', 3);
             INSERT INTO FEE_STUDENT_MASTER VALUES ({id + 100}, {id}, 11, {heads.Sum()});
             """ + string.Concat(heads.Select((fee, i) => $"""
             INSERT INTO FEE_DETAILS_STUDENTS (FDID, SWFID, StudentId, FeeStrAutoId, Fee, FTime, FTotal, FBAL_AMT) VALUES ({id * 10 + i + 1}, {id + 100}, {id}, {i % 2 + 1}, {fee}, 1, {fee}, {fee});
@@ -20,13 +20,13 @@ public class FeeTests(ServiceFixture service)
         var fees = service.Get("GetFeeDetails/StudentId=" + id);
         fees["DepAmt"] = depAmt;
         fees["DisAmt"] = disAmt;
-        fees["clgId"] = "5";
+        fees["clgId"] = school.ToString();
         fees["Remark"] = "term fee";
         return service.Post("PostFeeDeposit", fees.ToJsonString());
     }
 
     [Fact]
-    public void FeeDepositWritesReceiptBalancesAndLedger()
+    public void FeeDepositWritesReceiptBalancesAndLedgerAndSmsWhereTheSchoolSendsIt()
     {
         var receipt = Deposit(104, [1000, 500], "650", "100");
         Assert.Equal(service.Rows("SELECT ReciptNo FROM FEE_DepositMaster WHERE StudentId = 104").Single()[0], (string)receipt["ReceiptNo"]);
@@ -43,6 +43,11 @@ public class FeeTests(ServiceFixture service)
         var ledger = Assert.Single(service.Rows("SELECT VouchAmt, FeeDepositMstID = (SELECT AutoID FROM FEE_DepositMaster WHERE StudentId = 104) FROM E_LedgerTrans WHERE StudentID = 104"));
         Assert.Equal(new[] { "650", "True" }, ledger);
         Assert.Contains("650", (string)Assert.Single(service.Sms("9876543204"))["text"]);
+
+        service.Sql("INSERT INTO tbl_college (ClgId, Clg_Code, Clg_Name) VALUES (6, '106', 'Quiet School'); INSERT INTO SMSSendActive VALUES (104, false, 6);");
+        Assert.Equal("300", (string)Deposit(108, [500], "300", "0", 6)["DepositAmount"]);
+        Assert.Equal("300", service.Rows("SELECT PayAmount FROM FEE_DepositMaster WHERE StudentId = 108").Single()[0]);
+        Assert.Empty(service.Sms("9876543208"));
     }
 
     [Fact]

@@ -39,7 +39,7 @@ public class HomeworkTests(ServiceFixture service)
         foreach (var (name, value) in new[] { ("SchoolId", "105"), ("ClassID", "11"), ("Section", "21"), ("Subject", "41"), ("VHWDate", "2026-12-09"), ("Title", "clip"), ("Hyperlink", ""), ("FEXT", "mp4") })
             form.Headers.Add(name, value);
         reply = service.Http.PostAsync("PostVideoUpload", form).Result;
-        Assert.Equal("true", reply.Content.ReadAsStringAsync().Result);
+        Assert.Equal("{\"PostVideoUploadResult\":true}", reply.Content.ReadAsStringAsync().Result);
         var row = service.Rows("SELECT FileName, FileEXT, Section, Visibility FROM UploadVideoByApp WHERE Title = 'clip'").Single();
         Assert.Equal(new[] { ".mp4", "21", "True" }, row[1..]);
         Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(service.WorkDir, @"C:\Solnora Com\eduindialogin\UploadVideoByApp", row[0])));
@@ -61,22 +61,31 @@ public class HomeworkTests(ServiceFixture service)
     {
         Assert.Equal("Success", (string)service.Post("SENDASSIGNMENTDATABYFORMDATA", new Homework("0", "form all"))["Status"]);
         Assert.Equal("Success", (string)service.Post("SENDASSIGNMENTDATABYFORMDATA", new Homework("21::22", "form list"))["Status"]);
-        Assert.Equal(new[] { new[] { "form all", "21", "1" }, new[] { "form all", "22", "1" }, new[] { "form list", "21", "1" }, new[] { "form list", "22", "1" } },
+        Assert.Equal("Success", (string)service.Post("SENDASSIGNMENTDATABYFORMDATA", new Homework("22", "form one"))["Status"]);
+        Assert.Equal(new[] { new[] { "form all", "21", "1" }, new[] { "form all", "22", "1" }, new[] { "form list", "21", "1" }, new[] { "form list", "22", "1" }, new[] { "form one", "22", "1" } },
             service.Rows("SELECT Text, Section, Visible FROM HomeWork_Class_DateWise WHERE Text LIKE 'form %' ORDER BY Text, Section"));
     }
 
     [Fact]
-    public void StudentSubmissionAnswersSuccessWithItsId()
+    public void EachStudentSubmissionAnswersSuccessWithItsOwnId()
     {
-        string homework = service.Rows("INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID, Section, Subject, Type, Text, HWDate, Visible) VALUES ('105', 11, 21, 41, 'Text', 'sums', '2026-12-09', 1) RETURNING H_W_ID")[0][0];
-        string video = service.Rows("INSERT INTO UploadVideoByApp (SchoolId, ClassID, Section, Subject, VHWDate, Title, FileName, FileEXT, Visibility) VALUES ('105', 11, 21, 41, '2026-12-09', 'video', 'v.mp4', '.mp4', true) RETURNING VH_W_ID")[0][0];
-        var reply = service.Post("SENDASSIGNMENTDATABYSTUDENT", new { H_W_ID = homework, StudentId = "101", SchoolId = "105", ClassID = "11", Section = "21", Subject = "41", Text = "my answer", Base64 = "" });
-        Assert.Equal("Success", (string)reply["Status"]);
-        Assert.Equal(service.Rows("SELECT StuRet_H_W_ID FROM HomeWorkSbmitStudentsWise WHERE H_W_ID = " + homework + " AND StudentId = 101").Single()[0], (string)reply["Id"]);
+        string Homework() => service.Rows("INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID, Section, Subject, Type, Text, HWDate, Visible) VALUES ('105', 11, 21, 41, 'Text', 'sums', '2026-12-09', 1) RETURNING H_W_ID")[0][0];
+        string Video() => service.Rows("INSERT INTO UploadVideoByApp (SchoolId, ClassID, Section, Subject, VHWDate, Title, FileName, FileEXT, Visibility) VALUES ('105', 11, 21, 41, '2026-12-09', 'video', 'v.mp4', '.mp4', true) RETURNING VH_W_ID")[0][0];
+        System.Text.Json.Nodes.JsonNode Submit(string id, string student) => service.Post("SENDASSIGNMENTDATABYSTUDENT", new { H_W_ID = id, StudentId = student, SchoolId = "", ClassID = "0", Section = "0", Subject = "0", Text = "my answer", Base64 = "" });
 
-        reply = service.Post("SENDASSIGNMENTDATABYSTUDENT", new { H_W_ID = "V" + video, StudentId = "101", SchoolId = "", ClassID = "0", Section = "0", Subject = "0", Text = "video answer", Base64 = "" });
+        // The second student's submission, to the older homework, answers its own id.
+        string older = Homework(), newer = Homework();
+        Assert.Equal("Success", (string)Submit(newer, "101")["Status"]);
+        var reply = Submit(older, "103");
         Assert.Equal("Success", (string)reply["Status"]);
-        var row = service.Rows("SELECT StuRet_H_W_ID, SchoolId, ClassID, Section, Subject FROM UploadVideoByAppSubmitByStudents WHERE VH_W_ID = " + video).Single();
+        Assert.Equal(service.Rows("SELECT StuRet_H_W_ID FROM HomeWorkSbmitStudentsWise WHERE H_W_ID = " + older + " AND StudentId = 103").Single()[0], (string)reply["Id"]);
+
+        older = Video();
+        newer = Video();
+        Submit("V" + newer, "101");
+        reply = Submit("V" + older, "103");
+        Assert.Equal("Success", (string)reply["Status"]);
+        var row = service.Rows("SELECT StuRet_H_W_ID, SchoolId, ClassID, Section, Subject FROM UploadVideoByAppSubmitByStudents WHERE VH_W_ID = " + older).Single();
         Assert.Equal(new[] { (string)reply["Id"], "105", "11", "21", "41" }, row);
     }
 
@@ -150,7 +159,7 @@ public class HomeworkTests(ServiceFixture service)
         var form = new MultipartFormDataContent { { new ByteArrayContent([7]), "file", "c.pdf" } };
         foreach (var (name, value) in new[] { ("SchoolId", "105"), ("ClassID", "11"), ("Section", "21::22"), ("Subject", "41"), ("VHWDate", "2026-12-09"), ("Title", "colon video"), ("Hyperlink", ""), ("FEXT", ".pdf") })
             form.Headers.Add(name, value);
-        Assert.Equal("true", service.Http.PostAsync("PostVideoUpload", form).Result.Content.ReadAsStringAsync().Result);
+        Assert.Equal("{\"PostVideoUploadResult\":true}", service.Http.PostAsync("PostVideoUpload", form).Result.Content.ReadAsStringAsync().Result);
         Assert.Equal(new[] { "21", "22" }, service.Rows("SELECT Section FROM UploadVideoByApp WHERE Title = 'colon video' ORDER BY Section").Select(r => r[0]));
     }
 }

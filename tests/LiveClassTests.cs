@@ -6,9 +6,9 @@ namespace RestService.Tests;
 public class LiveClassTests(ServiceFixture service)
 {
     [Fact]
-    public void LiveClassInProgressIsCurrentAndALaterOneUpcoming()
+    public void LiveClassInProgressIsCurrentAndALaterOneUpcomingAndTheSchoolListsEachOnce()
     {
-        var now = DateTime.Now;
+        var now = ServiceFixture.Now;
         string at(double hours) => now.AddHours(hours).ToString("yyyy-MM-dd HH:mm:ss");
         service.Sql($"""
             INSERT INTO OnlineLiveStream (SchoolId, ClassID, Section, Subject, Live_Class_Date, Title, Stram_Url, StaffID, StartTime, EndTime)
@@ -19,6 +19,8 @@ public class LiveClassTests(ServiceFixture service)
         Assert.Equal("Current", (string)classes.Single(c => (string)c["Text"] == "running")["Status"]);
         Assert.Equal("Upcoming", (string)classes.Single(c => (string)c["Text"] == "later")["Status"]);
         Assert.Equal("Meena", (string)classes[0]["StaffID"]);
+        var school = service.Get($"GetStudentWiseLiveStream/SchoolId=105,StudentId=0,Date={now:yyyy-MM-dd}").AsArray();
+        Assert.Equal(new[] { "later", "running" }, school.Select(c => (string)c["Text"]).Order());
     }
 
     [Fact]

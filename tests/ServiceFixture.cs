@@ -9,10 +9,12 @@ using Xunit;
 namespace RestService.Tests;
 
 // Makes a database of the tests' own, then starts the built RestService.exe under Mono on it,
-// in a working folder of its own, on a free local port.
+// in a working folder of its own, on a free local port, in India's time as start.sh runs it.
 public class ServiceFixture : IDisposable
 {
-    const string Admin = "Host=127.0.0.1;Username=restservice;Password=restservice;Database=";
+    const string India = "Asia/Kolkata";
+    const string Admin = "Host=127.0.0.1;Username=restservice;Password=restservice;Timezone=" + India + ";Database=";
+    public static DateTime Now => TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.UtcNow, India);
     readonly string database = "restservice_test_" + Guid.NewGuid().ToString("N");
     public readonly string Root;
     public readonly string WorkDir;
@@ -34,7 +36,7 @@ public class ServiceFixture : IDisposable
         string config = File.ReadAllText(Path.Combine(WorkDir, "RestService.exe.config")).Replace("127.0.0.1:8080", "127.0.0.1:" + port)
             .Replace("127.0.0.1:8025", "127.0.0.1:" + smsPort).Replace("Database=restservice", "Database=" + database);
         File.WriteAllText(Path.Combine(WorkDir, "RestService.exe.config"), config);
-        service = Process.Start(new ProcessStartInfo("mono", "RestService.exe") { WorkingDirectory = WorkDir });
+        service = Process.Start(new ProcessStartInfo("mono", "RestService.exe") { WorkingDirectory = WorkDir, Environment = { ["TZ"] = India, ["PGTZ"] = India } });
         Http = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:" + port + "/RestServiceImpl.svc/") };
         for (int i = 0; ; i++)
         {

@@ -251,7 +251,7 @@ namespace RestService
 
                                                     try
                                                     {
-                                                        IUD.Query = "SELECT SMSCODE, Status FROM SMSSendActive WHERE (SMSCODE = '104')";
+                                                        IUD.Query = "SELECT SMSCODE, Status FROM SMSSendActive WHERE (SMSCODE = '104') And (clgid=" + ClgId + ")";
                                                         DataTable dtSMS = IUD.FetchToDataBase();
                                                         if (dtSMS.Rows.Count > 0 && dtSMS.Rows[0]["Status"].ToString().ToUpper() == "TRUE")
                                                         {

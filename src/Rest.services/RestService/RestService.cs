@@ -334,8 +334,8 @@ namespace RestService
 
             IUD.Query = "SELECT DISTINCT " +
                         "OnlineLiveStream.Live_ID, OnlineLiveStream.SchoolId, OnlineLiveStream.ClassID, OnlineLiveStream.Subject, OnlineLiveStream.Section, OnlineLiveStream.Title, OnlineLiveStream.Stram_Url, " +
-                        "OnlineLiveStream.Live_Class_Date, OnlineLiveStream.StaffID, Student.StudentId, tbl_college.ClgId, SubjectInfo.Sub_Code, SubjectInfo.SubjectName, MasterClass.Class_Name, Section.SectionName, " +
-                        "Student.Student_name, Employee.StaffName, OnlineLiveStream.StartTime, OnlineLiveStream.EndTime, OnlineLiveStream.Status\r\n" +
+                        "OnlineLiveStream.Live_Class_Date, OnlineLiveStream.StaffID, tbl_college.ClgId, SubjectInfo.Sub_Code, SubjectInfo.SubjectName, MasterClass.Class_Name, Section.SectionName, " +
+                        "Employee.StaffName, OnlineLiveStream.StartTime, OnlineLiveStream.EndTime, OnlineLiveStream.Status\r\n" +
                         "FROM            Student INNER JOIN\r\n                         OnlineLiveStream INNER JOIN\r\n                         tbl_college ON OnlineLiveStream.SchoolId = tbl_college.Clg_Code INNER JOIN\r\n                         SubjectInfo ON OnlineLiveStream.Subject = SubjectInfo.SubjectId AND OnlineLiveStream.ClassID = SubjectInfo.MCSID AND tbl_college.ClgId = SubjectInfo.ClgId INNER JOIN\r\n" +
                         "                         MasterClass INNER JOIN\r\n                         Master_Class_Stream ON MasterClass.Class_Code = Master_Class_Stream.Class_Code ON SubjectInfo.MCSID = Master_Class_Stream.Class_Stre_Code ON Student.ClgId = tbl_college.ClgId AND \r\n                         Student.MCSID = OnlineLiveStream.ClassID AND Student.Section = OnlineLiveStream.Section INNER JOIN\r\n                         Section ON Student.Section = Section.SectionID AND Student.MCSID = Section.MCSID AND Student.ClgId = Section.ClgId INNER JOIN\r\n" +
                         "                         Employee ON OnlineLiveStream.StaffID = Employee.StaffID ";

@@ -258,6 +258,11 @@ namespace RestService
                         r = IUD.Insert();
                     }
                 }
+                else
+                {
+                    IUD.Query = "INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID,Section, Subject, Type, Text, LinkUrl, BaseImage,HWDate,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent,Visible) VALUES ('" + imageData.SchoolId + "','" + imageData.ClassID + "','" + imageData.Section + "','" + imageData.Subject + "','" + imageData.Type + "',N'" + imageData.Text.Replace("'", "@123") + "','" + imageData.Hyperlink + "','" + imageData.Base64 + "','" + imageData.HWDate + "','" + USER_ID + "','" + PASSWORD + "','" + version + "','" + PHONE_NO + "','" + User_Agent + "','" + VE.ToString() + "')";
+                    r = IUD.Insert();
+                }
                 if (r != 0)
                 {
                     ImageResize();
@@ -372,10 +377,10 @@ namespace RestService
                     if (r > 0)
                     {
                         ImageResizeStudents();
-                        String q = "SELECT TOP (1) StuRet_H_W_ID,H_W_ID, SchoolId, ClassID, Subject,  Text, BaseImage, HWDate, RectimeStam FROM HomeWorkSbmitStudentsWise ORDER BY H_W_ID DESC";
+                        String q = "SELECT TOP (1) StuRet_H_W_ID,H_W_ID, SchoolId, ClassID, Subject,  Text, BaseImage, HWDate, RectimeStam FROM HomeWorkSbmitStudentsWise ORDER BY StuRet_H_W_ID DESC";
                         if (imageData.H_W_ID.Contains("V"))
                         {
-                            q = "SELECT TOP (1) StuRet_H_W_ID,VH_W_ID As H_W_ID, SchoolId, ClassID, Subject,  Text, BaseImage, HWDate, RectimeStam FROM UploadVideoByAppSubmitByStudents ORDER BY VH_W_ID DESC";
+                            q = "SELECT TOP (1) StuRet_H_W_ID,VH_W_ID As H_W_ID, SchoolId, ClassID, Subject,  Text, BaseImage, HWDate, RectimeStam FROM UploadVideoByAppSubmitByStudents ORDER BY StuRet_H_W_ID DESC";
                         }
 
                         SqlDataAdapter ada = new SqlDataAdapter(q, con);
