@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Data;
 using System.Data.OleDb;
@@ -31,9 +32,10 @@ public class InsertUpdateDelete
 				_Query = value;
 			}
 		}
-       public DataTable FetchToDataBase()
+       public DataTable FetchToDataBase(params SqlParameter[] parameters)
         {
             SqlDataAdapter da = new SqlDataAdapter(Query,con);
+            AddParameters(da.SelectCommand, parameters);
            
             DataTable dt = new DataTable();
             da.Fill(dt);
@@ -41,12 +43,13 @@ public class InsertUpdateDelete
         }
        
        
-		 public int Insert()
+		 public int Insert(params SqlParameter[] parameters)
 		{
             int suc = 0;
 			try
 			{
                 SqlCommand cmd = new SqlCommand(Query, con);
+                AddParameters(cmd, parameters);
                 con.Open();
                 cmd.ExecuteNonQuery();
                 con.Close();
@@ -58,12 +61,13 @@ public class InsertUpdateDelete
 			}
 			return suc;
 		}
-		public int Update()
+		public int Update(params SqlParameter[] parameters)
 		{
             int suc = 0;
 			try
 			{
                 SqlCommand cmd = new SqlCommand(Query, con);
+                AddParameters(cmd, parameters);
 				con.Close();
                 con.Open();
                 cmd.ExecuteNonQuery();
@@ -84,6 +88,27 @@ public class InsertUpdateDelete
 			con.Close();
 		}
        
+        // Adds the parameters to the command; a null value stands for the empty text that concatenating it gave.
+        private static void AddParameters(SqlCommand cmd, SqlParameter[] parameters)
+        {
+            foreach (SqlParameter parameter in parameters)
+            {
+                cmd.Parameters.AddWithValue(parameter.ParameterName, parameter.Value ?? "");
+            }
+        }
+
+        // Names a parameter for each value of a list, for an IN (...) clause, and adds those parameters to the list given.
+        public static string InList(string name, string[] values, List<SqlParameter> parameters)
+        {
+            string names = "";
+            for (int i = 0; i < values.Length; i++)
+            {
+                names += (i == 0 ? "" : ",") + name + i;
+                parameters.Add(new SqlParameter(name + i, values[i]));
+            }
+            return names;
+        }
+
         private static bool IsColumnSuffix(string value)
         {
             if (value == null)

@@ -24,7 +24,27 @@ public class HomeworkTests(ServiceFixture service)
         homework = service.Get("GetASSIGNMENTDATA/H_W_ID=" + id);
         Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(Path.Combine(service.Root, "img/NoDoc.png"))), (string)homework["BaseImage"]);
         Assert.EndsWith("/Homework/NoDoc.png", (string)homework["Url"]);
+        // A picture that is not base64 is kept as none, and the post after it still succeeds.
+        var reply = service.Post("SENDASSIGNMENTDATA", new Homework("21", "bad picture", Base64: "not a picture!"));
+        Assert.Equal("Success", (string)reply["Status"]);
+        Assert.EndsWith("/Homework/NoDoc.png", (string)service.Get("GetASSIGNMENTDATA/H_W_ID=" + reply["Id"])["Url"]);
+        Assert.Equal("Success", (string)service.Post("SENDASSIGNMENTDATA", new Homework("21", "after bad picture"))["Status"]);
     }
+
+    [Fact]
+    public void HomeworkKeepsALinkWithAnApostropheAndNoPlainPassword()
+    {
+        var request = new HttpRequestMessage(HttpMethod.Post, "SENDASSIGNMENTDATA") { Content = JsonContent(new Homework("21", "linked", Hyperlink: "http://example.org/teacher's-notes")) };
+        request.Headers.Add("PASSWORD", "secret");
+        var reply = System.Text.Json.Nodes.JsonNode.Parse(service.Http.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
+        Assert.Equal("Success", (string)reply["Status"]);
+        var row = service.Rows("SELECT LinkUrl, PASSWORD FROM HomeWork_Class_DateWise WHERE H_W_ID = " + reply["Id"]).Single();
+        Assert.Equal("http://example.org/teacher's-notes", row[0]);
+        Assert.DoesNotContain("secret", row[1]);
+        Assert.NotEmpty(row[1]);
+    }
+
+    static StringContent JsonContent(object body) => new(System.Text.Json.JsonSerializer.Serialize(body), System.Text.Encoding.UTF8, "application/json");
 
     [Fact]
     public void UploadsStoreTheBytesTheyWereSent()
@@ -134,6 +154,32 @@ public class HomeworkTests(ServiceFixture service)
         var details = service.Get("StudentCheckHomeworkDetails/Stu_HW_Id=" + id);
         Assert.Equal("my work", (string)details["Check_Text"]);
         Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(Path.Combine(service.Root, "img/NoDoc.png"))), (string)details["Check_BaseImage"]);
+    }
+
+    [Fact]
+    public void TeacherSeesOnlyTheirOwnVideosSubmissions()
+    {
+        service.Sql("""
+            INSERT INTO Employee VALUES (63, 5, '9000000003', 'Kiran', 'Kumar', '9333333333', '2020-04-01', 1);
+            INSERT INTO UploadVideoByApp (VH_W_ID, SchoolId, ClassID, Section, Subject, VHWDate, Title, FileName, FileEXT, Visibility, USER_ID)
+              VALUES (901, '105', 11, 21, 41, '2026-10-04', 'own', 'p.mp4', '.mp4', true, '9000000003'), (902, '105', 11, 21, 41, '2026-10-04', 'others', 'q.mp4', '.mp4', true, '9000000001');
+            INSERT INTO UploadVideoByAppSubmitByStudents (StuRet_H_W_ID, VH_W_ID, StudentId, SchoolId, ClassID, Section, Subject, Text, HWDate, HFleg)
+              VALUES (951, 901, 101, '105', 11, 21, 41, 'seen', '2026-10-04', 1), (952, 902, 101, '105', 11, 21, 41, 'seen', '2026-10-04', 1);
+            """);
+        var check = new[] { new { SchoolId = "9000000003", ClassID = "11", Section = "21", Subject = "41", HCheck = "False", FDate = "2026-10-04", TDate = "2026-10-04" } };
+        Assert.Equal(new[] { "V951" }, service.Post("StudentCheckHomework", check).AsArray().Select(h => (string)h["Stu_HW_Id"]));
+    }
+
+    [Fact]
+    public void CheckedVideoSubmissionComesBackToTheTeacher()
+    {
+        service.Sql("INSERT INTO UploadVideoByAppSubmitByStudents (StuRet_H_W_ID, VH_W_ID, StudentId, SchoolId, ClassID, Section, Subject, Text, HWDate, HFleg) VALUES (961, 1, 101, '105', 11, 21, 41, 'video work', '2026-10-05', 1)");
+        byte[] picture = File.ReadAllBytes(Path.Combine(service.Root, "img/LiveClass.png"));
+        Assert.Equal("Success", (string)service.Post("StudentHomeworkChecked", new { Stu_HW_Id = "V961", Check_Text = "seen it", Check_BaseImage = Convert.ToBase64String(picture) })["Status"]);
+        Assert.Equal(new[] { "2", "seen it" }, service.Rows("SELECT HFleg, Tech_Text FROM UploadVideoByAppSubmitByStudents WHERE StuRet_H_W_ID = 961").Single());
+        var details = service.Get("StudentCheckHomeworkDetails/Stu_HW_Id=V961");
+        Assert.Equal("seen it", (string)details["Tech_Text"]);
+        Assert.Equal(Convert.ToBase64String(picture), (string)details["Tech_BaseImage"]);
     }
 
     [Fact]

@@ -24,6 +24,7 @@ namespace RestService
 
             List<C_Student_HomeWork> Stu_HW = new List<C_Student_HomeWork>();
 
+            string UserName = Chk_Hw[0].SchoolId;
             if (Chk_Hw[0].SchoolId.Length == 10)
             {
                 IUD.Query = "SELECT tbl_college.Clg_Code FROM Employee INNER JOIN tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE (Employee.UserName = '" + Chk_Hw[0].SchoolId.Replace("'", "''") + "')";
@@ -133,9 +134,9 @@ namespace RestService
                     IUD.Query += "And (CAST(UploadVideoByAppSubmitByStudents.HWDate AS date) BETWEEN '" + Convert.ToDateTime(Chk_Hw[0].FDate.Replace("मई", "May")).ToString("dd-MMM-yyyy") + "' AND '" + Convert.ToDateTime(Chk_Hw[0].TDate.Replace("मई", "May")).ToString("dd-MMM-yyyy") + "') ";
                 }
 
-                if (Chk_Hw[0].SchoolId.Length == 10)
+                if (UserName.Length == 10)
                 {
-                    IUD.Query += "And (UploadVideoByApp.USER_ID ='" + Chk_Hw[0].SchoolId.Replace("'", "''") + "') ";
+                    IUD.Query += "And (UploadVideoByApp.USER_ID ='" + UserName.Replace("'", "''") + "') ";
                 }
 
                 DataTable dt = IUD.FetchToDataBase();
@@ -311,15 +312,21 @@ namespace RestService
             try
             {
                 int Falg = 1;
+                string Table = "HomeWorkSbmitStudentsWise";
+                if ((PStu_HW.Stu_HW_Id ?? "").Contains("V"))
+                {
+                    Table = "UploadVideoByAppSubmitByStudents";
+                    PStu_HW.Stu_HW_Id = PStu_HW.Stu_HW_Id.Replace("V", "");
+                }
                 if (!string.IsNullOrEmpty(PStu_HW.Check_BaseImage))
                 {
                     Byte[] Image = Convert.FromBase64String(PStu_HW.Check_BaseImage.ToString().Replace('-', '+').Replace('_', '/'));
                     Falg = 2;
-                    System.IO.File.WriteAllBytes(@"C:\Solnora Com\eduindialogin\HomeworkCheckStudents/" + @PStu_HW.Stu_HW_Id + "_R.jpg", Image);
+                    System.IO.File.WriteAllBytes(@"C:\Solnora Com\eduindialogin\HomeworkCheckStudents/" + Path.GetFileName(PStu_HW.Stu_HW_Id) + "_R.jpg", Image);
                     PStu_HW.Check_BaseImage = "True";
                 }
 
-                IUD.Query = "UPDATE HomeWorkSbmitStudentsWise SET HFleg=" + Falg.ToString() + ", Tech_Text =N'" + (PStu_HW.Check_Text ?? "").Replace("'", "''") + "', Tech_BaseImage ='" + PStu_HW.Check_BaseImage + "', Tech_HWDate ='" + DateTime.Now.ToString("dd-MMM-yyyy") + "' WHERE (StuRet_H_W_ID = '" + (PStu_HW.Stu_HW_Id ?? "").Replace("'", "''") + "') ";
+                IUD.Query = "UPDATE " + Table + " SET HFleg=" + Falg.ToString() + ", Tech_Text =N'" + (PStu_HW.Check_Text ?? "").Replace("'", "''") + "', Tech_BaseImage ='" + PStu_HW.Check_BaseImage + "', Tech_HWDate ='" + DateTime.Now.ToString("dd-MMM-yyyy") + "' WHERE (StuRet_H_W_ID = '" + (PStu_HW.Stu_HW_Id ?? "").Replace("'", "''") + "') ";
 
                 if (IUD.Update() > 0)
                 {

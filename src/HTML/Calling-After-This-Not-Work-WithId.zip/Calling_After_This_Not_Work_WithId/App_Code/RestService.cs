@@ -8,6 +8,8 @@ using System.IO;
 using System.ServiceModel.Activation;
 using System.ServiceModel.Channels;
 using System.Data.SqlClient;
+using System.Collections.Generic;
+using System.Security.Cryptography;
 
 namespace RestService
 {
@@ -29,8 +31,8 @@ namespace RestService
             //By UserName
             if (imageData.SchoolId.Length == 10)
             {
-                IUD.Query = "SELECT tbl_college.Clg_Code FROM Employee INNER JOIN tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE (Employee.UserName = '" + imageData.SchoolId + "')";
-                DataTable dtSC = IUD.FetchToDataBase();
+                IUD.Query = "SELECT tbl_college.Clg_Code FROM Employee INNER JOIN tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE (Employee.UserName = @SchoolId)";
+                DataTable dtSC = IUD.FetchToDataBase(new SqlParameter("@SchoolId", imageData.SchoolId));
                 if (dtSC.Rows.Count > 0)
                 {
                     imageData.SchoolId = dtSC.Rows[0]["Clg_Code"].ToString();
@@ -41,8 +43,8 @@ namespace RestService
             ///////////--------------Homework By Pass or Date Wise-----////////////
             VE = 0;
 
-            IUD.Query = "SELECT MobileByHomeWork.HWByPass, tbl_college.Clg_Code FROM MobileByHomeWork INNER JOIN  tbl_college ON MobileByHomeWork.ClgId = tbl_college.ClgId WHERE  (tbl_college.Clg_Code = N'" + imageData.SchoolId + "')";
-            DataTable dtHWForm = IUD.FetchToDataBase();
+            IUD.Query = "SELECT MobileByHomeWork.HWByPass, tbl_college.Clg_Code FROM MobileByHomeWork INNER JOIN  tbl_college ON MobileByHomeWork.ClgId = tbl_college.ClgId WHERE  (tbl_college.Clg_Code = @SchoolId)";
+            DataTable dtHWForm = IUD.FetchToDataBase(new SqlParameter("@SchoolId", imageData.SchoolId));
             if (dtHWForm.Rows.Count > 0)
             {
                 if (dtHWForm.Rows[0]["HWByPass"].ToString().ToUpper() == "TRUE")
@@ -79,12 +81,12 @@ namespace RestService
                 int r = 0;
                 if (imageData.Section.ToString() == "0" && !imageData.Section.ToString().Contains("::") && !imageData.ClassID.ToString().Contains("::"))
                 {
-                    IUD.Query = "SELECT DISTINCT Section.SectionName, Section.SectionID FROM tbl_college INNER JOIN Student ON tbl_college.ClgId = Student.ClgId INNER JOIN  Section ON Student.MCSID = Section.MCSID AND Student.Section = Section.SectionID WHERE (tbl_college.Clg_Code = '" + imageData.SchoolId + "') AND (Student.MCSID = '" + imageData.ClassID + "')";
-                    DataTable dtSec = IUD.FetchToDataBase();
+                    IUD.Query = "SELECT DISTINCT Section.SectionName, Section.SectionID FROM tbl_college INNER JOIN Student ON tbl_college.ClgId = Student.ClgId INNER JOIN  Section ON Student.MCSID = Section.MCSID AND Student.Section = Section.SectionID WHERE (tbl_college.Clg_Code = @SchoolId) AND (Student.MCSID = @ClassID)";
+                    DataTable dtSec = IUD.FetchToDataBase(new SqlParameter("@SchoolId", imageData.SchoolId), new SqlParameter("@ClassID", imageData.ClassID));
                     for (int i = 0; i < dtSec.Rows.Count; i++)
                     {
-                        IUD.Query = "INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID,Section, Subject, Type, Text, LinkUrl, BaseImage,HWDate,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent,Visible) VALUES ('" + imageData.SchoolId + "','" + imageData.ClassID + "','" + dtSec.Rows[i]["SectionID"].ToString() + "','" + imageData.Subject + "','" + imageData.Type + "',N'" + imageData.Text.Replace("'", "@123") + "','" + imageData.Hyperlink + "','" + imageData.Base64 + "','" + imageData.HWDate + "','" + USER_ID + "','" + PASSWORD + "','" + version + "','" + PHONE_NO + "','" + User_Agent + "','" + VE.ToString() + "')";
-                        r = IUD.Insert();
+                        IUD.Query = HomeworkInsert;
+                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, dtSec.Rows[i]["SectionID"].ToString(), imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, VE));
                     }
 
                 }
@@ -93,8 +95,8 @@ namespace RestService
                     String[] SectionNo = imageData.Section.ToString().Replace("::", ":").Split(':');
                     for (int i = 0; i < SectionNo.Length; i++)
                     {
-                        IUD.Query = "INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID,Section, Subject, Type, Text, LinkUrl, BaseImage,HWDate,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent,Visible) VALUES ('" + imageData.SchoolId + "','" + imageData.ClassID + "','" + SectionNo[i].ToString() + "','" + imageData.Subject + "','" + imageData.Type + "',N'" + imageData.Text.Replace("'", "@123") + "','" + imageData.Hyperlink + "','" + imageData.Base64 + "','" + imageData.HWDate + "','" + USER_ID + "','" + PASSWORD + "','" + version + "','" + PHONE_NO + "','" + User_Agent + "','" + VE.ToString() + "')";
-                        r = IUD.Insert();
+                        IUD.Query = HomeworkInsert;
+                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, SectionNo[i].ToString(), imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, VE));
                     }
                 }
                 else if (imageData.ClassID.ToString().Contains("::"))
@@ -128,6 +130,7 @@ namespace RestService
                     }
 
 
+                    List<SqlParameter> ListValues = new List<SqlParameter> { new SqlParameter("@SchoolId", imageData.SchoolId), new SqlParameter("@Subject", imageData.Subject) };
                     IUD.Query = @"SELECT DISTINCT Student.MCSID, Section.SectionID, SubjectInfo.SubjectId, SubjectInfo.Sub_Code FROM MasterClass INNER JOIN
                          Master_Class_Stream ON MasterClass.Class_Code = Master_Class_Stream.Class_Code INNER JOIN
                          MasterStream ON Master_Class_Stream.Stre_Code = MasterStream.Stre_Code INNER JOIN
@@ -135,23 +138,23 @@ namespace RestService
                          Student ON tbl_college.ClgId = Student.ClgId INNER JOIN
                          Section ON Student.MCSID = Section.MCSID AND Student.Section = Section.SectionID ON Master_Class_Stream.Class_Stre_Code = Student.MCSID INNER JOIN
                          SubjectInfo ON Student.MCSID = SubjectInfo.MCSID AND Student.ClgId = SubjectInfo.ClgId
-                         WHERE  (tbl_college.Clg_Code = '" + imageData.SchoolId + @"') AND (Student.MCSID IN (" + imageData.ClassID + ")) AND (SubjectInfo.Sub_Code = '" + imageData.Subject + "')";
+                         WHERE  (tbl_college.Clg_Code = @SchoolId) AND (Student.MCSID IN (" + InsertUpdateDelete.InList("@ClassID", ClassID, ListValues) + ")) AND (SubjectInfo.Sub_Code = @Subject)";
                     if (imageData.Section != "0")
                     {
-                        IUD.Query = IUD.Query + " AND (Section.SectionID IN (" + imageData.Section + ")) ";
+                        IUD.Query = IUD.Query + " AND (Section.SectionID IN (" + InsertUpdateDelete.InList("@Section", SectionNo, ListValues) + ")) ";
                     }
-                    DataTable dt1 = IUD.FetchToDataBase();
+                    DataTable dt1 = IUD.FetchToDataBase(ListValues.ToArray());
                     for (int i = 0; i < dt1.Rows.Count; i++)
                     {
-                        IUD.Query = "INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID,Section, Subject, Type, Text, LinkUrl, BaseImage,HWDate,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent,Visible) VALUES ('" + imageData.SchoolId + "','" + dt1.Rows[i]["MCSID"].ToString() + "','" + dt1.Rows[i]["SectionID"].ToString() + "','" + dt1.Rows[i]["SubjectId"].ToString() + "','" + imageData.Type + "',N'" + imageData.Text.Replace("'", "@123") + "','" + imageData.Hyperlink + "','" + imageData.Base64 + "','" + imageData.HWDate + "','" + USER_ID + "','" + PASSWORD + "','" + version + "','" + PHONE_NO + "','" + User_Agent + "','" + VE.ToString() + "')";
-                        r = IUD.Insert();
+                        IUD.Query = HomeworkInsert;
+                        r = IUD.Insert(HomeworkValues(imageData, dt1.Rows[i]["MCSID"].ToString(), dt1.Rows[i]["SectionID"].ToString(), dt1.Rows[i]["SubjectId"].ToString(), USER_ID, PASSWORD, version, PHONE_NO, User_Agent, VE));
                     }
                 }
 
                 else
                 {
-                    IUD.Query = "INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID,Section, Subject, Type, Text, LinkUrl, BaseImage,HWDate,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent,Visible) VALUES ('" + imageData.SchoolId + "','" + imageData.ClassID + "','" + imageData.Section + "','" + imageData.Subject + "','" + imageData.Type + "',N'" + imageData.Text.Replace("'", "@123") + "','" + imageData.Hyperlink + "','" + imageData.Base64 + "','" + imageData.HWDate + "','" + USER_ID + "','" + PASSWORD + "','" + version + "','" + PHONE_NO + "','" + User_Agent + "','" + VE.ToString() + "')";
-                    r = IUD.Insert();
+                    IUD.Query = HomeworkInsert;
+                    r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, imageData.Section, imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, VE));
                 }
 
                 if (r != 0)
@@ -201,8 +204,8 @@ namespace RestService
             //By UserName
             if (imageData.SchoolId.Length == 10)
             {
-                IUD.Query = "SELECT tbl_college.Clg_Code FROM Employee INNER JOIN tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE (Employee.UserName = '" + imageData.SchoolId + "')";
-                DataTable dtSC = IUD.FetchToDataBase();
+                IUD.Query = "SELECT tbl_college.Clg_Code FROM Employee INNER JOIN tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE (Employee.UserName = @SchoolId)";
+                DataTable dtSC = IUD.FetchToDataBase(new SqlParameter("@SchoolId", imageData.SchoolId));
                 if (dtSC.Rows.Count > 0)
                 {
                     imageData.SchoolId = dtSC.Rows[0]["Clg_Code"].ToString();
@@ -213,8 +216,8 @@ namespace RestService
 
             ///////////--------------Homework By Pass or Date Wise-----////////////
 
-            IUD.Query = "SELECT MobileByHomeWork.HWByPass, tbl_college.Clg_Code FROM MobileByHomeWork INNER JOIN  tbl_college ON MobileByHomeWork.ClgId = tbl_college.ClgId WHERE  (tbl_college.Clg_Code = N'" + imageData.SchoolId + "')";
-            DataTable dtHWForm = IUD.FetchToDataBase();
+            IUD.Query = "SELECT MobileByHomeWork.HWByPass, tbl_college.Clg_Code FROM MobileByHomeWork INNER JOIN  tbl_college ON MobileByHomeWork.ClgId = tbl_college.ClgId WHERE  (tbl_college.Clg_Code = @SchoolId)";
+            DataTable dtHWForm = IUD.FetchToDataBase(new SqlParameter("@SchoolId", imageData.SchoolId));
             int VE = dtHWForm.Rows.Count > 0 && dtHWForm.Rows[0]["HWByPass"].ToString().ToUpper() == "TRUE" ? 1 : 0;
 
             try
@@ -240,12 +243,12 @@ namespace RestService
                 int r = 0;
                 if (imageData.Section.ToString() == "0")
                 {
-                    IUD.Query = "SELECT DISTINCT Section.SectionName, Section.SectionID FROM tbl_college INNER JOIN Student ON tbl_college.ClgId = Student.ClgId INNER JOIN  Section ON Student.MCSID = Section.MCSID AND Student.Section = Section.SectionID WHERE (tbl_college.Clg_Code = '" + imageData.SchoolId + "') AND (Student.MCSID = '" + imageData.ClassID + "')";
-                    DataTable dtSec = IUD.FetchToDataBase();
+                    IUD.Query = "SELECT DISTINCT Section.SectionName, Section.SectionID FROM tbl_college INNER JOIN Student ON tbl_college.ClgId = Student.ClgId INNER JOIN  Section ON Student.MCSID = Section.MCSID AND Student.Section = Section.SectionID WHERE (tbl_college.Clg_Code = @SchoolId) AND (Student.MCSID = @ClassID)";
+                    DataTable dtSec = IUD.FetchToDataBase(new SqlParameter("@SchoolId", imageData.SchoolId), new SqlParameter("@ClassID", imageData.ClassID));
                     for (int i = 0; i < dtSec.Rows.Count; i++)
                     {
-                        IUD.Query = "INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID,Section, Subject, Type, Text, LinkUrl, BaseImage,HWDate,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent,Visible) VALUES ('" + imageData.SchoolId + "','" + imageData.ClassID + "','" + dtSec.Rows[i]["SectionID"].ToString() + "','" + imageData.Subject + "','" + imageData.Type + "',N'" + imageData.Text.Replace("'", "@123") + "','" + imageData.Hyperlink + "','" + imageData.Base64 + "','" + imageData.HWDate + "','" + USER_ID + "','" + PASSWORD + "','" + version + "','" + PHONE_NO + "','" + User_Agent + "','" + VE.ToString() + "')";
-                        r = IUD.Insert();
+                        IUD.Query = HomeworkInsert;
+                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, dtSec.Rows[i]["SectionID"].ToString(), imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, VE));
                     }
 
                 }
@@ -254,14 +257,14 @@ namespace RestService
                     String[] SectionNo = imageData.Section.ToString().Replace("::", ":").Split(':');
                     for (int i = 0; i < SectionNo.Length; i++)
                     {
-                        IUD.Query = "INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID,Section, Subject, Type, Text, LinkUrl, BaseImage,HWDate,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent,Visible) VALUES ('" + imageData.SchoolId + "','" + imageData.ClassID + "','" + SectionNo[i].ToString() + "','" + imageData.Subject + "','" + imageData.Type + "',N'" + imageData.Text.Replace("'", "@123") + "','" + imageData.Hyperlink + "','" + imageData.Base64 + "','" + imageData.HWDate + "','" + USER_ID + "','" + PASSWORD + "','" + version + "','" + PHONE_NO + "','" + User_Agent + "','" + VE.ToString() + "')";
-                        r = IUD.Insert();
+                        IUD.Query = HomeworkInsert;
+                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, SectionNo[i].ToString(), imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, VE));
                     }
                 }
                 else
                 {
-                    IUD.Query = "INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID,Section, Subject, Type, Text, LinkUrl, BaseImage,HWDate,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent,Visible) VALUES ('" + imageData.SchoolId + "','" + imageData.ClassID + "','" + imageData.Section + "','" + imageData.Subject + "','" + imageData.Type + "',N'" + imageData.Text.Replace("'", "@123") + "','" + imageData.Hyperlink + "','" + imageData.Base64 + "','" + imageData.HWDate + "','" + USER_ID + "','" + PASSWORD + "','" + version + "','" + PHONE_NO + "','" + User_Agent + "','" + VE.ToString() + "')";
-                    r = IUD.Insert();
+                    IUD.Query = HomeworkInsert;
+                    r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, imageData.Section, imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, VE));
                 }
                 if (r != 0)
                 {
@@ -296,6 +299,44 @@ namespace RestService
             return sucessfully;
         }
 
+        // Inserts one homework row; HomeworkValues gives its parameters.
+        const string HomeworkInsert = "INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID,Section, Subject, Type, Text, LinkUrl, BaseImage,HWDate,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent,Visible) VALUES (@SchoolId,@ClassID,@Section,@Subject,@Type,@Text,@LinkUrl,@BaseImage,@HWDate,@USER_ID,@PASSWORD,@VERSION,@PHONE_NO,@User_Agent,@Visible)";
+
+        private static SqlParameter[] HomeworkValues(PictureData imageData, string ClassID, string Section, string Subject, string USER_ID, string PASSWORD, string version, string PHONE_NO, string User_Agent, int VE)
+        {
+            return new[] { new SqlParameter("@SchoolId", imageData.SchoolId), new SqlParameter("@ClassID", ClassID), new SqlParameter("@Section", Section), new SqlParameter("@Subject", Subject),
+                new SqlParameter("@Type", imageData.Type), new SqlParameter("@Text", imageData.Text.Replace("'", "@123")), new SqlParameter("@LinkUrl", imageData.Hyperlink), new SqlParameter("@BaseImage", imageData.Base64),
+                new SqlParameter("@HWDate", imageData.HWDate), new SqlParameter("@USER_ID", USER_ID), new SqlParameter("@PASSWORD", PasswordHash(PASSWORD)), new SqlParameter("@VERSION", version),
+                new SqlParameter("@PHONE_NO", PHONE_NO), new SqlParameter("@User_Agent", User_Agent), new SqlParameter("@Visible", VE.ToString()) };
+        }
+
+        // The password header is kept only as a salted PBKDF2 hash (salt and hash in base64, joined by ':').
+        private static string PasswordHash(string password)
+        {
+            if (string.IsNullOrEmpty(password))
+            {
+                return password;
+            }
+            using (Rfc2898DeriveBytes hash = new Rfc2898DeriveBytes(password, 16, 10000))
+            {
+                return Convert.ToBase64String(hash.Salt) + ":" + Convert.ToBase64String(hash.GetBytes(20));
+            }
+        }
+
+        // An image that is not valid base64 is kept as no image.
+        private static bool IsBase64(string data)
+        {
+            try
+            {
+                Convert.FromBase64String(data);
+                return true;
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+        }
+
         protected void ImageResize()
         {
             string Dataimg = "";
@@ -307,7 +348,7 @@ namespace RestService
                 DataTable dt1_R = IUD.FetchToDataBase();
                 Dataimg = dt1_R.Rows[0]["BaseImage"].ToString().Replace('-', '+').Replace('_', '/');
 
-                if (!string.IsNullOrEmpty(Dataimg) && dt1_R.Rows.Count > 0 && dt1_R.Rows[0]["BaseImage"].ToString() != "True")
+                if (!string.IsNullOrEmpty(Dataimg) && IsBase64(Dataimg) && dt1_R.Rows.Count > 0 && dt1_R.Rows[0]["BaseImage"].ToString() != "True")
                 {
                     if (!string.IsNullOrEmpty(Dataimg))
                     {
@@ -365,15 +406,17 @@ namespace RestService
 
                if (imageData.H_W_ID.Contains("V"))
                     {
-                        IUD.Query = "INSERT INTO UploadVideoByAppSubmitByStudents (VH_W_ID,StudentId,SchoolId, ClassID,Section, Subject, Text, BaseImage,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent) VALUES (" + imageData.H_W_ID.Replace("V","") + "," + imageData.StudentId + ",'" + imageData.SchoolId + "','" + imageData.ClassID + "','" + imageData.Section + "','" + imageData.Subject + "',N'" + imageData.Text.Replace("'", "@123") + "','" + imageData.Base64 + "','" + USER_ID + "','" + PASSWORD + "','" + version + "','" + PHONE_NO + "','" + User_Agent + "');  " +
-                            "UPDATE UploadVideoByAppSubmitByStudents SET SchoolId = UploadVideoByApp.SchoolId, ClassID = UploadVideoByApp.ClassID, Section = UploadVideoByApp.Section, Subject = UploadVideoByApp.Subject FROM UploadVideoByApp INNER JOIN UploadVideoByAppSubmitByStudents ON UploadVideoByApp.VH_W_ID = UploadVideoByAppSubmitByStudents.VH_W_ID WHERE (UploadVideoByAppSubmitByStudents.VH_W_ID = " + imageData.H_W_ID.Replace("V","") + "); ";
+                        IUD.Query = "INSERT INTO UploadVideoByAppSubmitByStudents (VH_W_ID,StudentId,SchoolId, ClassID,Section, Subject, Text, BaseImage,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent) VALUES (@H_W_ID,@StudentId,@SchoolId,@ClassID,@Section,@Subject,@Text,@BaseImage,@USER_ID,@PASSWORD,@VERSION,@PHONE_NO,@User_Agent);  " +
+                            "UPDATE UploadVideoByAppSubmitByStudents SET SchoolId = UploadVideoByApp.SchoolId, ClassID = UploadVideoByApp.ClassID, Section = UploadVideoByApp.Section, Subject = UploadVideoByApp.Subject FROM UploadVideoByApp INNER JOIN UploadVideoByAppSubmitByStudents ON UploadVideoByApp.VH_W_ID = UploadVideoByAppSubmitByStudents.VH_W_ID WHERE (UploadVideoByAppSubmitByStudents.VH_W_ID = @H_W_ID); ";
                     }
                     else
                     {
-                        IUD.Query = "INSERT INTO HomeWorkSbmitStudentsWise (H_W_ID,StudentId,SchoolId, ClassID,Section, Subject, Text, BaseImage,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent) VALUES (" + imageData.H_W_ID + "," + imageData.StudentId + ",'" + imageData.SchoolId + "','" + imageData.ClassID + "','" + imageData.Section + "','" + imageData.Subject + "',N'" + imageData.Text.Replace("'", "@123") + "','" + imageData.Base64 + "','" + USER_ID + "','" + PASSWORD + "','" + version + "','" + PHONE_NO + "','" + User_Agent + "'); " +
-                            "UPDATE HomeWorkSbmitStudentsWise SET SchoolId = HomeWork_Class_DateWise.SchoolId, ClassID = HomeWork_Class_DateWise.ClassID, Section = HomeWork_Class_DateWise.Section, Subject = HomeWork_Class_DateWise.Subject FROM HomeWork_Class_DateWise INNER JOIN HomeWorkSbmitStudentsWise ON HomeWork_Class_DateWise.H_W_ID = HomeWorkSbmitStudentsWise.H_W_ID where HomeWorkSbmitStudentsWise.H_W_ID = " + imageData.H_W_ID + "; ";
+                        IUD.Query = "INSERT INTO HomeWorkSbmitStudentsWise (H_W_ID,StudentId,SchoolId, ClassID,Section, Subject, Text, BaseImage,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent) VALUES (@H_W_ID,@StudentId,@SchoolId,@ClassID,@Section,@Subject,@Text,@BaseImage,@USER_ID,@PASSWORD,@VERSION,@PHONE_NO,@User_Agent); " +
+                            "UPDATE HomeWorkSbmitStudentsWise SET SchoolId = HomeWork_Class_DateWise.SchoolId, ClassID = HomeWork_Class_DateWise.ClassID, Section = HomeWork_Class_DateWise.Section, Subject = HomeWork_Class_DateWise.Subject FROM HomeWork_Class_DateWise INNER JOIN HomeWorkSbmitStudentsWise ON HomeWork_Class_DateWise.H_W_ID = HomeWorkSbmitStudentsWise.H_W_ID where HomeWorkSbmitStudentsWise.H_W_ID = @H_W_ID; ";
                     }
-                    r = IUD.Insert();
+                    r = IUD.Insert(new SqlParameter("@H_W_ID", imageData.H_W_ID.Replace("V", "")), new SqlParameter("@StudentId", imageData.StudentId), new SqlParameter("@SchoolId", imageData.SchoolId), new SqlParameter("@ClassID", imageData.ClassID),
+                        new SqlParameter("@Section", imageData.Section), new SqlParameter("@Subject", imageData.Subject), new SqlParameter("@Text", imageData.Text.Replace("'", "@123")), new SqlParameter("@BaseImage", imageData.Base64),
+                        new SqlParameter("@USER_ID", USER_ID), new SqlParameter("@PASSWORD", PasswordHash(PASSWORD)), new SqlParameter("@VERSION", version), new SqlParameter("@PHONE_NO", PHONE_NO), new SqlParameter("@User_Agent", User_Agent));
                     if (r > 0)
                     {
                         ImageResizeStudents();
