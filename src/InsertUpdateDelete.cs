@@ -97,14 +97,16 @@ public class InsertUpdateDelete
             }
         }
 
-        // Names a parameter for each value of a list, for an IN (...) clause, and adds those parameters to the list given.
-        public static string InList(string name, string[] values, List<SqlParameter> parameters)
+        // Names a parameter for each value of a comma list (a value's quotes dropped), for an IN (...) clause,
+        // and adds those parameters to the list given.
+        public static string InList(string name, string list, List<SqlParameter> parameters)
         {
+            string[] values = list.Split(',');
             string names = "";
             for (int i = 0; i < values.Length; i++)
             {
                 names += (i == 0 ? "" : ",") + name + i;
-                parameters.Add(new SqlParameter(name + i, values[i]));
+                parameters.Add(new SqlParameter(name + i, values[i].Trim().Trim('\'')));
             }
             return names;
         }
@@ -194,6 +196,7 @@ public class InsertUpdateDelete
             }
             catch (Exception)
             {
+                a = 0;
                 trans.Rollback();
                 con.Close();
             }
@@ -246,6 +249,7 @@ public class InsertUpdateDelete
             }
             catch
             {
+                a = 0;
                 trans.Rollback();
                 con.Close();
             }
@@ -338,6 +342,7 @@ public class InsertUpdateDelete
             }
             catch (Exception)
             {
+                a = 0;
                 trans.Rollback();
                 con.Close();
             }
@@ -373,6 +378,7 @@ public class InsertUpdateDelete
             }
             catch (Exception)
             {
+                a = 0;
                 trans.Rollback();
                 con.Close();
             }
@@ -412,6 +418,7 @@ public class InsertUpdateDelete
             }
             catch
             {
+                a = 0;
                 trans.Rollback();
                 con.Close();
             }
@@ -450,6 +457,7 @@ public class InsertUpdateDelete
             }
             catch (Exception)
             {
+                a = 0;
                 trans.Rollback();
                 con.Close();
             }
@@ -482,6 +490,7 @@ public class InsertUpdateDelete
             }
             catch
             {
+                a = 0;
                 trans.Rollback();
                 con.Close();
             }

@@ -44,6 +44,35 @@ public class AttendanceTests(ServiceFixture service)
         Assert.Equal("Sucess", (string)Post("A")["Status"]);
         Assert.Equal(new[] { "A" }, service.Rows("SELECT Status FROM Attendance WHERE StudentId = 101 AND AttendanceDate::date = '2026-11-05'").Select(r => r[0]));
         Assert.Equal("05-Nov-2026/Absent", Month("101"));
+        var all = service.Get("GetAttendance/SchoolId=5,LoginId=77,LoginRole=Teacher,ClassID=0,Section=0,AttendanceDate=20261105,Type=Morning,OrderBy=RollNo")["AttendanceData"].AsArray();
+        Assert.Equal("L", (string)all.Single(d => (string)d["StudentId"] == "102")["Type"]);
+    }
+
+    [Fact]
+    public void PostAttendanceFailsUnlessEveryStudentIsSavedAndLogsEachSms()
+    {
+        object Post(object[] students, string language = "English") => service.Post("PostAttendance", new
+        {
+            SchoolId = "5", SMSLanguage = language, SMSTo = "Absent", Type = "Evening", AttendanceDate = "06/10/2026 16:00:00", AttendanceData = students
+        })["Status"]?.ToString();
+        Assert.Equal("Sucess", Post([Student("101", "D'Souza", "9876543219", false, "A")]));
+        Assert.Contains("D'Souza", service.Rows("SELECT Message FROM SmsSend WHERE MobileNo = '9876543219'").Single()[0]);
+        Assert.Equal("Faild", Post([Student("101", "Asha", "", true, "P"), Student("", "Nobody", "", true, "P")]));
+        Assert.Equal("Faild", Post([Student("103", "Chetan", "", true, "P")], language: null));
+        Assert.Equal("Faild", Post([]));
+    }
+
+    [Fact]
+    public void StudentsMonthHoldsOnlyItsLatestYear()
+    {
+        var now = ServiceFixture.Now;
+        service.Sql($"""
+            INSERT INTO Student (StudentId, ClgId, MCSID, Section, Student_name, Roll_No, VillAutoID) VALUES (118, 5, 11, 21, 'Farah', 8, 3);
+            INSERT INTO Attendance (Class, Date, AttendanceDate, StudentId, ClgId, type, Status) VALUES
+              (11, '{now:yyyy-MM-dd}', '{now:yyyy-MM-dd} 09:00', 118, 5, 'Morning', 'P'), (11, '{now.AddYears(-1):yyyy-MM-dd}', '{now.AddYears(-1):yyyy-MM-dd} 09:00', 118, 5, 'Morning', 'A');
+            """);
+        var day = service.Get($"GETALLSTUDENTATTENDANCE/Month={now.Month},StudentId=118").AsArray().Single();
+        Assert.Equal(now.ToString("dd-MMM-yyyy") + "/Present", $"{day["Date"]}/{day["Status"]}");
     }
 
     string Month(string studentId)
@@ -66,6 +95,11 @@ public class AttendanceTests(ServiceFixture service)
         Assert.Equal("Sucess", (string)Post(false, "L")["Status"]);
         Assert.Equal(new[] { "false", "L" }, new[] { Meena()["IsPresent"].ToString(), (string)Meena()["Type"] });
         Assert.Equal(new[] { "L" }, service.Rows("SELECT Status FROM EmpAttandance WHERE Staffid = 61").Select(r => r[0]));
+        Assert.Equal("Faild", (string)service.Post("PostTeacherAttendance", new { SchoolId = "5", AttendanceDate = yesterday.ToString("dd/MM/yyyy HH:mm:ss"), AttendanceData = new object[0] })["Status"]);
+        Assert.Equal("Faild", (string)service.Post("PostTeacherAttendance", new
+        {
+            SchoolId = "5", AttendanceDate = yesterday.ToString("dd/MM/yyyy HH:mm:ss"), AttendanceData = new[] { new { TeacherId = "61", DepartmentId = "1", IsPresent = true, Type = "P" }, new { TeacherId = "", DepartmentId = "1", IsPresent = true, Type = "P" } }
+        })["Status"]);
     }
 
     [Fact]

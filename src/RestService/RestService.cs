@@ -143,9 +143,11 @@ FROM            Hostelers INNER JOIN
         public A_STUDENTATTENDANCE[] STUDENTATTENDANCE(string Month, string StudentId)
         {
             DataTable dt = new DataTable();
-            SqlDataAdapter da = new SqlDataAdapter("SELECT Attendance.AttendanceDate, Attendance.Status FROM Student INNER JOIN  Attendance ON Attendance.ClgId = Student.ClgId AND Attendance.StudentId = Student.StudentId  WHERE(Student.StudentId = @StudentId And Datepart(month, AttendanceDate) = @Month) Order By AttendanceDate", con);
+            SqlDataAdapter da = new SqlDataAdapter("SELECT Attendance.AttendanceDate, Attendance.Status FROM Student INNER JOIN  Attendance ON Attendance.ClgId = Student.ClgId AND Attendance.StudentId = Student.StudentId  WHERE(Student.StudentId = @StudentId And Datepart(month, AttendanceDate) = @Month And Datepart(year, AttendanceDate) = @Year) Order By AttendanceDate", con);
             da.SelectCommand.Parameters.AddWithValue("@StudentId", StudentId ?? string.Empty);
             da.SelectCommand.Parameters.AddWithValue("@Month", Month ?? string.Empty);
+            // The latest such month: this year's, or last year's when it is still to come.
+            da.SelectCommand.Parameters.AddWithValue("@Year", DateTime.Now.Month >= int.Parse(Month) ? DateTime.Now.Year : DateTime.Now.Year - 1);
             List<A_STUDENTATTENDANCE> alst = new List<A_STUDENTATTENDANCE>();
             con.Open();
             da.Fill(dt);
@@ -196,8 +198,8 @@ FROM            Hostelers INNER JOIN
             int cntlength = Int32.Parse(httpRequest.Headers["Content-Length"]);
             Success s = new Success();
 
-            IUD.Query = "SELECT AttendanceID FROM Attendance WHERE (StudentId = " + S_Att.StudentId + ") AND (Date = '" + DateTime.Now.ToString("dd-MMM-yyyy") + "')";
-            DataTable dt1 = IUD.FetchToDataBase();
+            IUD.Query = "SELECT AttendanceID FROM Attendance WHERE (StudentId = @StudentId) AND (Date = '" + DateTime.Now.ToString("dd-MMM-yyyy") + "')";
+            DataTable dt1 = IUD.FetchToDataBase(new SqlParameter("@StudentId", S_Att.StudentId));
             if (dt1.Rows.Count > 0)
             {
                 IUD.Query = "UPDATE Attendance SET Status = 'P' , Time='" + DateTime.Now.ToString("hh:mm tt") + "' WHERE (AttendanceID = " + dt1.Rows[0]["AttendanceID"].ToString() + ")";
@@ -207,8 +209,8 @@ FROM            Hostelers INNER JOIN
             }
             else
             {
-                IUD.Query = "SELECT Student.MCSID, Student.StudentId, Student.ClgId, Student.LogBy, 'SCHOOL' AS LogType, 'Morning' AS type FROM  Student WHERE (Student.StudentId = " + S_Att.StudentId + ")";
-                DataTable dt = IUD.FetchToDataBase();
+                IUD.Query = "SELECT Student.MCSID, Student.StudentId, Student.ClgId, Student.LogBy, 'SCHOOL' AS LogType, 'Morning' AS type FROM  Student WHERE (Student.StudentId = @StudentId)";
+                DataTable dt = IUD.FetchToDataBase(new SqlParameter("@StudentId", S_Att.StudentId));
                 if (dt.Rows.Count > 0)
                 {
                     IUD.Query = "INSERT INTO Attendance (Class, Session, Date, AttendanceDate, StudentId, Time, Status, ClgId, LogBy, LogType, type) VALUES  ('" + dt.Rows[0]["MCSID"].ToString() + "','',getdate(),getdate(),'" + dt.Rows[0]["StudentId"].ToString() + "','" + DateTime.Now.ToString("hh:mm tt") + "','P','" + dt.Rows[0]["ClgId"].ToString() + "','" + dt.Rows[0]["LogBy"].ToString() + "','" + dt.Rows[0]["LogType"].ToString() + "','" + dt.Rows[0]["type"].ToString() + "')";
@@ -285,13 +287,13 @@ FROM            Hostelers INNER JOIN
         {
             if (ClgId.Length == 10)
             {
-                IUD.Query = "SELECT Employee.StaffID,Employee.StaffName+' - '+Employee.FatherName As Name FROM Employee INNER JOIN Department ON Employee.Department = Department.DepartmentID AND Employee.ClgId = Department.ClgId WHERE (Department.DepartmentName = 'TEACHER')  AND (Employee.UserName = '" + ClgId + "') ORDER BY Name ";
+                IUD.Query = "SELECT Employee.StaffID,Employee.StaffName+' - '+Employee.FatherName As Name FROM Employee INNER JOIN Department ON Employee.Department = Department.DepartmentID AND Employee.ClgId = Department.ClgId WHERE (Department.DepartmentName = 'TEACHER')  AND (Employee.UserName = @ClgId) ORDER BY Name ";
             }
             else
             {
                 IUD.Query = "SELECT Employee.StaffID,Employee.StaffName+' - '+Employee.FatherName As Name FROM Employee INNER JOIN Department ON Employee.Department = Department.DepartmentID AND Employee.ClgId = Department.ClgId WHERE (Department.DepartmentName = 'TEACHER')  AND  (Employee.ClgId =" + GetSchoolID(ClgId).ToString() + ") ORDER BY Name";
             }
-            DataTable dt = IUD.FetchToDataBase();
+            DataTable dt = IUD.FetchToDataBase(new SqlParameter("@ClgId", ClgId));
             List<A_AllTeacher> alst = new List<A_AllTeacher>();
 
             for (int i = 0; i < dt.Rows.Count; i++)
@@ -416,8 +418,8 @@ FROM            Hostelers INNER JOIN
             DataTable dt = new DataTable();
             if (SchoolId.Length == 10)
             {
-                IUD.Query = "SELECT tbl_college.Clg_Code FROM Employee INNER JOIN tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE (Employee.UserName = '" + SchoolId + "')";
-                DataTable dt1 = IUD.FetchToDataBase();
+                IUD.Query = "SELECT tbl_college.Clg_Code FROM Employee INNER JOIN tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE (Employee.UserName = @SchoolId)";
+                DataTable dt1 = IUD.FetchToDataBase(new SqlParameter("@SchoolId", SchoolId));
                 if (dt1.Rows.Count > 0)
                 {
                     SchoolId = dt1.Rows[0]["Clg_Code"].ToString();

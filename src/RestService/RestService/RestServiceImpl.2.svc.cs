@@ -31,8 +31,8 @@ UriTemplate = "GetASSIGNMENTDATA_AllSubject/SchoolId={SchoolId},StudentId={Stude
         {
             if (SchoolId.Length == 10)
             {
-                IUD.Query = "SELECT        tbl_college.Clg_Code FROM            Employee INNER JOIN                         tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE        (Employee.UserName = '" + SchoolId + "')";
-                DataTable SchoolCode = IUD.FetchToDataBase();
+                IUD.Query = "SELECT        tbl_college.Clg_Code FROM            Employee INNER JOIN                         tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE        (Employee.UserName = @SchoolId)";
+                DataTable SchoolCode = IUD.FetchToDataBase(new SqlParameter("@SchoolId", SchoolId));
                 if (SchoolCode.Rows.Count > 0)
                 {
                     SchoolId = SchoolCode.Rows[0]["Clg_Code"].ToString();
@@ -53,8 +53,8 @@ UriTemplate = "GetASSIGNMENTDATA_AllSubject/SchoolId={SchoolId},StudentId={Stude
             string SubNm = "";
             int Part = 1;
 
-            IUD.Query = "SELECT        '1' AS Date, (SELECT        TOP (1) HWDate FROM            HomeWork_Class_DateWise WHERE   (SchoolId = '" + SchoolId + "')  ORDER BY HWDate) AS FD, (SELECT        TOP (1) HWDate FROM            HomeWork_Class_DateWise AS HomeWork_Class_DateWise_1 WHERE (SchoolId = '" + SchoolId + "') ORDER BY HWDate DESC) AS LD, (SELECT        AttendanceID FROM            Attendance WHERE        (StudentId = " + StudentId + ") AND (Date = '" + DateTime.Now.ToString("dd-MMM-yyyy") + "')) AS S_Att";
-            DataTable d = IUD.FetchToDataBase();
+            IUD.Query = "SELECT        '1' AS Date, (SELECT        TOP (1) HWDate FROM            HomeWork_Class_DateWise WHERE   (SchoolId = @SchoolId)  ORDER BY HWDate) AS FD, (SELECT        TOP (1) HWDate FROM            HomeWork_Class_DateWise AS HomeWork_Class_DateWise_1 WHERE (SchoolId = @SchoolId) ORDER BY HWDate DESC) AS LD, (SELECT        AttendanceID FROM            Attendance WHERE        (StudentId = @StudentId) AND (Date = '" + DateTime.Now.ToString("dd-MMM-yyyy") + "')) AS S_Att";
+            DataTable d = IUD.FetchToDataBase(new SqlParameter("@SchoolId", SchoolId), new SqlParameter("@StudentId", StudentId));
 
             string SubjectUpdate = "";
 
@@ -109,8 +109,8 @@ UriTemplate = "GetASSIGNMENTDATA_AllSubject/SchoolId={SchoolId},StudentId={Stude
 
             }
 
-            IUD.Query = "SELECT  'V' + CAST(UploadVideoByApp.VH_W_ID AS varchar)  AS H_W_ID, UploadVideoByApp.SchoolId, UploadVideoByApp.ClassID, UploadVideoByApp.Section, UploadVideoByApp.Subject, SubjectInfo.Sub_Code, UploadVideoByApp.VHWDate, UploadVideoByApp.FileName, UploadVideoByApp.FileEXT, UploadVideoByApp.Title, SubjectInfo.SubjectName, Student.StudentId, Student.ClgId FROM UploadVideoByApp INNER JOIN  SubjectInfo ON UploadVideoByApp.Subject = SubjectInfo.SubjectId AND UploadVideoByApp.ClassID = SubjectInfo.MCSID INNER JOIN  tbl_college ON UploadVideoByApp.SchoolId = tbl_college.Clg_Code AND SubjectInfo.ClgId = tbl_college.ClgId INNER JOIN  Student ON tbl_college.ClgId = Student.ClgId AND UploadVideoByApp.ClassID = Student.MCSID AND UploadVideoByApp.Section = Student.Section WHERE  (UploadVideoByApp.Visibility = 'True') And (UploadVideoByApp.VHWDate = '" + Convert.ToDateTime(Date).ToString("dd-MMM-yyyy") + "') AND (Student.StudentId = " + StudentId + ") AND (Student.ClgId =" + SchoolId + ") ORDER BY SubjectInfo.SubjectName";
-            DataTable dv = IUD.FetchToDataBase();
+            IUD.Query = "SELECT  'V' + CAST(UploadVideoByApp.VH_W_ID AS varchar)  AS H_W_ID, UploadVideoByApp.SchoolId, UploadVideoByApp.ClassID, UploadVideoByApp.Section, UploadVideoByApp.Subject, SubjectInfo.Sub_Code, UploadVideoByApp.VHWDate, UploadVideoByApp.FileName, UploadVideoByApp.FileEXT, UploadVideoByApp.Title, SubjectInfo.SubjectName, Student.StudentId, Student.ClgId FROM UploadVideoByApp INNER JOIN  SubjectInfo ON UploadVideoByApp.Subject = SubjectInfo.SubjectId AND UploadVideoByApp.ClassID = SubjectInfo.MCSID INNER JOIN  tbl_college ON UploadVideoByApp.SchoolId = tbl_college.Clg_Code AND SubjectInfo.ClgId = tbl_college.ClgId INNER JOIN  Student ON tbl_college.ClgId = Student.ClgId AND UploadVideoByApp.ClassID = Student.MCSID AND UploadVideoByApp.Section = Student.Section WHERE  (UploadVideoByApp.Visibility = 'True') And (UploadVideoByApp.VHWDate = '" + Convert.ToDateTime(Date).ToString("dd-MMM-yyyy") + "') AND (Student.StudentId = @StudentId) AND (Student.ClgId = @SchoolId) ORDER BY SubjectInfo.SubjectName";
+            DataTable dv = IUD.FetchToDataBase(new SqlParameter("@SchoolId", SchoolId), new SqlParameter("@StudentId", StudentId));
             for (int i = 0; i < dv.Rows.Count; i++)
             {
                 A_SENDASSIGNMENTDATAALLSUBJECT p = new A_SENDASSIGNMENTDATAALLSUBJECT();
@@ -178,6 +178,7 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
 
             A_Attendance Attendance = new A_Attendance();
 
+            List<SqlParameter> Values = new List<SqlParameter> { new SqlParameter("@SchoolId", SchoolId), new SqlParameter("@LoginId", LoginId), new SqlParameter("@LoginRole", LoginRole) };
             string query = "SELECT Student.Contact_No,Student.StudentId, 'False' AS IsPresent,'A' AS Type, Student.Student_name,  \r\n" +
                            "Student.ScholarNo,Student.Fathers_Name,MyVillage.VillName as Village, Student.DateOfAdmission, \r\n" +
                            "Student.Roll_No, Student.DOB, Student.MCSID, Student.Section, MasterClass.Class_Name AS ClassName, \r\n" +
@@ -186,28 +187,28 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
                            "INNER JOIN  MasterStream ON Master_Class_Stream.Stre_Code = MasterStream.Stre_Code " +
                            "                            INNER JOIN dbo.MOBILE_APP_CLASS_SECTION_PERMISSION(NOLOCK) as P ON Student.MCSID = P.MCSID AND Student.ClgId=P.ClgId AND Student.Section=P.SectionID\r\n" +
                            "LEFT OUTER JOIN MyVillage ON Student.VillAutoID= MyVillage.VillAutoID\r\n" +
-                           " where tbl_college.ClgId = " + SchoolId + " AND P.LoginId = " + LoginId + " AND P.LoginRole = '" + LoginRole + "' ";
+                           " where tbl_college.ClgId = @SchoolId AND P.LoginId = @LoginId AND P.LoginRole = @LoginRole ";
 
             if (ClassID.ToString() != "" && ClassID.ToString() != "0")
             {
                 if (query.Contains("where"))
                 {
-                    query = query + " and Student.MCSID in(" + ClassID + ")";
+                    query = query + " and Student.MCSID in(" + InsertUpdateDelete.InList("@ClassID", ClassID, Values) + ")";
                 }
                 else
                 {
-                    query = query + "where Student.MCSID in(" + ClassID + ")";
+                    query = query + "where Student.MCSID in(" + InsertUpdateDelete.InList("@ClassID", ClassID, Values) + ")";
                 }
             }
             if (Section.ToString() != "" && Section.ToString() != "0")
             {
                 if (query.Contains("where"))
                 {
-                    query = query + " and Student.Section in(" + Section + ")";
+                    query = query + " and Student.Section in(" + InsertUpdateDelete.InList("@Section", Section, Values) + ")";
                 }
                 else
                 {
-                    query = query + "where Student.Section in(" + Section + ")";
+                    query = query + "where Student.Section in(" + InsertUpdateDelete.InList("@Section", Section, Values) + ")";
                 }
             }
             query += " AND Student.DeActivate = 'P' ";
@@ -221,19 +222,20 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
             }
 
             IUD.Query = query;
-            dt = IUD.FetchToDataBase();
+            dt = IUD.FetchToDataBase(Values.ToArray());
 
             if (dt.Rows.Count > 0)
             {
                 try
                 {
+                    List<SqlParameter> AttendanceValues = new List<SqlParameter> { new SqlParameter("@SchoolId", SchoolId), new SqlParameter("@LoginId", LoginId), new SqlParameter("@LoginRole", LoginRole), new SqlParameter("@Type", Type) };
                     IUD.Query = "SELECT Attendance.StudentId,Attendance.Status as IsPresent, tbl_college.Clg_Code,Attendance.AttendanceDate \r\n" +
                                     "FROM Attendance \r\n" +
                                     "INNER JOIN tbl_college ON Attendance.ClgId = tbl_college.ClgId \r\n" +
                                     "INNER JOIN dbo.MOBILE_APP_CLASS_SECTION_PERMISSION(NOLOCK) as P ON Attendance.Class = P.MCSID AND Attendance.ClgId=P.ClgId\r\n" +
-                                    "WHERE tbl_college.ClgId = " + SchoolId + " AND P.LoginId = " + LoginId + " AND P.LoginRole = '" + LoginRole + "' " +
-                                    " AND Cast(Attendance.AttendanceDate as date)='" + Convert.ToDateTime(AttendanceDate).ToString("dd-MMM-yyyy") + "' and Attendance.type='" + Type + "'  and  ((tbl_college.ClgId = N'" + SchoolId + "') OR (tbl_college.Clg_Code = N'" + SchoolId + "')) And Class in(" + ClassID + ") And (Status in ('P','L'))";
-                    DataTable d = IUD.FetchToDataBase();
+                                    "WHERE tbl_college.ClgId = @SchoolId AND P.LoginId = @LoginId AND P.LoginRole = @LoginRole " +
+                                    " AND Cast(Attendance.AttendanceDate as date)='" + Convert.ToDateTime(AttendanceDate).ToString("dd-MMM-yyyy") + "' and Attendance.type=@Type  and  ((tbl_college.ClgId = @SchoolId) OR (tbl_college.Clg_Code = @SchoolId))" + (ClassID != "" && ClassID != "0" ? " And Class in(" + InsertUpdateDelete.InList("@ClassID", ClassID, AttendanceValues) + ")" : "") + " And (Status in ('P','L'))";
+                    DataTable d = IUD.FetchToDataBase(AttendanceValues.ToArray());
                     if (d.Rows.Count > 0)
                     {
 
@@ -261,7 +263,7 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
                         }
                     }
                 }
-                catch { }
+                catch { throw; }
             }
 
 
@@ -318,14 +320,15 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
         public Sucessfully PostAttendance(A_Attendance Attendance)
         {
             string Status = "";
+            int Saved = 0;
             var outh = (HttpRequestMessageProperty)OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name];
             var hds = outh.Headers.Count;
             int length = int.Parse(outh.Headers["Content-Length"]);
             Sucessfully S = new Sucessfully();
             try
             {
-                IUD.Query = "SELECT ClgId,Clg_Code,shortname From tbl_college Where ClgId='" + Attendance.SchoolId + "'";
-                DataTable dtx = IUD.FetchToDataBase();
+                IUD.Query = "SELECT ClgId,Clg_Code,shortname From tbl_college Where ClgId=@SchoolId";
+                DataTable dtx = IUD.FetchToDataBase(new SqlParameter("@SchoolId", Attendance.SchoolId));
                 if (dtx.Rows.Count > 0)
                 {
                     Attendance.SchoolId = dtx.Rows[0]["Clg_Code"].ToString();
@@ -360,9 +363,9 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
                             IsPresent = false;
                         }
 
-                        IUD.Query = "SELECT Attendance.Status,tbl_college.ClgId, tbl_college.Clg_Code FROM Attendance INNER JOIN tbl_college ON Attendance.ClgId = tbl_college.ClgId where Attendance.StudentId='" + Attendance.AttendanceData[i].StudentId + "' and Cast(Attendance.AttendanceDate as date)='" + Convert.ToDateTime(Attendance.AttendanceDate).ToString("dd-MMM-yyyy") + "' and Attendance.type='" + Attendance.Type + "'"
-                        + "  and  (tbl_college.Clg_Code = N'" + Attendance.SchoolId + "')";
-                        DataTable dss = IUD.FetchToDataBase();
+                        IUD.Query = "SELECT Attendance.Status,tbl_college.ClgId, tbl_college.Clg_Code FROM Attendance INNER JOIN tbl_college ON Attendance.ClgId = tbl_college.ClgId where Attendance.StudentId=@StudentId and Cast(Attendance.AttendanceDate as date)='" + Convert.ToDateTime(Attendance.AttendanceDate).ToString("dd-MMM-yyyy") + "' and Attendance.type=@Type"
+                        + "  and  (tbl_college.Clg_Code = @SchoolId)";
+                        DataTable dss = IUD.FetchToDataBase(new SqlParameter("@StudentId", Attendance.AttendanceData[i].StudentId), new SqlParameter("@Type", Attendance.Type), new SqlParameter("@SchoolId", Attendance.SchoolId));
                         if (dss.Rows.Count > 0)
                         {
                             IsSchoolSMS = true;
@@ -374,6 +377,7 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
                             Status = IUD.attandance_Insert(Attendance.AttendanceData[i].ClassId, Convert.ToDateTime(Attendance.AttendanceDate).ToString("hh:mm tt"), DateTime.Now.Date.ToString(), Attendance.AttendanceDate, Attendance.AttendanceData[i].StudentId, dtx.Rows[0]["ClgId"].ToString(), Attendance.SchoolId, "SCHOOL", Attendance.Type, StatusPL);
                             IsSchoolSMS = true;
                         }
+                        Saved += Status == "1" ? 1 : 0;
 
                         if (IsSchoolSMS)
                         {
@@ -434,8 +438,8 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
                                                         SMS sms = new SMS(strurl);
                                                     }
                                                     IUD.Query = "INSERT INTO SmsSend (Type, MobileNo, Message, Status, clgid) " +
-                                                                      "VALUES ('AttendanceSendSMS','" + Attendance.AttendanceData[i].Mobile.ToString() + "',N'" + strurl + "','Send','" + dtx.Rows[0]["ClgId"].ToString() + "')";
-                                                    IUD.Insert();
+                                                                      "VALUES ('AttendanceSendSMS',@MobileNo,@Message,'Send',@clgid)";
+                                                    IUD.Insert(new SqlParameter("@MobileNo", Attendance.AttendanceData[i].Mobile.ToString()), new SqlParameter("@Message", strurl), new SqlParameter("@clgid", dtx.Rows[0]["ClgId"].ToString()));
 
                                                 }
                                             }
@@ -455,8 +459,8 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
                                 try
                                 {
                                     IUD.Query = "INSERT INTO SmsSend (Type, MobileNo, Message, Status, clgid) " +
-                                                       "VALUES ('AttendanceSendSMS','" + Attendance.AttendanceData[i].Mobile.ToString() + "',N'" + strurl + "','Spam','" + dtx.Rows[0]["ClgId"].ToString() + "')";
-                                    IUD.Insert();
+                                                       "VALUES ('AttendanceSendSMS',@MobileNo,@Message,'Spam',@clgid)";
+                                    IUD.Insert(new SqlParameter("@MobileNo", Attendance.AttendanceData[i].Mobile.ToString()), new SqlParameter("@Message", strurl), new SqlParameter("@clgid", dtx.Rows[0]["ClgId"].ToString()));
                                 }
                                 catch (Exception ex)
                                 { }
@@ -466,13 +470,19 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
                     catch (Exception ex)
                     { }
                 }
-                if (Status == "1")
+                if (Saved > 0 && Saved == Attendance.AttendanceData.Count)
                 {
                     S.Status = "Sucess";
                     S.Message = "Update Sucessfully!";
                     S.Id = "";
 
 
+                }
+                else
+                {
+                    S.Status = "Faild";
+                    S.Message = "Attendance Not Saved!";
+                    S.Id = "";
                 }
 
             }

@@ -104,7 +104,7 @@ namespace RestService
                     }
                 }
                 catch
-                { }
+                { throw; }
             }
             RedTea.SchoolId = SchoolId;
             if (Information.Rows.Count > 0)
@@ -155,6 +155,7 @@ namespace RestService
         public Sucessfully PostTeacherAttendance(A_Attendance Attendance)
         {
             String check = "";
+            int Saved = 0;
             HttpRequestMessageProperty httpRequest = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
             int headersCount = httpRequest.Headers.Count;
             int contentLength = int.Parse(httpRequest.Headers["Content-Length"]);
@@ -197,15 +198,22 @@ namespace RestService
 
                             check = IUD.teacher_attandance_Insert(Attendance.AttendanceData[u].DepartmentId, DateTime.Now.Date.ToString("yyyy-MM-dd"), Attendance.AttendanceDate, Attendance.AttendanceData[u].TeacherId, CultureCode.Rows[0]["ClgId"].ToString(), Attendance.SchoolId, "SCHOOL", Attendance.AttendanceData[u].Type, Type);
                         }
+                        Saved += check == "1" ? 1 : 0;
 
                     }
                     catch (Exception)
                     { }
                 }
-                if (check == "1")
+                if (Saved > 0 && Saved == Attendance.AttendanceData.Count)
                 {
                     rs.Status = "Sucess";
                     rs.Message = "Update Sucessfully!";
+                    rs.Id = "";
+                }
+                else
+                {
+                    rs.Status = "Faild";
+                    rs.Message = "Attendance Not Saved!";
                     rs.Id = "";
                 }
             }

@@ -138,10 +138,10 @@ namespace RestService
                          Student ON tbl_college.ClgId = Student.ClgId INNER JOIN
                          Section ON Student.MCSID = Section.MCSID AND Student.Section = Section.SectionID ON Master_Class_Stream.Class_Stre_Code = Student.MCSID INNER JOIN
                          SubjectInfo ON Student.MCSID = SubjectInfo.MCSID AND Student.ClgId = SubjectInfo.ClgId
-                         WHERE  (tbl_college.Clg_Code = @SchoolId) AND (Student.MCSID IN (" + InsertUpdateDelete.InList("@ClassID", ClassID, ListValues) + ")) AND (SubjectInfo.Sub_Code = @Subject)";
+                         WHERE  (tbl_college.Clg_Code = @SchoolId) AND (Student.MCSID IN (" + InsertUpdateDelete.InList("@ClassID", imageData.ClassID, ListValues) + ")) AND (SubjectInfo.Sub_Code = @Subject)";
                     if (imageData.Section != "0")
                     {
-                        IUD.Query = IUD.Query + " AND (Section.SectionID IN (" + InsertUpdateDelete.InList("@Section", SectionNo, ListValues) + ")) ";
+                        IUD.Query = IUD.Query + " AND (Section.SectionID IN (" + InsertUpdateDelete.InList("@Section", imageData.Section, ListValues) + ")) ";
                     }
                     DataTable dt1 = IUD.FetchToDataBase(ListValues.ToArray());
                     for (int i = 0; i < dt1.Rows.Count; i++)
