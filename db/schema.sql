@@ -26,8 +26,8 @@ CREATE TABLE Class_Wise_Fee_Structure (FeeStrAutoId serial PRIMARY KEY, FeeCode 
 CREATE TABLE FEE_STUDENT_MASTER (SWFID serial PRIMARY KEY, StudentId integer, MCSID integer, FEE_TOTAL integer);
 CREATE TABLE FEE_DETAILS_STUDENTS (FDID serial PRIMARY KEY, SWFID integer, StudentId integer, FeeStrAutoId integer, Fee integer, FTime integer, FTotal integer,
   FREC_AMT integer DEFAULT 0, F_ADJ integer DEFAULT 0, FBAL_AMT integer);
-CREATE TABLE FEE_DepositMaster (AutoID serial PRIMARY KEY, ReciptNo integer, StudentId integer, SWFID integer, FeeAmount integer, PayAmount integer, AmtInWord text,
-  Date date, RecTimeStamp timestamp, ClgId integer, BalAmount integer, Remark text, Adjment integer, PaymentType text);
+CREATE TABLE FEE_DepositMaster (AutoID serial PRIMARY KEY, ReciptNo integer, StudentId integer, SWFID integer, FeeAmount integer, PayAmount numeric, AmtInWord text,
+  Date date, RecTimeStamp timestamp, ClgId integer, BalAmount integer, Remark text, Adjment numeric, PaymentType text);
 CREATE TABLE Fee_DepositDetails (AutoID serial PRIMARY KEY, ReciptNo integer, FDID integer, SWFID integer, RecivedAmt integer, AdjAmt integer, BalAmt integer,
   ClgId integer, FeeType text);
 CREATE TABLE StudentPTAFeeDeposit (id serial PRIMARY KEY, RecieptNo integer, clgId integer, StudentId integer, PTA_Fee integer, deposit_remark text, deposit_type text,

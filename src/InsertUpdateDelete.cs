@@ -80,9 +80,10 @@ public class InsertUpdateDelete
 			}
 			return suc;
 		}
-		public void Delete()
+		public void Delete(params SqlParameter[] parameters)
 		{
             SqlCommand cmd = new SqlCommand(Query, con);
+            AddParameters(cmd, parameters);
             con.Open();
             cmd.ExecuteNonQuery();
 			con.Close();

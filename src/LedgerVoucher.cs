@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 public class LedgerVoucher
 {
-    static SqlConnection con;
+    SqlConnection con;
     SqlDataAdapter da;
     DataTable dt;
     SqlTransaction trans;
@@ -95,7 +95,12 @@ public class LedgerVoucher
               }
               catch (Exception)
               {
-                  trans.Rollback();
+                  a = 0;
+                  // Only a transaction still open can be rolled back.
+                  if (trans != null && trans.Connection != null)
+                  {
+                      trans.Rollback();
+                  }
                   con.Close();
               }
             return a.ToString();

@@ -48,6 +48,9 @@ public class FeeTests(ServiceFixture service)
         Assert.Equal("300", (string)Deposit(108, [500], "300", "0", 6)["DepositAmount"]);
         Assert.Equal("300", service.Rows("SELECT PayAmount FROM FEE_DepositMaster WHERE StudentId = 108").Single()[0]);
         Assert.Empty(service.Sms("9876543208"));
+
+        Deposit(109, [500], "250.50", "0");
+        Assert.Equal("250.5", service.Rows("SELECT VouchAmt FROM E_LedgerTrans WHERE StudentID = 109").Single()[0]);
     }
 
     [Fact]

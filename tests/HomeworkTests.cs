@@ -50,18 +50,21 @@ public class HomeworkTests(ServiceFixture service)
     public void UploadsStoreTheBytesTheyWereSent()
     {
         byte[] bytes = [1, 2, 3, 0, 255, 13, 10, 45, 45];
-        var reply = service.Http.PostAsync("Upload/", new ByteArrayContent(bytes) { Headers = { ContentType = new("application/octet-stream") } }).Result;
-        var file = System.Text.Json.Nodes.JsonNode.Parse(reply.Content.ReadAsStringAsync().Result);
+        System.Text.Json.Nodes.JsonNode Upload(byte[] content) => System.Text.Json.Nodes.JsonNode.Parse(service.Http.PostAsync("Upload/", new ByteArrayContent(content) { Headers = { ContentType = new("application/octet-stream") } }).Result.Content.ReadAsStringAsync().Result);
+        var file = Upload(bytes);
+        var next = Upload([9, 8, 7]);
         Assert.Equal("Success", (string)file["Status"]);
         Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(service.WorkDir, (string)file["FilePath"])));
+        Assert.Equal([9, 8, 7], File.ReadAllBytes(Path.Combine(service.WorkDir, (string)next["FilePath"])));
 
         var form = new MultipartFormDataContent { { new StringContent("clip"), "title" }, { new ByteArrayContent(bytes), "file", "clip.mp4" } };
-        foreach (var (name, value) in new[] { ("SchoolId", "105"), ("ClassID", "11"), ("Section", "21"), ("Subject", "41"), ("VHWDate", "2026-12-09"), ("Title", "clip"), ("Hyperlink", ""), ("FEXT", "mp4") })
+        foreach (var (name, value) in new[] { ("SchoolId", "9000000001"), ("ClassID", "11"), ("Section", "21"), ("Subject", "41"), ("VHWDate", "2026-12-09"), ("Title", "clip"), ("FEXT", "mp4"), ("PASSWORD", "secret") })
             form.Headers.Add(name, value);
-        reply = service.Http.PostAsync("PostVideoUpload", form).Result;
+        var reply = service.Http.PostAsync("PostVideoUpload", form).Result;
         Assert.Equal("{\"PostVideoUploadResult\":true}", reply.Content.ReadAsStringAsync().Result);
-        var row = service.Rows("SELECT FileName, FileEXT, Section, Visibility FROM UploadVideoByApp WHERE Title = 'clip'").Single();
-        Assert.Equal(new[] { ".mp4", "21", "True" }, row[1..]);
+        var row = service.Rows("SELECT FileName, FileEXT, Section, Visibility, SchoolId, PASSWORD FROM UploadVideoByApp WHERE Title = 'clip'").Single();
+        Assert.Equal(new[] { ".mp4", "21", "True", "105" }, row[1..5]);
+        Assert.DoesNotContain("secret", row[5]);
         Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(service.WorkDir, @"C:\Solnora Com\eduindialogin\UploadVideoByApp", row[0])));
     }
 

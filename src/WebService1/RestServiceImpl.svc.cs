@@ -131,8 +131,8 @@ namespace RestService
                     {
                         try
                         {
-                            IUD.Query = "SELECT (Isnull(Max(ReciptNo),0)+1) AS ReciptNo FROM FEE_DepositMaster WHERE  (ClgID = '" + ClgId + "')";
-                            DataTable DTReciptNo = IUD.FetchToDataBase();
+                            IUD.Query = "SELECT (Isnull(Max(ReciptNo),0)+1) AS ReciptNo FROM FEE_DepositMaster WHERE  (ClgID = @ClgId)";
+                            DataTable DTReciptNo = IUD.FetchToDataBase(new SqlParameter("@ClgId", ClgId));
                             try
                             {
                                 ReciptNo = int.Parse(DTReciptNo.Rows[0]["ReciptNo"].ToString()).ToString("0000");
@@ -173,14 +173,14 @@ namespace RestService
                                             double dBalAmount = 0;
 
                                             dBalAmount = Convert.ToDouble(ss.Replace("Balance Fee = ", "").ToString().Trim()) - Convert.ToDouble(DepAmt.Trim()) - Convert.ToDouble(DepAdjAmt.Trim());
-                                            IUD.Query = "INSERT INTO FEE_DEPOSITMASTER (RECIPTNO,STUDENTID,SWFID,FEEAMOUNT,PAYAMOUNT,AMTINWORD,DATE,RECTIMESTAMP ,CLGID,BALAMOUNT,Remark,Adjment,PaymentType) VALUES('" + ReciptNo + "'," + dtfee.Rows[0]["StudentId"].ToString() + "," + dtfee.Rows[0]["SWFID"].ToString() + "," + ss.Replace("Balance Fee = ", "").ToString().Trim() + "," + DepAmt + ",'" + ChequeDD + "','" + DateTime.Now.ToString("dd-MMM-yyyy") + "',GETDATE(),'" + ClgId + "'," + dBalAmount.ToString() + ",'" + SqlText(Remark) + "','" + DepAdjAmt + "','CASH')";
+                                            IUD.Query = "INSERT INTO FEE_DEPOSITMASTER (RECIPTNO,STUDENTID,SWFID,FEEAMOUNT,PAYAMOUNT,AMTINWORD,DATE,RECTIMESTAMP ,CLGID,BALAMOUNT,Remark,Adjment,PaymentType) VALUES('" + ReciptNo + "'," + dtfee.Rows[0]["StudentId"].ToString() + "," + dtfee.Rows[0]["SWFID"].ToString() + "," + ss.Replace("Balance Fee = ", "").ToString().Trim() + ",@DepAmt,'" + ChequeDD + "','" + DateTime.Now.ToString("dd-MMM-yyyy") + "',GETDATE(),@ClgId," + dBalAmount.ToString() + ",@Remark,@DepAdjAmt,'CASH')";
 
-                                            IUD.Insert();
-                                            IUD.Query = "SELECT SWFID FROM FEE_DEPOSITMASTER WHERE RECIPTNO=" + ReciptNo + " And ClgID = " + ClgId + "";
-                                            if (IUD.FetchToDataBase().Rows.Count <= 0)
+                                            IUD.Insert(new SqlParameter("@DepAmt", DepAmt), new SqlParameter("@ClgId", ClgId), new SqlParameter("@Remark", Remark), new SqlParameter("@DepAdjAmt", DepAdjAmt));
+                                            IUD.Query = "SELECT SWFID FROM FEE_DEPOSITMASTER WHERE RECIPTNO=" + ReciptNo + " And ClgID = @ClgId";
+                                            if (IUD.FetchToDataBase(new SqlParameter("@ClgId", ClgId)).Rows.Count <= 0)
                                             {
-                                                IUD.Query = "DELETE FROM FEE_DEPOSITMASTER WHERE RECIPTNO=" + ReciptNo + " And ClgID = " + ClgId + "";
-                                                IUD.Delete();
+                                                IUD.Query = "DELETE FROM FEE_DEPOSITMASTER WHERE RECIPTNO=" + ReciptNo + " And ClgID = @ClgId";
+                                                IUD.Delete(new SqlParameter("@ClgId", ClgId));
                                             }
                                             else
                                             {
@@ -188,14 +188,14 @@ namespace RestService
                                                 {
                                                     if (dtfee.Rows[i]["Status"].ToString() == "1" && ((Convert.ToDouble(dtfee.Rows[i]["DepFee"].ToString()) + Convert.ToDouble(dtfee.Rows[i]["DepAdj"].ToString())) > 0))
                                                     {
-                                                        IUD.Query = "INSERT INTO FEE_DEPOSITDETAILS (RECIPTNO,FDID,SWFID,RECIVEDAMT,ADJAMT,BALAMT,CLGID,FeeType)VALUES('" + ReciptNo + "'," + dtfee.Rows[i]["FDID"].ToString() + "," + dtfee.Rows[i]["SWFID"].ToString() + "," + dtfee.Rows[i]["DepFee"].ToString() + "," + dtfee.Rows[i]["DepAdj"].ToString() + "," + (Convert.ToDouble(dtfee.Rows[i]["Bal"].ToString()) - (Convert.ToDouble(dtfee.Rows[i]["DepFee"].ToString()) + Convert.ToDouble(dtfee.Rows[i]["DepAdj"].ToString()))).ToString() + "," + ClgId + ",'" + dtfee.Rows[i]["FeeType"].ToString() + "');"
+                                                        IUD.Query = "INSERT INTO FEE_DEPOSITDETAILS (RECIPTNO,FDID,SWFID,RECIVEDAMT,ADJAMT,BALAMT,CLGID,FeeType)VALUES('" + ReciptNo + "'," + dtfee.Rows[i]["FDID"].ToString() + "," + dtfee.Rows[i]["SWFID"].ToString() + "," + dtfee.Rows[i]["DepFee"].ToString() + "," + dtfee.Rows[i]["DepAdj"].ToString() + "," + (Convert.ToDouble(dtfee.Rows[i]["Bal"].ToString()) - (Convert.ToDouble(dtfee.Rows[i]["DepFee"].ToString()) + Convert.ToDouble(dtfee.Rows[i]["DepAdj"].ToString()))).ToString() + ",@ClgId,'" + dtfee.Rows[i]["FeeType"].ToString() + "');"
                                                             +
                                                             " UPDATE FEE_DETAILS_STUDENTS SET FTotal=(Fee * FTime), FREC_AMT=FREC_AMT+" + dtfee.Rows[i]["DepFee"].ToString() + ",F_ADJ=F_ADJ+" + dtfee.Rows[i]["DepAdj"].ToString() + " WHERE FDID=" + dtfee.Rows[i]["FDID"].ToString() + " AND SWFID=" + dtfee.Rows[i]["SWFID"].ToString() + ";"
                                                             +
                                                             " UPDATE FEE_DETAILS_STUDENTS SET FBAL_AMT=FTOTAL-(FREC_AMT+F_ADJ) WHERE FDID=" + dtfee.Rows[i]["FDID"].ToString() + " AND SWFID=" + dtfee.Rows[i]["SWFID"].ToString() + ";"
                                                             +
                                                             " UPDATE FEE_STUDENT_MASTER SET FEE_STUDENT_MASTER.FEE_TOTAL = (SELECT SUM(CAST(FEE_DETAILS_STUDENTS.FTotal AS int)) AS Total FROM FEE_DETAILS_STUDENTS WHERE (FEE_DETAILS_STUDENTS.SWFID = " + dtfee.Rows[i]["SWFID"].ToString() + ")) WHERE (FEE_STUDENT_MASTER.SWFID = " + dtfee.Rows[i]["SWFID"].ToString() + "); ";
-                                                        IUD.Insert();
+                                                        IUD.Insert(new SqlParameter("@ClgId", ClgId));
                                                     }
                                                 }
                                             }
@@ -212,7 +212,7 @@ namespace RestService
                                                         Convert.ToInt32(DepositMasterAutoID),
                                                         Convert.ToInt32(VoucNo),
                                                         DateTime.Now,
-                                                        Convert.ToInt64(DepAmt),
+                                                        (float)Convert.ToDouble(DepAmt),
                                                         1,
                                                         "cash",
                                                         true,
@@ -251,12 +251,12 @@ namespace RestService
 
                                                     try
                                                     {
-                                                        IUD.Query = "SELECT SMSCODE, Status FROM SMSSendActive WHERE (SMSCODE = '104') And (clgid=" + ClgId + ")";
-                                                        DataTable dtSMS = IUD.FetchToDataBase();
+                                                        IUD.Query = "SELECT SMSCODE, Status FROM SMSSendActive WHERE (SMSCODE = '104') And (clgid=@ClgId)";
+                                                        DataTable dtSMS = IUD.FetchToDataBase(new SqlParameter("@ClgId", ClgId));
                                                         if (dtSMS.Rows.Count > 0 && dtSMS.Rows[0]["Status"].ToString().ToUpper() == "TRUE")
                                                         {
-                                                            IUD.Query = "INSERT INTO SmsSend (Type, MobileNo, Message, Status, clgid) VALUES ('StudenSendSMS','" + SqlText(dtStudent.Rows[0]["Contact_No"].ToString()) + "',N'" + SqlText(msg) + "','Send','" + ClgId + "')";
-                                                            IUD.Insert();
+                                                            IUD.Query = "INSERT INTO SmsSend (Type, MobileNo, Message, Status, clgid) VALUES ('StudenSendSMS','" + SqlText(dtStudent.Rows[0]["Contact_No"].ToString()) + "',N'" + SqlText(msg) + "','Send',@ClgId)";
+                                                            IUD.Insert(new SqlParameter("@ClgId", ClgId));
                                                             new SMS(dtStudent.Rows[0]["Contact_No"].ToString(), msg, ClgId);
                                                         }
                                                     }
@@ -265,14 +265,14 @@ namespace RestService
                                             }
                                         }
                                     }
-                                    catch (Exception) { }
+                                    catch (Exception) { throw; }
 
 
                                 }
-                                catch (Exception) { }
+                                catch (Exception) { throw; }
                             }
                         }
-                        catch { }
+                        catch { throw; }
                     }
                 }
             }
@@ -400,7 +400,7 @@ namespace RestService
 
             f.FileLength = length.ToString();
 
-            string fileName = "C:/FinalFile/EduIndiaService/UploadFile/img_" + DateTime.Now.ToString("ddMMMmmss") + "" + "." + f.Ext;
+            string fileName = "C:/FinalFile/EduIndiaService/UploadFile/img_" + DateTime.Now.ToString("ddMMMHHmmss") + "_" + Guid.NewGuid().ToString("N") + "." + f.Ext;
             File.Copy(f.FilePath, fileName, true);
             f.FilePath = fileName;
 
@@ -432,15 +432,15 @@ namespace RestService
                 VERSION = SqlText(headers["VERSION"]);
                 USER_ID = SqlText(headers["USER_ID"]);
                 PHONE_NO = SqlText(headers["PHONE_NO"]);
-                PASSWORD = SqlText(headers["PASSWORD"]);
+                PASSWORD = SqlText(PasswordHash(headers["PASSWORD"]));
                 User_Agent = SqlText(headers["User-Agent"]);
                 SchoolId = SqlText(headers["SchoolId"]);
                 ClassID = SqlText(headers["ClassID"]);
                 Section = SqlNumberList(headers["Section"]);
                 Subject = SqlText(headers["Subject"]);
                 VHWDate = headers["VHWDate"];
-                VTitle = SqlText(headers["Title"].Trim().Replace("  ", "").Replace("\n\r", "").Replace("\n", ""));
-                Hyperlink = SqlText(headers["Hyperlink"].Trim().Replace("  ", "").Replace("\n\r", "").Replace("\n", ""));
+                VTitle = SqlText((headers["Title"] ?? "").Trim().Replace("  ", "").Replace("\n\r", "").Replace("\n", ""));
+                Hyperlink = SqlText((headers["Hyperlink"] ?? "").Trim().Replace("  ", "").Replace("\n\r", "").Replace("\n", ""));
                 if (headers["FEXT"].Contains("."))
                     FEXT = SqlText(headers["FEXT"]);
                 else

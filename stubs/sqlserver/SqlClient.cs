@@ -35,7 +35,7 @@ namespace System.Data.SqlClient
 
         public SqlTransaction BeginTransaction()
         {
-            return new SqlTransaction(Connection.BeginTransaction());
+            return new SqlTransaction(Connection.BeginTransaction(), this);
         }
 
         public void Dispose()
@@ -48,18 +48,24 @@ namespace System.Data.SqlClient
     {
         internal NpgsqlTransaction Transaction;
 
-        internal SqlTransaction(NpgsqlTransaction transaction)
+        internal SqlTransaction(NpgsqlTransaction transaction, SqlConnection connection)
         {
             Transaction = transaction;
+            Connection = connection;
         }
+
+        // The transaction's connection, null once it is committed or rolled back.
+        public SqlConnection Connection { get; private set; }
 
         public void Commit()
         {
+            Connection = null;
             Transaction.Commit();
         }
 
         public void Rollback()
         {
+            Connection = null;
             Transaction.Rollback();
         }
     }

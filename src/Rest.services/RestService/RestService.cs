@@ -185,7 +185,7 @@ namespace RestService
                 VERSION = EscapeSqlLiteral(myWebHeaderCollection["VERSION"]);
                 USER_ID = EscapeSqlLiteral(myWebHeaderCollection["USER_ID"]);
                 PHONE_NO = EscapeSqlLiteral(myWebHeaderCollection["PHONE_NO"]);
-                PASSWORD = EscapeSqlLiteral(myWebHeaderCollection["PASSWORD"]);
+                PASSWORD = EscapeSqlLiteral(PasswordHash(myWebHeaderCollection["PASSWORD"]));
                 User_Agent = EscapeSqlLiteral(myWebHeaderCollection["User-Agent"]);
 
                 System.ServiceModel.Channels.HttpRequestMessageProperty httpRequest = OperationContext.Current.IncomingMessageProperties[System.ServiceModel.Channels.HttpRequestMessageProperty.Name] as System.ServiceModel.Channels.HttpRequestMessageProperty;
@@ -410,13 +410,15 @@ namespace RestService
             try
             {
                 System.Drawing.Image NewImage;
+                Bitmap bmpInput;
 
                 using (System.IO.MemoryStream ms = new System.IO.MemoryStream(ImageFileContent))
                 {
                     NewImage = System.Drawing.Image.FromStream(ms);
+                    // The image reads from its stream: copy it before the stream is closed.
+                    bmpInput = new Bitmap(NewImage);
                 }
 
-                Bitmap bmpInput = new Bitmap(NewImage);
                 ImageCodecInfo CodecInfo = GetEncoder(ImageFormat.Jpeg);
                 System.Drawing.Imaging.Encoder myEncoder = System.Drawing.Imaging.Encoder.Quality;
                 EncoderParameters NewEncoderParameters = new EncoderParameters(1);
