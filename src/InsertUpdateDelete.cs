@@ -142,10 +142,11 @@ public class InsertUpdateDelete
                 }
                 con.Open();
                 trans = con.BeginTransaction();
-                da = new SqlDataAdapter("SELECT *FROM MARKS2 Where StudentId= @StuId AND RTRIM(SUBCODE)=@SUBCODE and CLGID=@CLGID ", con);
+                da = new SqlDataAdapter("SELECT *FROM MARKS2 Where StudentId= @StuId AND RTRIM(SUBCODE)=@SUBCODE and CLGID=@CLGID AND MCSID=@CLASSID ", con);
                 da.SelectCommand.Parameters.AddWithValue("@StuId", StuId.Trim());
                 da.SelectCommand.Parameters.AddWithValue("@SUBCODE", SUBCODE.Trim());
                 da.SelectCommand.Parameters.AddWithValue("@CLGID", CLGID.Trim());
+                da.SelectCommand.Parameters.AddWithValue("@CLASSID", CLASSID);
                 DataTable dt = new DataTable();
                 da.SelectCommand.Transaction = trans;
                 da.Fill(dt);
@@ -364,7 +365,10 @@ public class InsertUpdateDelete
                 trans = con.BeginTransaction();
                 cmd1.Parameters.AddWithValue("@Status", Status);                
                 cmd1.Parameters.AddWithValue("@Department", Department);
-                cmd1.Parameters.AddWithValue("@Session", "2022-2023");
+                // The academic session of the attendance day, April to March, such as 2022-2023.
+                DateTime day = Convert.ToDateTime(AttendanceDate);
+                int sessionYear = day.Month >= 4 ? day.Year : day.Year - 1;
+                cmd1.Parameters.AddWithValue("@Session", sessionYear + "-" + (sessionYear + 1));
                 cmd1.Parameters.AddWithValue("@AttendanceDate", AttendanceDate);
                 cmd1.Parameters.AddWithValue("@TeacherId", TeacherId);
                 cmd1.Parameters.AddWithValue("@Date", Date);

@@ -49,6 +49,8 @@ public class AccountTests(ServiceFixture service)
     public void ErrorPathsTheCodeChecks()
     {
         Assert.Null((string)service.Post("ForgetPassword/Mob=9800000000", "{}")["Status"]);
+        service.Sql("INSERT INTO tblLogin VALUES ('9833333333', 'pw', NULL, 'A', '')");
+        Assert.Equal("Faild", (string)service.Post("ForgetPassword/Mob=9833333333", "{}")["Status"]);
         Assert.Empty(service.Sms("9800000000"));
         Assert.Equal("Invalid Uname", (string)service.Post("PostUpdateFcmKey", new { UserName = "nobody", Fcm_Key = "k" })["Message"]);
         service.Sql("INSERT INTO MobileDirectUser (STUDENT_NAME, MOBILE_USERID) VALUES ('Taken', '9696969696')");

@@ -92,6 +92,8 @@ public class AttendanceTests(ServiceFixture service)
         JsonNode Meena() => service.Get($"GetTeacherAttendance/SchoolId=5,LoginId=0,LoginRole=Admin,DepartmentID=1,AttendanceDate={yesterday:yyyyMMdd},OrderBy=Name")["AttendanceData"].AsArray().Single(t => (string)t["TeacherId"] == "61");
         Assert.Equal("Sucess", (string)Post(true, "P")["Status"]);
         Assert.Equal(new[] { "true", "P" }, new[] { Meena()["IsPresent"].ToString(), (string)Meena()["Type"] });
+        int session = yesterday.Month >= 4 ? yesterday.Year : yesterday.Year - 1;
+        Assert.Equal($"{session}-{session + 1}", service.Rows("SELECT Session FROM EmpAttandance WHERE Staffid = 61").Single()[0]);
         Assert.Equal("Sucess", (string)Post(false, "L")["Status"]);
         Assert.Equal(new[] { "false", "L" }, new[] { Meena()["IsPresent"].ToString(), (string)Meena()["Type"] });
         Assert.Equal(new[] { "L" }, service.Rows("SELECT Status FROM EmpAttandance WHERE Staffid = 61").Select(r => r[0]));

@@ -83,4 +83,24 @@ public class StudentTests(ServiceFixture service)
         var marks = service.Get("GetSubjectWiseMarks/SchoolId=5,ClassID=11,Section=21,22,TermId=1,2,SubjectId=MATH")[0]["SubjectWiseStudentList"].AsArray();
         Assert.Superset(new HashSet<string> { "101/1", "101/2", "102/1", "102/2" }, marks.Select(m => $"{m["StudentId"]}/{m["TermId"]}").ToHashSet());
     }
+
+    [Fact]
+    public void StudentsListGivesEachStudentTheirOwnClass()
+    {
+        service.Sql("""
+            INSERT INTO tbl_college (ClgId, Clg_Code, Clg_Name) VALUES (7, '107', 'Hill School');
+            INSERT INTO MasterClass VALUES (2, 'VII');
+            INSERT INTO Master_Class_Stream VALUES (13, 2, 1, 'VII');
+            INSERT INTO Student (StudentId, ClgId, MCSID, Section, Student_name, Roll_No, VillAutoID) VALUES (131, 7, 11, 21, 'Gita', 1, 3), (132, 7, 13, 21, 'Hari', 2, 3);
+            """);
+        try
+        {
+            Assert.Equal(["VI", "VII"], Values(service.Get("GetStudentsList/SchoolId=107,ClassID=0,Section=0"), "ClassName"));
+        }
+        finally
+        {
+            // Other tests list every class and school: this one's go again.
+            service.Sql("DELETE FROM Student WHERE ClgId = 7; DELETE FROM Master_Class_Stream WHERE Class_Stre_Code = 13; DELETE FROM MasterClass WHERE Class_Code = 2; DELETE FROM tbl_college WHERE ClgId = 7;");
+        }
+    }
 }

@@ -128,6 +128,11 @@ namespace RestService
                 }
             }
 
+            if (Query == "")
+            {
+                // No term to read: the same empty list as a term with no students.
+                return new A_MarksUpdateSubjectWise[] { new A_MarksUpdateSubjectWise { SubjectWiseStudentList = new List<A_SubjectWiseStudentList>() } };
+            }
             Query = "select x.* from (" + Query + ") x order by Cast(x.Roll_No As int), x.Rank";
             IUD.Query = Query;
             System.Data.DataTable dt1 = IUD.FetchToDataBase();
@@ -183,20 +188,27 @@ namespace RestService
             int mybody = Int32.Parse(httpRequest.Headers["Content-Length"]);
             Success suc = new Success();
 
+            int Saved = 0;
             for (int i = 0; i < Stu_MarksUpdate.SubjectWiseStudentList.Count; i++)
             {
                 string Grde = Grade(Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Pra.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Pra.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Orl.ToString());
 
                 if (Stu_MarksUpdate.SubjectWiseStudentList[i].MAUTOID == "0")
                 {
-                    IUD.result_Insert(Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].ClassId, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].ScholarNo, Stu_MarksUpdate.SubjectWiseStudentList[i].RollNo, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectId, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectName, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Pra.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Pra.ToString(), Grde.Substring(1), Grde.Substring(0, 1), Stu_MarksUpdate.SubjectWiseStudentList[i].TermId, DateTime.Now.ToString("MMM"), Stu_MarksUpdate.SchoolId, Stu_MarksUpdate.SubjectWiseStudentList[i].StudentId, Stu_MarksUpdate.SubjectWiseStudentList[i].Status);
+                    Saved += IUD.result_Insert(Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].ClassId, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].ScholarNo, Stu_MarksUpdate.SubjectWiseStudentList[i].RollNo, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectId, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectName, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Pra.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Pra.ToString(), Grde.Substring(1), Grde.Substring(0, 1), Stu_MarksUpdate.SubjectWiseStudentList[i].TermId, DateTime.Now.ToString("MMM"), Stu_MarksUpdate.SchoolId, Stu_MarksUpdate.SubjectWiseStudentList[i].StudentId, Stu_MarksUpdate.SubjectWiseStudentList[i].Status) != "0" ? 1 : 0;
                 }
                 else
                 {
-                    IUD.result_Update(Stu_MarksUpdate.SubjectWiseStudentList[i].ClassId, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].ScholarNo, Stu_MarksUpdate.SubjectWiseStudentList[i].RollNo, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectId, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectName, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Pra.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Pra.ToString(), Grde.Substring(1), Grde.Substring(0, 1), Stu_MarksUpdate.SubjectWiseStudentList[i].TermId, DateTime.Now.ToString("MMM"), Stu_MarksUpdate.SchoolId, Stu_MarksUpdate.SubjectWiseStudentList[i].MAUTOID, Stu_MarksUpdate.SubjectWiseStudentList[i].Status);
+                    Saved += IUD.result_Update(Stu_MarksUpdate.SubjectWiseStudentList[i].ClassId, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].ScholarNo, Stu_MarksUpdate.SubjectWiseStudentList[i].RollNo, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectId, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectName, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Pra.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Pra.ToString(), Grde.Substring(1), Grde.Substring(0, 1), Stu_MarksUpdate.SubjectWiseStudentList[i].TermId, DateTime.Now.ToString("MMM"), Stu_MarksUpdate.SchoolId, Stu_MarksUpdate.SubjectWiseStudentList[i].MAUTOID, Stu_MarksUpdate.SubjectWiseStudentList[i].Status) != "0" ? 1 : 0;
                 }
 
 
+            }
+            if (Saved < Stu_MarksUpdate.SubjectWiseStudentList.Count)
+            {
+                suc.Status = "Faild";
+                suc.Message = "Marks Not Saved For Every Student";
+                return suc;
             }
             suc.Status = "Success";
             suc.Message = "Update Marks Successfully";
@@ -209,7 +221,7 @@ namespace RestService
             try
             {
                 int TotalMarks = Convert.ToInt32(Max_Obt) + Convert.ToInt32(Max_Pra) + Convert.ToInt32(Max_Act) + Convert.ToInt32(Max_Orl);
-                double obmark = (Convert.ToInt32(Obt_Obt) + Convert.ToInt32(Obt_Pra) + Convert.ToInt32(Obt_Act) + Convert.ToInt32(Obt_Orl)) * 100 / TotalMarks;
+                double obmark = (double)((Convert.ToInt32(Obt_Obt) + Convert.ToInt32(Obt_Pra) + Convert.ToInt32(Obt_Act) + Convert.ToInt32(Obt_Orl)) * 100m / TotalMarks);
 
 
                 if (obmark > 90)
@@ -324,8 +336,8 @@ namespace RestService
 
                 if(dt1.Rows.Count > 0)
                 {
-                    teach.ClassName = dt1.Rows[0]["ClassName"].ToString().Trim();
-                    teach.SchoolName = dt1.Rows[0]["Clg_Name"].ToString().Trim();
+                    teach.ClassName = dt1.Rows[i]["ClassName"].ToString().Trim();
+                    teach.SchoolName = dt1.Rows[i]["Clg_Name"].ToString().Trim();
                 }
 
                 teach.ClassId = dt1.Rows[i]["MCSID"].ToString().Trim();
@@ -404,6 +416,7 @@ namespace RestService
                 }
                 catch
                 {
+                    throw;
                 }
 
                 if (Statut == "1")
@@ -623,12 +636,19 @@ namespace RestService
             }
             catch (Exception ex)
             {
+                suc.Status = "Faild";
+                suc.Message = ex.Message.ToString();
             }
 
             if (Result != 0)
             {
                 suc.Status = "Success";
                 suc.Message = "Registration Successfully";
+            }
+            else if (suc.Status == null)
+            {
+                suc.Status = "Faild";
+                suc.Message = "Registration Not Saved";
             }
             return suc;
         }
@@ -670,12 +690,19 @@ namespace RestService
             }
             catch (Exception ex)
             {
+                suc.Status = "Faild";
+                suc.Message = ex.Message.ToString();
             }
 
             if (Result != 0)
             {
                 suc.Status = "Success";
                 suc.Message = "Profile Update Successfully";
+            }
+            else if (suc.Status == null)
+            {
+                suc.Status = "Faild";
+                suc.Message = "Profile Update Not Saved";
             }
             return suc;
         }
