@@ -63,7 +63,7 @@ namespace RestService
                 version = myWebHeaderCollection["VERSION"];
                 USER_ID = myWebHeaderCollection["USER_ID"];
                 PHONE_NO = myWebHeaderCollection["PHONE_NO"];
-                PASSWORD = myWebHeaderCollection["PASSWORD"];
+                PASSWORD = PasswordHash(myWebHeaderCollection["PASSWORD"]);
                 User_Agent = myWebHeaderCollection["User-Agent"];
             }
             catch (Exception ex)
@@ -225,7 +225,7 @@ namespace RestService
                 version = myWebHeaderCollection["VERSION"];
                 USER_ID = myWebHeaderCollection["USER_ID"];
                 PHONE_NO = myWebHeaderCollection["PHONE_NO"];
-                PASSWORD = myWebHeaderCollection["PASSWORD"];
+                PASSWORD = PasswordHash(myWebHeaderCollection["PASSWORD"]);
                 User_Agent = myWebHeaderCollection["User-Agent"];
             }
             catch (Exception ex)
@@ -306,7 +306,7 @@ namespace RestService
         {
             return new[] { new SqlParameter("@SchoolId", imageData.SchoolId), new SqlParameter("@ClassID", ClassID), new SqlParameter("@Section", Section), new SqlParameter("@Subject", Subject),
                 new SqlParameter("@Type", imageData.Type), new SqlParameter("@Text", imageData.Text.Replace("'", "@123")), new SqlParameter("@LinkUrl", imageData.Hyperlink), new SqlParameter("@BaseImage", imageData.Base64),
-                new SqlParameter("@HWDate", imageData.HWDate), new SqlParameter("@USER_ID", USER_ID), new SqlParameter("@PASSWORD", PasswordHash(PASSWORD)), new SqlParameter("@VERSION", version),
+                new SqlParameter("@HWDate", imageData.HWDate), new SqlParameter("@USER_ID", USER_ID), new SqlParameter("@PASSWORD", PASSWORD), new SqlParameter("@VERSION", version),
                 new SqlParameter("@PHONE_NO", PHONE_NO), new SqlParameter("@User_Agent", User_Agent), new SqlParameter("@Visible", VE.ToString()) };
         }
 
@@ -385,7 +385,7 @@ namespace RestService
                 version = myWebHeaderCollection["VERSION"];
                 USER_ID = myWebHeaderCollection["USER_ID"];
                 PHONE_NO = myWebHeaderCollection["PHONE_NO"];
-                PASSWORD = myWebHeaderCollection["PASSWORD"];
+                PASSWORD = PasswordHash(myWebHeaderCollection["PASSWORD"]);
                 User_Agent = myWebHeaderCollection["User-Agent"];
             }
             catch (Exception ex)
@@ -416,7 +416,7 @@ namespace RestService
                     }
                     r = IUD.Insert(new SqlParameter("@H_W_ID", imageData.H_W_ID.Replace("V", "")), new SqlParameter("@StudentId", imageData.StudentId), new SqlParameter("@SchoolId", imageData.SchoolId), new SqlParameter("@ClassID", imageData.ClassID),
                         new SqlParameter("@Section", imageData.Section), new SqlParameter("@Subject", imageData.Subject), new SqlParameter("@Text", imageData.Text.Replace("'", "@123")), new SqlParameter("@BaseImage", imageData.Base64),
-                        new SqlParameter("@USER_ID", USER_ID), new SqlParameter("@PASSWORD", PasswordHash(PASSWORD)), new SqlParameter("@VERSION", version), new SqlParameter("@PHONE_NO", PHONE_NO), new SqlParameter("@User_Agent", User_Agent));
+                        new SqlParameter("@USER_ID", USER_ID), new SqlParameter("@PASSWORD", PASSWORD), new SqlParameter("@VERSION", version), new SqlParameter("@PHONE_NO", PHONE_NO), new SqlParameter("@User_Agent", User_Agent));
                     if (r > 0)
                     {
                         ImageResizeStudents();
