@@ -34,17 +34,13 @@ public class HomeworkTests(ServiceFixture service)
     [Fact]
     public void HomeworkKeepsALinkWithAnApostropheAndNoPlainPassword()
     {
-        var request = new HttpRequestMessage(HttpMethod.Post, "SENDASSIGNMENTDATA") { Content = JsonContent(new Homework("21", "linked", Hyperlink: "http://example.org/teacher's-notes")) };
-        request.Headers.Add("PASSWORD", "secret");
-        var reply = System.Text.Json.Nodes.JsonNode.Parse(service.Http.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
+        var reply = service.Post("SENDASSIGNMENTDATA", new Homework("21", "linked", Hyperlink: "http://example.org/teacher's-notes"), ("PASSWORD", "secret"));
         Assert.Equal("Success", (string)reply["Status"]);
         var row = service.Rows("SELECT LinkUrl, PASSWORD FROM HomeWork_Class_DateWise WHERE H_W_ID = " + reply["Id"]).Single();
         Assert.Equal("http://example.org/teacher's-notes", row[0]);
         Assert.DoesNotContain("secret", row[1]);
         Assert.NotEmpty(row[1]);
     }
-
-    static StringContent JsonContent(object body) => new(System.Text.Json.JsonSerializer.Serialize(body), System.Text.Encoding.UTF8, "application/json");
 
     [Fact]
     public void UploadsStoreTheBytesTheyWereSent()

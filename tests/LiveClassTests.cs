@@ -26,10 +26,8 @@ public class LiveClassTests(ServiceFixture service)
     [Fact]
     public void PostLiveStreamStoresTheClass()
     {
-        var body = System.Text.Json.JsonSerializer.Serialize(new { SchoolId = "9000000001", ClassID = "11", Section = "22", Subject = "41", HWDate = "2026-12-09", Text = "fractions", Hyperlink = "http://live/f", StaffID = "61", StartTime = "10:00 AM", EndTime = "11:00 AM" });
-        var request = new HttpRequestMessage(HttpMethod.Post, "PostLiveStream") { Content = new StringContent(body, System.Text.Encoding.UTF8, "application/json") };
-        request.Headers.Add("PASSWORD", "secret");
-        var reply = System.Text.Json.Nodes.JsonNode.Parse(service.Http.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
+        var reply = service.Post("PostLiveStream", new { SchoolId = "9000000001", ClassID = "11", Section = "22", Subject = "41", HWDate = "2026-12-09", Text = "fractions", Hyperlink = "http://live/f", StaffID = "61", StartTime = "10:00 AM", EndTime = "11:00 AM" },
+            ("PASSWORD", "secret"));
         Assert.Equal("Success", (string)reply["Status"]);
         var row = service.Rows("SELECT SchoolId, Section, to_char(Live_Class_Date, 'YYYY-MM-DD'), Stram_Url, StartTime, PASSWORD FROM OnlineLiveStream WHERE Title = 'fractions'").Single();
         Assert.Equal(new[] { "105", "22", "2026-12-09", "http://live/f", "10:00 AM" }, row[..5]);

@@ -69,10 +69,15 @@ public class ServiceFixture : IDisposable
         return JsonNode.Parse(response.Content.ReadAsStringAsync().Result);
     }
 
-    public JsonNode Post(string path, object body)
+    // Posts the body as JSON, with the request headers given (as the app sends PASSWORD and the like).
+    public JsonNode Post(string path, object body, params (string Name, string Value)[] headers)
     {
-        var content = new StringContent(body is string text ? text : System.Text.Json.JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
-        var response = Http.PostAsync(path, content).Result;
+        var request = new HttpRequestMessage(HttpMethod.Post, path)
+        {
+            Content = new StringContent(body is string text ? text : System.Text.Json.JsonSerializer.Serialize(body), Encoding.UTF8, "application/json")
+        };
+        foreach (var (name, value) in headers) request.Headers.Add(name, value);
+        var response = Http.SendAsync(request).Result;
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         return JsonNode.Parse(response.Content.ReadAsStringAsync().Result);
     }
