@@ -255,7 +255,7 @@ namespace RestService
                                                         DataTable dtSMS = IUD.FetchToDataBase(new SqlParameter("@ClgId", ClgId));
                                                         if (dtSMS.Rows.Count > 0 && dtSMS.Rows[0]["Status"].ToString().ToUpper() == "TRUE")
                                                         {
-                                                            IUD.Query = "INSERT INTO SmsSend (Type, MobileNo, Message, Status, clgid) VALUES ('StudenSendSMS','" + SqlText(dtStudent.Rows[0]["Contact_No"].ToString()) + "',N'" + SqlText(msg) + "','Send',@ClgId)";
+                                                            IUD.Query = "INSERT INTO SmsSend (Type, MobileNo, Message, Status, clgid) VALUES ('StudenSendSMS','" + EscapeSqlLiteral(dtStudent.Rows[0]["Contact_No"].ToString()) + "',N'" + EscapeSqlLiteral(msg) + "','Send',@ClgId)";
                                                             IUD.Insert(new SqlParameter("@ClgId", ClgId));
                                                             new SMS(dtStudent.Rows[0]["Contact_No"].ToString(), msg, ClgId);
                                                         }
@@ -429,22 +429,22 @@ namespace RestService
             string Hyperlink = string.Empty;
             try
             {
-                VERSION = SqlText(headers["VERSION"]);
-                USER_ID = SqlText(headers["USER_ID"]);
-                PHONE_NO = SqlText(headers["PHONE_NO"]);
-                PASSWORD = SqlText(PasswordHash(headers["PASSWORD"]));
-                User_Agent = SqlText(headers["User-Agent"]);
-                SchoolId = SqlText(headers["SchoolId"]);
-                ClassID = SqlText(headers["ClassID"]);
+                VERSION = EscapeSqlLiteral(headers["VERSION"]);
+                USER_ID = EscapeSqlLiteral(headers["USER_ID"]);
+                PHONE_NO = EscapeSqlLiteral(headers["PHONE_NO"]);
+                PASSWORD = EscapeSqlLiteral(PasswordHash(headers["PASSWORD"]));
+                User_Agent = EscapeSqlLiteral(headers["User-Agent"]);
+                SchoolId = EscapeSqlLiteral(headers["SchoolId"]);
+                ClassID = EscapeSqlLiteral(headers["ClassID"]);
                 Section = SqlNumberList(headers["Section"]);
-                Subject = SqlText(headers["Subject"]);
+                Subject = EscapeSqlLiteral(headers["Subject"]);
                 VHWDate = headers["VHWDate"];
-                VTitle = SqlText((headers["Title"] ?? "").Trim().Replace("  ", "").Replace("\n\r", "").Replace("\n", ""));
-                Hyperlink = SqlText((headers["Hyperlink"] ?? "").Trim().Replace("  ", "").Replace("\n\r", "").Replace("\n", ""));
+                VTitle = EscapeSqlLiteral((headers["Title"] ?? "").Trim().Replace("  ", "").Replace("\n\r", "").Replace("\n", ""));
+                Hyperlink = EscapeSqlLiteral((headers["Hyperlink"] ?? "").Trim().Replace("  ", "").Replace("\n\r", "").Replace("\n", ""));
                 if (headers["FEXT"].Contains("."))
-                    FEXT = SqlText(headers["FEXT"]);
+                    FEXT = EscapeSqlLiteral(headers["FEXT"]);
                 else
-                    FEXT = "." + SqlText(headers["FEXT"]);
+                    FEXT = "." + EscapeSqlLiteral(headers["FEXT"]);
                 if (SchoolId.Length == 10)
                 {
                     IUD.Query = "SELECT tbl_college.Clg_Code FROM Employee INNER JOIN tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE (Employee.UserName = '" + SchoolId + "')";

@@ -12,11 +12,6 @@ namespace RestService
 {
     public partial class RestServiceImpl : IRestServiceImpl
     {
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         #region School Vendor Service
         
         #region GetFeeDepositDetailsForReceipt
@@ -60,7 +55,7 @@ namespace RestService
                         "INNER JOIN MasterStream ON Master_Class_Stream.Stre_Code = MasterStream.Stre_Code " +
                         "INNER JOIN tbl_college(NOLOCK) ON Student.ClgId=tbl_college.ClgId " +
                         "INNER JOIN FEE_DepositMaster(NOLOCK) ON Student.StudentId=FEE_DepositMaster.StudentId " +
-                        "WHERE (Student.StudentId = '" + SqlText(StudentId) + "') ORDER BY FEE_DepositMaster.AutoID desc";
+                        "WHERE (Student.StudentId = '" + EscapeSqlLiteral(StudentId) + "') ORDER BY FEE_DepositMaster.AutoID desc";
             IUD.Query = Qry;
             DataTable StudentData = IUD.FetchToDataBase();
             if (StudentData.Rows.Count > 0)
@@ -93,7 +88,7 @@ namespace RestService
                                 "from Fee_DepositDetails INNER JOIN FEE_DepositMaster ON " +
                                 "Fee_DepositDetails.ReciptNo = FEE_DepositMaster.ReciptNo and " +
                                 "Fee_DepositDetails.SWFID = FEE_DepositMaster.SWFID " +
-                                "where FEE_DepositMaster.StudentId = '" + SqlText(StudentId) + "' AND FEE_DepositMaster.ReciptNo = '" + SqlText(studentfee.ReceiptNo) + "'";
+                                "where FEE_DepositMaster.StudentId = '" + EscapeSqlLiteral(StudentId) + "' AND FEE_DepositMaster.ReciptNo = '" + EscapeSqlLiteral(studentfee.ReceiptNo) + "'";
                 DataTable DT_FeeDetails = IUD.FetchToDataBase();
                 for (int i = 0; i < DT_FeeDetails.Rows.Count; i++)
                 {
@@ -156,7 +151,7 @@ namespace RestService
                          "INNER JOIN Section(NOLOCK) ON Student.Section=Section.SectionID\r\n" +
                          "INNER JOIN MasterStream(NOLOCK) ON Master_Class_Stream.Stre_Code = MasterStream.Stre_Code\r\n" +
                          "INNER JOIN tbl_college(NOLOCK) ON Student.ClgId=tbl_college.ClgId\r\n" +
-                         "LEFT OUTER JOIN FEE_DepositMaster(NOLOCK) ON Student.StudentId=FEE_DepositMaster.StudentId AND FEE_DepositMaster.Date='"+DateTime.Now.ToString("yyyy-MM-dd") +"' LEFT OUTER JOIN FEE_DepositMaster(NOLOCK) AS FEE_DepositMaster_REST ON Student.StudentId=FEE_DepositMaster_REST.StudentId AND FEE_DepositMaster_REST.Date!='" + DateTime.Now.ToString("yyyy-MM-dd") + "' WHERE Student.ClgId='"+SqlText(SchoolId)+"' AND (Student.StudentId in (SELECT STUID FROM STUDENTGROUPMASTER(NOLOCK) WHERE GROUPCODE='"+SqlText(GroupCode)+"' AND COLID='"+SqlText(SchoolId)+"' ))) X WHERE X.SNO=1 ORDER BY X.RECEIPTDATE DESC";
+                         "LEFT OUTER JOIN FEE_DepositMaster(NOLOCK) ON Student.StudentId=FEE_DepositMaster.StudentId AND FEE_DepositMaster.Date='"+DateTime.Now.ToString("yyyy-MM-dd") +"' LEFT OUTER JOIN FEE_DepositMaster(NOLOCK) AS FEE_DepositMaster_REST ON Student.StudentId=FEE_DepositMaster_REST.StudentId AND FEE_DepositMaster_REST.Date!='" + DateTime.Now.ToString("yyyy-MM-dd") + "' WHERE Student.ClgId='"+EscapeSqlLiteral(SchoolId)+"' AND (Student.StudentId in (SELECT STUID FROM STUDENTGROUPMASTER(NOLOCK) WHERE GROUPCODE='"+EscapeSqlLiteral(GroupCode)+"' AND COLID='"+EscapeSqlLiteral(SchoolId)+"' ))) X WHERE X.SNO=1 ORDER BY X.RECEIPTDATE DESC";
             IUD.Query = Qry;
             DataTable ReceiptData = IUD.FetchToDataBase();
             for (int j = 0; j < ReceiptData.Rows.Count; j++)
@@ -207,11 +202,11 @@ namespace RestService
             Sucessfully reply = new Sucessfully();
             try
             {
-                IUD.Query = "select * from tblLogin Where UserName='" + SqlText(UFCM.UserName) + "'";
+                IUD.Query = "select * from tblLogin Where UserName='" + EscapeSqlLiteral(UFCM.UserName) + "'";
                 DataTable DT = IUD.FetchToDataBase();
                 if (DT.Rows.Count > 0)
                 {
-                    IUD.Query = "Update tblLogin Set FcmKey='" + SqlText(UFCM.Fcm_Key) + "' Where UserName='" + SqlText(UFCM.UserName) + "'";
+                    IUD.Query = "Update tblLogin Set FcmKey='" + EscapeSqlLiteral(UFCM.Fcm_Key) + "' Where UserName='" + EscapeSqlLiteral(UFCM.UserName) + "'";
                     if (IUD.Update() == 1)
                     {
                         reply.Status = "Success";
@@ -247,7 +242,7 @@ namespace RestService
         {
             DataTable DT = new DataTable();
             List<A_Alerts> Alerts = new List<A_Alerts>();
-            SqlDataAdapter SDA = new SqlDataAdapter("SELECT * FROM Alerts Where AssignedTo = '" + SqlText(UserID) + "' Order By AutoId", con);
+            SqlDataAdapter SDA = new SqlDataAdapter("SELECT * FROM Alerts Where AssignedTo = '" + EscapeSqlLiteral(UserID) + "' Order By AutoId", con);
             con.Open();
             SDA.Fill(DT);
             con.Close();
@@ -281,7 +276,7 @@ namespace RestService
             Sucessfully reply = new Sucessfully();
             try
             {
-                IUD.Query = "Update Alerts Set ReadStatus=~ReadStatus Where Id='" + SqlText(UAlerts.Id) + "'";
+                IUD.Query = "Update Alerts Set ReadStatus=~ReadStatus Where Id='" + EscapeSqlLiteral(UAlerts.Id) + "'";
                 if (IUD.Update() == 1)
                 {
                     reply.Status = "Success";
@@ -312,7 +307,7 @@ namespace RestService
         {
             if (SchoolId.Length == 10)
             {
-                IUD.Query = "SELECT tbl_college.Clg_Code FROM Employee INNER JOIN tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE (Employee.UserName = '" + SqlText(SchoolId) + "')";
+                IUD.Query = "SELECT tbl_college.Clg_Code FROM Employee INNER JOIN tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE (Employee.UserName = '" + EscapeSqlLiteral(SchoolId) + "')";
                 DataTable DW_ClgCode = IUD.FetchToDataBase();
                 if (DW_ClgCode.Rows.Count > 0)
                 {
@@ -321,7 +316,7 @@ namespace RestService
             }
             List<A_Village> Villages = new List<A_Village>();
             IUD.Query = "SELECT  m.VillAutoID, m.VillName FROM MyVillage AS m INNER JOIN Vill_Clg_Wise AS v ON m.VillAutoID = v.VillAutoID "
-            +"INNER JOIN tbl_college ON v.ClgId = tbl_college.ClgId WHERE (tbl_college.Clg_Code = '" + SqlText(SchoolId) + "') ORDER BY m.VillName";
+            +"INNER JOIN tbl_college ON v.ClgId = tbl_college.ClgId WHERE (tbl_college.Clg_Code = '" + EscapeSqlLiteral(SchoolId) + "') ORDER BY m.VillName";
             DataTable DT = IUD.FetchToDataBase();
             for (int i = 0; i < DT.Rows.Count; i++)
             {
@@ -358,10 +353,10 @@ namespace RestService
                       "INNER JOIN Section(NOLOCK) ON Student.Section=Section.SectionID "+
                       "INNER JOIN MasterStream(NOLOCK) ON Master_Class_Stream.Stre_Code = MasterStream.Stre_Code "+
                       "INNER JOIN dbo.MOBILE_APP_CLASS_SECTION_PERMISSION(NOLOCK) as P ON Student.MCSID = P.MCSID AND Student.ClgId=P.ClgId AND Student.Section=P.SectionID "+
-                      "WHERE tbl_college.ClgId = '"+SqlText(SchoolId)+"' AND P.LoginId = '"+SqlText(LoginId)+"' AND P.LoginRole = '"+SqlText(LoginRole)+"' ";
+                      "WHERE tbl_college.ClgId = '"+EscapeSqlLiteral(SchoolId)+"' AND P.LoginId = '"+EscapeSqlLiteral(LoginId)+"' AND P.LoginRole = '"+EscapeSqlLiteral(LoginRole)+"' ";
             if (GroupCode.Trim() != "0" && GroupCode.Trim() != "")
             {
-                IUD.Query = IUD.Query + " AND (StudentGroupMaster.GroupCode = '"+ SqlText(GroupCode) + "') ";
+                IUD.Query = IUD.Query + " AND (StudentGroupMaster.GroupCode = '"+ EscapeSqlLiteral(GroupCode) + "') ";
             }
             if (ClassID != "0")
             {
@@ -371,7 +366,7 @@ namespace RestService
                 {
                     if (words[i].Trim() != "")
                     {
-                        ClassID = ClassID + (ClassID == "" ? "" : ",") + "'" + SqlText(words[i].Trim()) + "'";
+                        ClassID = ClassID + (ClassID == "" ? "" : ",") + "'" + EscapeSqlLiteral(words[i].Trim()) + "'";
                     }
                 }
                 IUD.Query = IUD.Query + " AND (Student.MCSID in("+ClassID+"))";
@@ -384,22 +379,22 @@ namespace RestService
                 {
                     if (words[i].Trim() != "")
                     {
-                        Section = Section + (Section == "" ? "" : ",") + "'" + SqlText(words[i].Trim()) + "'";
+                        Section = Section + (Section == "" ? "" : ",") + "'" + EscapeSqlLiteral(words[i].Trim()) + "'";
                     }
                 }
                 IUD.Query = IUD.Query + " AND (Student.Section in(" + Section + "))";
             }
             if (VillId != "0")
             {
-                IUD.Query = IUD.Query + " AND (Student.VillAutoID = '"+SqlText(VillId) +"') ";
+                IUD.Query = IUD.Query + " AND (Student.VillAutoID = '"+EscapeSqlLiteral(VillId) +"') ";
             }
             if (Mobile != "0")
             {
-                IUD.Query = IUD.Query + " AND (Student.Contact_No = '" + SqlText(Mobile) + "') ";
+                IUD.Query = IUD.Query + " AND (Student.Contact_No = '" + EscapeSqlLiteral(Mobile) + "') ";
             }
             if (ScholarNo.Trim() != "0" && ScholarNo.Trim() != "")
             {
-                IUD.Query = IUD.Query + " AND (Student.ScholarNo = '" + SqlText(ScholarNo) + "') ";
+                IUD.Query = IUD.Query + " AND (Student.ScholarNo = '" + EscapeSqlLiteral(ScholarNo) + "') ";
             }
             IUD.Query = IUD.Query + " GROUP BY StudentGroupMaster.GroupCode,Student.StudentId,Student.ScholarNo, Student.Student_name, Student.Fathers_Name, Student.Contact_No, Student.Roll_No,MyVillage.VillName,(MasterClass.Class_Name + '-' + MasterStream.Stre_Name),Section.SectionName,cast(Student.Photo as Varbinary(MAX)) ORDER BY Student.Student_name";
             DataTable DT = IUD.FetchToDataBase();

@@ -17,11 +17,6 @@ namespace RestService
             = new InsertUpdateDelete();
         System.Data.DataTable dtfee = new System.Data.DataTable();
 
-        private static string SqlValue(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         private static bool IsPlainToken(string value)
         {
             foreach (char ch in value)
@@ -48,7 +43,7 @@ namespace RestService
             if (SchoolId.Length == 10)
             {
 
-                IUD.Query = "SELECT tbl_college.Clg_Code FROM Employee INNER JOIN tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE (Employee.UserName = '" + SqlValue(SchoolId) + "')";
+                IUD.Query = "SELECT tbl_college.Clg_Code FROM Employee INNER JOIN tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE (Employee.UserName = '" + EscapeSqlLiteral(SchoolId) + "')";
                 System.Data.DataTable dtClgCode = IUD.FetchToDataBase();
 
                 if (dtClgCode.Rows.Count > 0)
@@ -79,7 +74,7 @@ namespace RestService
                             "AND SEC.SectionID = Student.Section INNER JOIN SubjectInfo ON Student.MCSID = SubjectInfo.MCSID AND Student.ClgId = SubjectInfo.ClgId  " +
                             "INNER JOIN MasterSubject ON SubjectInfo.Sub_Code = MasterSubject.SubCode  " +
                             "LEFT OUTER JOIN MARKS2 ON SubjectInfo.Sub_Code = MARKS2.SUBCODE AND Student.StudentId = MARKS2.StudentId AND SubjectInfo.MCSID = MARKS2.MCSID AND SubjectInfo.ClgId = MARKS2.CLGID " +
-                            " WHERE Student.DeActivate = 'P' and Student.ClgId = '" + SqlValue(SchoolId) + "'";
+                            " WHERE Student.DeActivate = 'P' and Student.ClgId = '" + EscapeSqlLiteral(SchoolId) + "'";
 
 
                         if (SubjectId != "0")
@@ -90,7 +85,7 @@ namespace RestService
                             {
                                 if (sourceSubject[j].Trim() != "")
                                 {
-                                    sourceSubject1 = sourceSubject1 + (sourceSubject1 == "" ? "" : ",") + "'" + SqlValue(sourceSubject[j].Trim()) + "'";
+                                    sourceSubject1 = sourceSubject1 + (sourceSubject1 == "" ? "" : ",") + "'" + EscapeSqlLiteral(sourceSubject[j].Trim()) + "'";
                                 }
                             }
                             Query = Query + " AND SubjectInfo.Sub_Code in(" + sourceSubject1 + ")";
@@ -105,7 +100,7 @@ namespace RestService
                             {
                                 if (sourceClass[j].Trim() != "")
                                 {
-                                    sourceClass1 = sourceClass1 + (sourceClass1 == "" ? "" : ",") + "'" + SqlValue(sourceClass[j].Trim()) + "'";
+                                    sourceClass1 = sourceClass1 + (sourceClass1 == "" ? "" : ",") + "'" + EscapeSqlLiteral(sourceClass[j].Trim()) + "'";
                                 }
                             }
                             Query = Query + " AND Student.MCSID in(" + sourceClass1 + ")";
@@ -119,7 +114,7 @@ namespace RestService
                             {
                                 if (sourceSection[j].Trim() != "")
                                 {
-                                    sourceSection1 = sourceSection1 + (sourceSection1 == "" ? "" : ",") + "'" + SqlValue(sourceSection[j].Trim()) + "'";
+                                    sourceSection1 = sourceSection1 + (sourceSection1 == "" ? "" : ",") + "'" + EscapeSqlLiteral(sourceSection[j].Trim()) + "'";
                                 }
                             }
                             Query = Query + " AND Student.Section in(" + sourceSection1 + ")";
@@ -290,7 +285,7 @@ namespace RestService
             if (SchoolId.Length == 10)
             {
 
-                IUD.Query = "SELECT tbl_college.Clg_Code FROM Employee INNER JOIN tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE (Employee.UserName = '" + SqlValue(SchoolId) + "')";
+                IUD.Query = "SELECT tbl_college.Clg_Code FROM Employee INNER JOIN tbl_college ON Employee.ClgId = tbl_college.ClgId WHERE (Employee.UserName = '" + EscapeSqlLiteral(SchoolId) + "')";
                 System.Data.DataTable dtClgCode = IUD.FetchToDataBase();
 
                 if (dtClgCode.Rows.Count > 0)
@@ -305,26 +300,26 @@ namespace RestService
             {
                 if (Query.Contains("where"))
                 {
-                    Query = Query + " and Student.MCSID ='" + SqlValue(ClassID) + "'  ";
+                    Query = Query + " and Student.MCSID ='" + EscapeSqlLiteral(ClassID) + "'  ";
                 }
                 else
                 {
-                    Query = Query + "where Student.MCSID ='" + SqlValue(ClassID) + "' ";
+                    Query = Query + "where Student.MCSID ='" + EscapeSqlLiteral(ClassID) + "' ";
                 }
             }
             if (Section.ToString() != "0")
             {
                 if (Query.Contains("where"))
                 {
-                    Query = Query + " and Student.Section ='" + SqlValue(Section) + "'  ";
+                    Query = Query + " and Student.Section ='" + EscapeSqlLiteral(Section) + "'  ";
                 }
                 else
                 {
-                    Query = Query + "where Student.Section ='" + SqlValue(Section) + "' ";
+                    Query = Query + "where Student.Section ='" + EscapeSqlLiteral(Section) + "' ";
                 }
             }
 
-            Query = Query + (Query.Contains("where") ? " AND" : " where") + " ((tbl_college.Clg_Code = '" + SqlValue(SchoolId) + "') OR (tbl_college.ClgId = '" + SqlValue(SchoolId) + "')) ORDER BY CAST(ISNULL(Student.Roll_No, 0) AS int)";
+            Query = Query + (Query.Contains("where") ? " AND" : " where") + " ((tbl_college.Clg_Code = '" + EscapeSqlLiteral(SchoolId) + "') OR (tbl_college.ClgId = '" + EscapeSqlLiteral(SchoolId) + "')) ORDER BY CAST(ISNULL(Student.Roll_No, 0) AS int)";
             IUD.Query = Query;
             System.Data.DataTable dt1 = IUD.FetchToDataBase();
 
@@ -369,12 +364,12 @@ namespace RestService
 
             try
             {
-                IUD.Query = "SELECT Password,ClgId From tblLogin Where UserName='" + SqlValue(Mob) + "' And Active='A'";
+                IUD.Query = "SELECT Password,ClgId From tblLogin Where UserName='" + EscapeSqlLiteral(Mob) + "' And Active='A'";
                 System.Data.DataTable dt = IUD.FetchToDataBase();
 
                 if (dt.Rows.Count == 0)
                 {
-                    IUD.Query = "SELECT MOBILE_USERID, PASSWORD, CLGID FROM  MobileDirectUser WHERE (MOBILE_USERID = '" + SqlValue(Mob) + "')";
+                    IUD.Query = "SELECT MOBILE_USERID, PASSWORD, CLGID FROM  MobileDirectUser WHERE (MOBILE_USERID = '" + EscapeSqlLiteral(Mob) + "')";
                     dt = IUD.FetchToDataBase();
                 }
                 string PW = "";
@@ -408,7 +403,7 @@ namespace RestService
                             {
                                 new SMS(Mob, SmsMessage, dt.Rows[0]["ClgId"].ToString());
 
-                                IUD.Query = "INSERT INTO SmsSend (Type, MobileNo, Message, Status, clgid) VALUES ('ForgetPassword','" + SqlValue(Mob) + "',N'" + SqlValue(SmsMessage) + "','Send','" + dt.Rows[0]["ClgId"].ToString() + "')";
+                                IUD.Query = "INSERT INTO SmsSend (Type, MobileNo, Message, Status, clgid) VALUES ('ForgetPassword','" + EscapeSqlLiteral(Mob) + "',N'" + EscapeSqlLiteral(SmsMessage) + "','Send','" + dt.Rows[0]["ClgId"].ToString() + "')";
                                 Statut = IUD.Insert().ToString();
                             }
                         }
@@ -443,7 +438,7 @@ namespace RestService
                         UriTemplate = "MobileAutoUpdate/AutoUpdate={AutoUpdate}")]
         public Sucessfully MobileAutoUpdate(string AutoUpdate)
         {
-            IUD.Query = "UPDATE MobAutoUpdate SET AutoUpdate = '" + SqlValue(AutoUpdate) + "'";
+            IUD.Query = "UPDATE MobAutoUpdate SET AutoUpdate = '" + EscapeSqlLiteral(AutoUpdate) + "'";
             int Status = IUD.Update();
 
             Sucessfully su = new Sucessfully();
@@ -579,7 +574,7 @@ namespace RestService
         public A_SignUp SignUpUserDetails(string USERID)
         {
 
-            IUD.Query = "SELECT STUDENT_NAME, FATHER_NAME, SCHOOL_NAME, SCHOOL_ADDRESS, CLASS, DOB, ADDRESS, MOBILE_USERID, PASSWORD, CLGID, PHOTO FROM  MobileDirectUser WHERE (MOBILE_USERID = '" + SqlValue(USERID) + "')";
+            IUD.Query = "SELECT STUDENT_NAME, FATHER_NAME, SCHOOL_NAME, SCHOOL_ADDRESS, CLASS, DOB, ADDRESS, MOBILE_USERID, PASSWORD, CLGID, PHOTO FROM  MobileDirectUser WHERE (MOBILE_USERID = '" + EscapeSqlLiteral(USERID) + "')";
             System.Data.DataTable dt = IUD.FetchToDataBase();
 
             A_SignUp SignUp = new A_SignUp();
@@ -620,12 +615,12 @@ namespace RestService
             try
             {
 
-                IUD.Query = "SELECT STUDENT_NAME, FATHER_NAME, SCHOOL_NAME, SCHOOL_ADDRESS, CLASS, DOB, ADDRESS, MOBILE_USERID, PASSWORD, CLGID, PHOTO FROM  MobileDirectUser WHERE (MOBILE_USERID = '" + SqlValue(SignUp.MOBILE_USERID) + "')";
+                IUD.Query = "SELECT STUDENT_NAME, FATHER_NAME, SCHOOL_NAME, SCHOOL_ADDRESS, CLASS, DOB, ADDRESS, MOBILE_USERID, PASSWORD, CLGID, PHOTO FROM  MobileDirectUser WHERE (MOBILE_USERID = '" + EscapeSqlLiteral(SignUp.MOBILE_USERID) + "')";
                 System.Data.DataTable dt = IUD.FetchToDataBase();
 
                 if (dt.Rows.Count == 0)
                 {
-                    IUD.Query = "INSERT INTO MobileDirectUser (STUDENT_NAME, FATHER_NAME, SCHOOL_NAME, SCHOOL_ADDRESS, CLASS, DOB, ADDRESS, MOBILE_USERID, PASSWORD, PHOTO) VALUES ('" + SqlValue(SignUp.STUDENT_NAME) + "','" + SqlValue(SignUp.FATHER_NAME) + "','" + SqlValue(SignUp.SCHOOL_NAME) + "','" + SqlValue(SignUp.SCHOOL_ADDRESS) + "','" + SqlValue(SignUp.CLASS) + "','" + SqlValue(SignUp.DOB) + "','" + SqlValue(SignUp.ADDRESS) + "','" + SqlValue(SignUp.MOBILE_USERID) + "','" + SqlValue(SignUp.PASSWORD) + "','" + SqlValue(SignUp.PHOTO) + "')";
+                    IUD.Query = "INSERT INTO MobileDirectUser (STUDENT_NAME, FATHER_NAME, SCHOOL_NAME, SCHOOL_ADDRESS, CLASS, DOB, ADDRESS, MOBILE_USERID, PASSWORD, PHOTO) VALUES ('" + EscapeSqlLiteral(SignUp.STUDENT_NAME) + "','" + EscapeSqlLiteral(SignUp.FATHER_NAME) + "','" + EscapeSqlLiteral(SignUp.SCHOOL_NAME) + "','" + EscapeSqlLiteral(SignUp.SCHOOL_ADDRESS) + "','" + EscapeSqlLiteral(SignUp.CLASS) + "','" + EscapeSqlLiteral(SignUp.DOB) + "','" + EscapeSqlLiteral(SignUp.ADDRESS) + "','" + EscapeSqlLiteral(SignUp.MOBILE_USERID) + "','" + EscapeSqlLiteral(SignUp.PASSWORD) + "','" + EscapeSqlLiteral(SignUp.PHOTO) + "')";
                     Result = IUD.Insert();
                 }
                 else
@@ -674,17 +669,17 @@ namespace RestService
             try
             {
 
-                IUD.Query = "SELECT STUDENT_NAME, FATHER_NAME, SCHOOL_NAME, SCHOOL_ADDRESS, CLASS, DOB, ADDRESS, MOBILE_USERID, PASSWORD, CLGID, PHOTO FROM  MobileDirectUser WHERE (MOBILE_USERID = '" + SqlValue(SignUp.MOBILE_USERID) + "')";
+                IUD.Query = "SELECT STUDENT_NAME, FATHER_NAME, SCHOOL_NAME, SCHOOL_ADDRESS, CLASS, DOB, ADDRESS, MOBILE_USERID, PASSWORD, CLGID, PHOTO FROM  MobileDirectUser WHERE (MOBILE_USERID = '" + EscapeSqlLiteral(SignUp.MOBILE_USERID) + "')";
                 System.Data.DataTable dt = IUD.FetchToDataBase();
 
                 if (dt.Rows.Count == 0)
                 {
-                    IUD.Query = "INSERT INTO MobileDirectUser (STUDENT_NAME, FATHER_NAME, SCHOOL_NAME, SCHOOL_ADDRESS, CLASS, DOB, ADDRESS, MOBILE_USERID, PASSWORD, PHOTO) VALUES ('" + SqlValue(SignUp.STUDENT_NAME) + "','" + SqlValue(SignUp.FATHER_NAME) + "','" + SqlValue(SignUp.SCHOOL_NAME) + "','" + SqlValue(SignUp.SCHOOL_ADDRESS) + "','" + SqlValue(SignUp.CLASS) + "','" + SqlValue(SignUp.DOB) + "','" + SqlValue(SignUp.ADDRESS) + "','" + SqlValue(SignUp.MOBILE_USERID) + "','" + SqlValue(SignUp.PASSWORD) + "','" + SqlValue(SignUp.PHOTO) + "')";
+                    IUD.Query = "INSERT INTO MobileDirectUser (STUDENT_NAME, FATHER_NAME, SCHOOL_NAME, SCHOOL_ADDRESS, CLASS, DOB, ADDRESS, MOBILE_USERID, PASSWORD, PHOTO) VALUES ('" + EscapeSqlLiteral(SignUp.STUDENT_NAME) + "','" + EscapeSqlLiteral(SignUp.FATHER_NAME) + "','" + EscapeSqlLiteral(SignUp.SCHOOL_NAME) + "','" + EscapeSqlLiteral(SignUp.SCHOOL_ADDRESS) + "','" + EscapeSqlLiteral(SignUp.CLASS) + "','" + EscapeSqlLiteral(SignUp.DOB) + "','" + EscapeSqlLiteral(SignUp.ADDRESS) + "','" + EscapeSqlLiteral(SignUp.MOBILE_USERID) + "','" + EscapeSqlLiteral(SignUp.PASSWORD) + "','" + EscapeSqlLiteral(SignUp.PHOTO) + "')";
                     Result = IUD.Insert();
                 }
                 else
                 {
-                    IUD.Query = "UPDATE MobileDirectUser SET  STUDENT_NAME ='" + SqlValue(SignUp.STUDENT_NAME) + "', FATHER_NAME ='" + SqlValue(SignUp.FATHER_NAME) + "', SCHOOL_NAME ='" + SqlValue(SignUp.SCHOOL_NAME) + "', SCHOOL_ADDRESS ='" + SqlValue(SignUp.SCHOOL_ADDRESS) + "', CLASS ='" + SqlValue(SignUp.CLASS) + "', DOB ='" + SqlValue(SignUp.DOB) + "', ADDRESS ='" + SqlValue(SignUp.ADDRESS) + "', PHOTO ='" + SqlValue(SignUp.PHOTO) + "' Where  MOBILE_USERID = '" + SqlValue(SignUp.MOBILE_USERID) + "'";    
+                    IUD.Query = "UPDATE MobileDirectUser SET  STUDENT_NAME ='" + EscapeSqlLiteral(SignUp.STUDENT_NAME) + "', FATHER_NAME ='" + EscapeSqlLiteral(SignUp.FATHER_NAME) + "', SCHOOL_NAME ='" + EscapeSqlLiteral(SignUp.SCHOOL_NAME) + "', SCHOOL_ADDRESS ='" + EscapeSqlLiteral(SignUp.SCHOOL_ADDRESS) + "', CLASS ='" + EscapeSqlLiteral(SignUp.CLASS) + "', DOB ='" + EscapeSqlLiteral(SignUp.DOB) + "', ADDRESS ='" + EscapeSqlLiteral(SignUp.ADDRESS) + "', PHOTO ='" + EscapeSqlLiteral(SignUp.PHOTO) + "' Where  MOBILE_USERID = '" + EscapeSqlLiteral(SignUp.MOBILE_USERID) + "'";    
                     Result = IUD.Update();
                 }
             }

@@ -27,7 +27,7 @@ namespace RestService
                 for (int i = 0; i < SplitDepartmentID.Length; i++)
                 {
                     if (SplitDepartmentID[i].Trim() != "")
-                    { DepartmentID = DepartmentID + (DepartmentID == "" ? "" : ",") + "'" + EscapeSql(SplitDepartmentID[i].Trim()) + "'"; }
+                    { DepartmentID = DepartmentID + (DepartmentID == "" ? "" : ",") + "'" + EscapeSqlLiteral(SplitDepartmentID[i].Trim()) + "'"; }
                 }
             }
 
@@ -41,7 +41,7 @@ namespace RestService
                             FROM employee 
                             INNER JOIN tbl_college ON employee.ClgId = tbl_college.ClgId 
                             INNER JOIN department ON employee.Department=Department.DepartmentID
-                            where tbl_college.ClgId = '" + EscapeSql(SchoolId) + "'";
+                            where tbl_college.ClgId = '" + EscapeSqlLiteral(SchoolId) + "'";
 
             if (DepartmentID.ToString() != "" && DepartmentID.ToString() != "0")
             {
@@ -72,7 +72,7 @@ namespace RestService
                                 FROM EmpAttandance as Attendance 
                                 INNER JOIN tbl_college ON Attendance.ClgId = tbl_college.ClgId 
                                 INNER JOIN employee ON Attendance.Staffid = employee.StaffID 
-                                WHERE tbl_college.ClgId = '" + EscapeSql(SchoolId) + "' AND Cast(Attendance.AtDate as date)='" + Convert.ToDateTime(AttendanceDate).ToString("dd-MMM-yyyy") + "' and  ((tbl_college.ClgId = N'" + EscapeSql(SchoolId) + "') OR (tbl_college.Clg_Code = N'" + EscapeSql(SchoolId) + "'))"
+                                WHERE tbl_college.ClgId = '" + EscapeSqlLiteral(SchoolId) + "' AND Cast(Attendance.AtDate as date)='" + Convert.ToDateTime(AttendanceDate).ToString("dd-MMM-yyyy") + "' and  ((tbl_college.ClgId = N'" + EscapeSqlLiteral(SchoolId) + "') OR (tbl_college.Clg_Code = N'" + EscapeSqlLiteral(SchoolId) + "'))"
                                 + (DepartmentID != "" && DepartmentID != "0" ? " And employee.Department in(" + DepartmentID + ")" : "");
 
                     DataTable MobileNo = IUD.FetchToDataBase();
@@ -162,7 +162,7 @@ namespace RestService
             Sucessfully rs = new Sucessfully();
             try
             {
-                IUD.Query = "SELECT ClgId,Clg_Code,shortname From tbl_college Where ClgId='" + EscapeSql(Attendance.SchoolId) + "'";
+                IUD.Query = "SELECT ClgId,Clg_Code,shortname From tbl_college Where ClgId='" + EscapeSqlLiteral(Attendance.SchoolId) + "'";
                 DataTable CultureCode = IUD.FetchToDataBase();
                 if (CultureCode.Rows.Count > 0)
                 {
@@ -187,7 +187,7 @@ namespace RestService
                         }
 
 
-                        IUD.Query = "SELECT Attendance.Status,tbl_college.ClgId, tbl_college.Clg_Code FROM EmpAttandance as Attendance INNER JOIN tbl_college ON Attendance.ClgId = tbl_college.ClgId where Attendance.StaffId = '" + EscapeSql(Attendance.AttendanceData[u].TeacherId) + "' and Cast(Attendance.AtDate as date)= '" + Convert.ToDateTime(Attendance.AttendanceDate).ToString("dd-MMM-yyyy") + "' and(tbl_college.Clg_Code = N'" + EscapeSql(Attendance.SchoolId) + "') ";
+                        IUD.Query = "SELECT Attendance.Status,tbl_college.ClgId, tbl_college.Clg_Code FROM EmpAttandance as Attendance INNER JOIN tbl_college ON Attendance.ClgId = tbl_college.ClgId where Attendance.StaffId = '" + EscapeSqlLiteral(Attendance.AttendanceData[u].TeacherId) + "' and Cast(Attendance.AtDate as date)= '" + Convert.ToDateTime(Attendance.AttendanceDate).ToString("dd-MMM-yyyy") + "' and(tbl_college.Clg_Code = N'" + EscapeSqlLiteral(Attendance.SchoolId) + "') ";
 
                         if (IUD.FetchToDataBase().Rows.Count > 0)
                         {
@@ -246,7 +246,7 @@ namespace RestService
                          Master_Class_Stream ON FEE_STUDENT_MASTER.MCSID = Master_Class_Stream.Class_Stre_Code INNER JOIN
                          MasterClass ON Master_Class_Stream.Class_Code = MasterClass.Class_Code INNER JOIN
                          MasterStream ON Master_Class_Stream.Stre_Code = MasterStream.Stre_Code
-                         WHERE (Student.StudentId = '" + EscapeSql(StudentId) + "')";
+                         WHERE (Student.StudentId = '" + EscapeSqlLiteral(StudentId) + "')";
             IUD.Query = qry;
             Information = IUD.FetchToDataBase();
 
@@ -305,7 +305,7 @@ namespace RestService
 
 
                 IUD.Query = @"select ReciptNo, PayAmount, Adjment, date, PaymentType from FEE_DepositMaster(NOLOCK) 
-                            where studentid = '" + EscapeSql(StudentId) + "' and ClgId = " + Information.Rows[0]["ClgId"].ToString().Trim() + " ORDER by ReciptNo DESC";
+                            where studentid = '" + EscapeSqlLiteral(StudentId) + "' and ClgId = " + Information.Rows[0]["ClgId"].ToString().Trim() + " ORDER by ReciptNo DESC";
                 DataTable dtfd = IUD.FetchToDataBase();
 
                 if (dtfd.Rows.Count > 0)
@@ -351,7 +351,7 @@ namespace RestService
                           INNER JOIN MasterStream(NOLOCK) ON Master_Class_Stream.Stre_Code = MasterStream.Stre_Code
                           INNER JOIN dbo.MOBILE_APP_CLASS_SECTION_PERMISSION(NOLOCK) as P ON Student.MCSID = P.MCSID AND Student.ClgId=P.ClgId AND Student.Section=P.SectionID
                           LEFT OUTER JOIN StudentPTAFeeDeposit(NOLOCK) ON Student.ClgId = StudentPTAFeeDeposit.ClgId AND StudentPTAFeeDeposit.StudentId=Student.StudentId                          
-                          WHERE (Student.StudentId = '" + EscapeSql(StudentId) + "')";
+                          WHERE (Student.StudentId = '" + EscapeSqlLiteral(StudentId) + "')";
             qry = qry + " GROUP BY StudentGroupMaster.GroupCode,Student.MCSID,Student.StudentId,Student.ScholarNo, Student.Student_name, Student.Fathers_Name, Student.Contact_No, Student.Roll_No,MyVillage.VillName,(MasterClass.Class_Name + '-' + MasterStream.Stre_Name),Section.SectionName,cast(Student.Photo as Varbinary(MAX)) ORDER BY Student.Student_name";
 
             IUD.Query = qry;
@@ -380,7 +380,7 @@ namespace RestService
 
                 IUD.Query = @"select id,RecieptNo,clgId,StudentId,PTA_Fee,deposit_remark,deposit_type,deposit_date,deposit_by,deposit_by_roll
                               from StudentPTAFeeDeposit(NOLOCK) 
-                              where studentid = '" + EscapeSql(StudentId) + "' ORDER by id DESC";
+                              where studentid = '" + EscapeSqlLiteral(StudentId) + "' ORDER by id DESC";
                 DataTable dtfd = IUD.FetchToDataBase();
 
                 if (dtfd.Rows.Count > 0)
@@ -413,15 +413,10 @@ namespace RestService
                          FEE_DETAILS_STUDENTS ON FEE_STUDENT_MASTER.SWFID = FEE_DETAILS_STUDENTS.SWFID INNER JOIN
                          Student ON FEE_STUDENT_MASTER.StudentId = Student.StudentId INNER JOIN
                          Class_Wise_Fee_Structure ON FEE_DETAILS_STUDENTS.FeeStrAutoId = Class_Wise_Fee_Structure.FeeStrAutoId
-                         WHERE (FEE_STUDENT_MASTER.StudentId = '" + EscapeSql(StudentId) + "') AND (FEE_STUDENT_MASTER.MCSID = '" + EscapeSql(ClassId) + @"')
+                         WHERE (FEE_STUDENT_MASTER.StudentId = '" + EscapeSqlLiteral(StudentId) + "') AND (FEE_STUDENT_MASTER.MCSID = '" + EscapeSqlLiteral(ClassId) + @"')
                          ORDER BY FEE_DETAILS_STUDENTS.FDID";
             return IUD.FetchToDataBase();
         }
         #endregion
-
-        private static string EscapeSql(string value)
-        {
-            return value == null ? "" : value.Replace("'", "''");
-        }
     }
 }
