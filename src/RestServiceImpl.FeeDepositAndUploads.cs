@@ -1,5 +1,3 @@
-#define Debug
-
 using System;
 using System.Text;
 using System.Data;
@@ -17,7 +15,7 @@ namespace RestService
         [WebInvoke(Method = "POST", BodyStyle = WebMessageBodyStyle.Bare, ResponseFormat = WebMessageFormat.Json, RequestFormat = WebMessageFormat.Json, UriTemplate = "PostFeeDeposit")]
         public A_StudentFeeDepositDetail PostFeeDeposit(A_StudentFeeMaster FeeMaster)
         {
-            CalculateAmount(BindImage2(FeeMaster.StudentId, FeeMaster.ClassId), FeeMaster.DepAmt, FeeMaster.DisAmt, FeeMaster.clgId, FeeMaster.Remark);
+            CalculateAmount(FeeHeads(FeeMaster.StudentId, FeeMaster.ClassId), FeeMaster.DepAmt, FeeMaster.DisAmt, FeeMaster.clgId, FeeMaster.Remark);
             return GetFeeDepositDetailsForReceipt(FeeMaster.StudentId);
         }
 
@@ -38,12 +36,12 @@ namespace RestService
                                 CBAmount = CBAmount + int.Parse(Convert.ToDouble(dtfee.Rows[i]["Bal"].ToString()).ToString("0"));
                                 dtfee.Rows[i]["BTotal"] = CBAmount.ToString("0");
                             }
-                            Amount = Amount + int.Parse(dtfee.Rows[i]["Bal"].ToString().ToString());
+                            Amount = Amount + int.Parse(dtfee.Rows[i]["Bal"].ToString());
                         }
                         catch (Exception ex) { }
                     }
                 }
-                string ss = Amount.ToString("0");
+                string TotalBalance = Amount.ToString("0");
 
 
                 string ChequeDD = string.Empty;
@@ -68,7 +66,7 @@ namespace RestService
                                     else
                                     {
                                         dtfee.Rows[i]["DepAdj"] = DAdjAmt.ToString();
-                                        DAdjAmt = DAdjAmt - DAdjAmt;
+                                        DAdjAmt = 0;
                                     }
                                 }
                                 if (PaidAmtf > 0)
@@ -78,7 +76,7 @@ namespace RestService
                                         if (DeAmt + (int.Parse(Convert.ToDouble(dtfee.Rows[i]["Bal"].ToString()).ToString("0")) - int.Parse(Convert.ToDouble(dtfee.Rows[i]["DepAdj"].ToString()).ToString("0"))) <= Amount)
                                         {
                                             DeAmt = DeAmt + ((int.Parse(Convert.ToDouble(dtfee.Rows[i]["Bal"].ToString()).ToString("0")) - int.Parse(Convert.ToDouble(dtfee.Rows[i]["DepAdj"].ToString()).ToString("0"))));
-                                            PaidAmtf = PaidAmtf - (Convert.ToDouble(dtfee.Rows[i]["Bal"].ToString().ToString()) - Convert.ToDouble(dtfee.Rows[i]["DepAdj"].ToString()));
+                                            PaidAmtf = PaidAmtf - (Convert.ToDouble(dtfee.Rows[i]["Bal"].ToString()) - Convert.ToDouble(dtfee.Rows[i]["DepAdj"].ToString()));
                                             dtfee.Rows[i]["DepFee"] = (int.Parse(Convert.ToDouble(dtfee.Rows[i]["Bal"].ToString()).ToString("0")) - int.Parse(Convert.ToDouble(dtfee.Rows[i]["DepAdj"].ToString()).ToString("0"))).ToString();
                                         }
                                         else
@@ -87,7 +85,7 @@ namespace RestService
                                             {
                                                 DeAmt = DeAmt + PaidAmtf;
                                                 dtfee.Rows[i]["DepFee"] = PaidAmtf.ToString("0");
-                                                PaidAmtf = PaidAmtf - PaidAmtf;
+                                                PaidAmtf = 0;
                                             }
                                             else
                                             {
@@ -120,7 +118,7 @@ namespace RestService
                     {
                         lblAmtWrd = DepAmt;
                         lblAdjWrd = DepAdjAmt;
-                        lblbalwrd = (Convert.ToDouble(ss) - Convert.ToDouble(DepAmt) - Convert.ToDouble(DepAdjAmt)).ToString("0");
+                        lblbalwrd = (Convert.ToDouble(TotalBalance) - Convert.ToDouble(DepAmt) - Convert.ToDouble(DepAdjAmt)).ToString("0");
 
                     }
                     catch (Exception ex)
@@ -172,8 +170,8 @@ namespace RestService
                                         {
                                             double dBalAmount = 0;
 
-                                            dBalAmount = Convert.ToDouble(ss.Replace("Balance Fee = ", "").ToString().Trim()) - Convert.ToDouble(DepAmt.Trim()) - Convert.ToDouble(DepAdjAmt.Trim());
-                                            IUD.Query = "INSERT INTO FEE_DEPOSITMASTER (RECIPTNO,STUDENTID,SWFID,FEEAMOUNT,PAYAMOUNT,AMTINWORD,DATE,RECTIMESTAMP ,CLGID,BALAMOUNT,Remark,Adjment,PaymentType) VALUES('" + ReciptNo + "'," + dtfee.Rows[0]["StudentId"].ToString() + "," + dtfee.Rows[0]["SWFID"].ToString() + "," + ss.Replace("Balance Fee = ", "").ToString().Trim() + ",@DepAmt,'" + ChequeDD + "','" + DateTime.Now.ToString("dd-MMM-yyyy") + "',GETDATE(),@ClgId," + dBalAmount.ToString() + ",@Remark,@DepAdjAmt,'CASH')";
+                                            dBalAmount = Convert.ToDouble(TotalBalance) - Convert.ToDouble(DepAmt.Trim()) - Convert.ToDouble(DepAdjAmt.Trim());
+                                            IUD.Query = "INSERT INTO FEE_DEPOSITMASTER (RECIPTNO,STUDENTID,SWFID,FEEAMOUNT,PAYAMOUNT,AMTINWORD,DATE,RECTIMESTAMP ,CLGID,BALAMOUNT,Remark,Adjment,PaymentType) VALUES('" + ReciptNo + "'," + dtfee.Rows[0]["StudentId"].ToString() + "," + dtfee.Rows[0]["SWFID"].ToString() + "," + TotalBalance + ",@DepAmt,'" + ChequeDD + "','" + DateTime.Now.ToString("dd-MMM-yyyy") + "',GETDATE(),@ClgId," + dBalAmount.ToString() + ",@Remark,@DepAdjAmt,'CASH')";
 
                                             IUD.Insert(new SqlParameter("@DepAmt", DepAmt), new SqlParameter("@ClgId", ClgId), new SqlParameter("@Remark", Remark), new SqlParameter("@DepAdjAmt", DepAdjAmt));
                                             IUD.Query = "SELECT SWFID FROM FEE_DEPOSITMASTER WHERE RECIPTNO=" + ReciptNo + " And ClgID = @ClgId";
@@ -203,12 +201,10 @@ namespace RestService
                                             string DepositMasterAutoID = Get_DepositMaster_AutoID(ReciptNo, ClgId);
                                             string VoucNo = Get_MaxVoucher_Number(ClgId);
 
-                                            var clgidI = Convert.ToInt32(ClgId);
-                                            var StdId = Convert.ToInt32(dtfee.Rows[0]["StudentId"].ToString());
-                                            string xxssccc = LV.VoucherInsertByStudentFee(
-                                                        clgidI,
+                                            string VoucherSaved = LV.VoucherInsertByStudentFee(
+                                                        Convert.ToInt32(ClgId),
                                                         dtfee.Rows[0]["ScholarNo"].ToString(),
-                                                        StdId,
+                                                        Convert.ToInt32(dtfee.Rows[0]["StudentId"].ToString()),
                                                         Convert.ToInt32(DepositMasterAutoID),
                                                         Convert.ToInt32(VoucNo),
                                                         DateTime.Now,
@@ -229,7 +225,7 @@ namespace RestService
                                                         "",
                                                         0).ToString();
 
-                                            if (xxssccc == "1")
+                                            if (VoucherSaved == "1")
                                             {
                                                 IUD.Query = "SELECT MasterClass.Class_Name, Student.Student_name, Student.Contact_No, Student.Fathers_Name, MyVillage.VillName, tbl_college.Clg_Name+' '+tbl_college.Clg_Address As CName, Student.StudentId FROM MasterClass INNER JOIN " +
                                                         "Master_Class_Stream ON MasterClass.Class_Code = Master_Class_Stream.Class_Code INNER JOIN " +
@@ -278,7 +274,7 @@ namespace RestService
             }
         }
 
-        string Get_MaxVoucher_Number(string loginid)
+        string Get_MaxVoucher_Number(string ClgId)
         {
             string retVal = string.Empty;
             try
@@ -286,18 +282,18 @@ namespace RestService
                 using (SqlCommand cmd = new SqlCommand("SP_E_LedgerTrans_MaxVouchNum_ByClgIDSession", con))
                 {
                     cmd.CommandType = CommandType.StoredProcedure;
-                    cmd.Parameters.AddWithValue("@clgid", Convert.ToInt32(loginid));
+                    cmd.Parameters.AddWithValue("@clgid", Convert.ToInt32(ClgId));
                     SqlDataAdapter da = new SqlDataAdapter(cmd);
                     DataTable dt = new DataTable();
                     da.Fill(dt);
                     retVal = dt.Rows[0]["MaxVouchNum"].ToString();
-                    if (retVal.ToString() == "")
+                    if (retVal == "")
                     {
                         return "1";
                     }
                     else
                     {
-                        return retVal.ToString();
+                        return retVal;
                     }
                 }
             }
@@ -307,15 +303,15 @@ namespace RestService
             }
         }
 
-        string Get_DepositMaster_AutoID(string DepAutRecNo, string loginid)
+        string Get_DepositMaster_AutoID(string ReciptNo, string ClgId)
         {
 
             using (SqlCommand cmd = new SqlCommand("SP_Fee_DepositMaster_GetAutoIDByClgIDSessionReciptNo", con))
             {
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.AddWithValue("@Action", "SelectAutoID");
-                cmd.Parameters.AddWithValue("@clgid", Convert.ToInt32(loginid));
-                cmd.Parameters.AddWithValue("@reciptno", DepAutRecNo);
+                cmd.Parameters.AddWithValue("@clgid", Convert.ToInt32(ClgId));
+                cmd.Parameters.AddWithValue("@reciptno", ReciptNo);
                 SqlDataAdapter da = new SqlDataAdapter(cmd);
                 DataTable dt = new DataTable();
                 da.Fill(dt);
@@ -456,10 +452,7 @@ namespace RestService
             catch (Exception ex) { }
             try
             {
-                string uuid;
-                Guid guid = new Guid();
-                guid = Guid.NewGuid();
-                uuid = guid.ToString();
+                string uuid = Guid.NewGuid().ToString();
 
                 if (FEXT != "")
                 {
@@ -470,9 +463,7 @@ namespace RestService
                 {
                     System.IO.Directory.CreateDirectory(filePath);
                 }
-                string FileName = "";
-                string VFNmaex = FEXT;
-                FileName = SchoolId + "_" + uuid + VFNmaex;
+                string FileName = SchoolId + "_" + uuid + FEXT;
 
                 string Visibility = "False";
                 IUD.Query = "SELECT VHWByPass FROM MobileByHomeWork WHERE (ClgId = " + GetSchoolID(SchoolId) + ") And (VHWByPass ='True')";
@@ -496,11 +487,11 @@ namespace RestService
                 }
                 else if (Section.ToString().Contains("::") && !ClassID.ToString().Contains("::"))
                 {
-                    string[] SplisSection = Section.ToString().Replace("::", ":").Split(':');
-                    for (int i = 0; i < SplisSection.Length; i++)
+                    string[] SplitSection = Section.Replace("::", ":").Split(':');
+                    for (int i = 0; i < SplitSection.Length; i++)
                     {
                         IUD.Query = "INSERT INTO UploadVideoByApp (SchoolId, ClassID, Section, Subject, VHWDate, Title,Hyperlink, FileName, FileEXT, VERSION, USER_ID, PHONE_NO, PASSWORD, User_Agent,Visibility) VALUES " +
-                                    "('" + SchoolId + "','" + ClassID + "'," + SplisSection[i].ToString() + ",'" + Subject + "','" + Convert.ToDateTime(VHWDate).ToString("dd-MMM-yyyy") + "','" + VTitle + "','" + Hyperlink + "','" + FileName + "','" + FEXT + "','" + VERSION + "','" + USER_ID + "','" + PHONE_NO + "','" + PASSWORD + "','" + User_Agent + "','" + Visibility + "')";
+                                    "('" + SchoolId + "','" + ClassID + "'," + SplitSection[i] + ",'" + Subject + "','" + Convert.ToDateTime(VHWDate).ToString("dd-MMM-yyyy") + "','" + VTitle + "','" + Hyperlink + "','" + FileName + "','" + FEXT + "','" + VERSION + "','" + USER_ID + "','" + PHONE_NO + "','" + PASSWORD + "','" + User_Agent + "','" + Visibility + "')";
                         IUD.Insert();
                     }
                 }
@@ -515,13 +506,13 @@ namespace RestService
                             ClassID = ClassID + ",'" + SplitClass[i].ToString() + "'";
                     }
 
-                    string[] SplisSection = Section.Replace("::", ",").Split(',');
-                    for (int i = 0; i < SplisSection.Length; i++)
+                    string[] SplitSection = Section.Replace("::", ",").Split(',');
+                    for (int i = 0; i < SplitSection.Length; i++)
                     {
                         if (i == 0)
-                            Section = SplisSection[i].ToString();
+                            Section = SplitSection[i];
                         else
-                            Section = Section + "," + SplisSection[i].ToString();
+                            Section = Section + "," + SplitSection[i];
                     }
 
                     IUD.Query = @"SELECT DISTINCT Student.MCSID, Section.SectionID, SubjectInfo.SubjectId, SubjectInfo.Sub_Code FROM MasterClass INNER JOIN

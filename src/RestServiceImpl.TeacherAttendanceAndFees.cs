@@ -33,7 +33,7 @@ namespace RestService
 
             AttendanceDate = DateTime.ParseExact(AttendanceDate, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
 
-            A_Attendance RedTea = new A_Attendance();
+            A_Attendance Attendance = new A_Attendance();
             string qry = @"SELECT employee.MobileNo,employee.StaffID, 'True' AS IsPresent,'P' AS Type, employee.StaffName,  
                             employee.FatherName, employee.DateOfJoining, 
                             employee.Department, Department.DepartmentName, 
@@ -75,27 +75,27 @@ namespace RestService
                                 WHERE tbl_college.ClgId = '" + EscapeSqlLiteral(SchoolId) + "' AND Cast(Attendance.AtDate as date)='" + Convert.ToDateTime(AttendanceDate).ToString("dd-MMM-yyyy") + "' and  ((tbl_college.ClgId = N'" + EscapeSqlLiteral(SchoolId) + "') OR (tbl_college.Clg_Code = N'" + EscapeSqlLiteral(SchoolId) + "'))"
                                 + (DepartmentID != "" && DepartmentID != "0" ? " And employee.Department in(" + DepartmentID + ")" : "");
 
-                    DataTable MobileNo = IUD.FetchToDataBase();
+                    DataTable AttendanceRows = IUD.FetchToDataBase();
 
 
-                    if (MobileNo.Rows.Count > 0)
+                    if (AttendanceRows.Rows.Count > 0)
                     {
                         for (int l = 0; l < Information.Rows.Count; l++)
                         {
-                            for (int n = 0; n < MobileNo.Rows.Count; n++)
+                            for (int n = 0; n < AttendanceRows.Rows.Count; n++)
                             {
-                                if (Information.Rows[l]["Staffid"].ToString() == MobileNo.Rows[n]["Staffid"].ToString() && (MobileNo.Rows[n]["IsPresent"].ToString().Trim().ToUpper() == "P"))
+                                if (Information.Rows[l]["Staffid"].ToString() == AttendanceRows.Rows[n]["Staffid"].ToString() && (AttendanceRows.Rows[n]["IsPresent"].ToString().Trim().ToUpper() == "P"))
                                 {
-                                    Information.Rows[l]["StaffName"] = Information.Rows[l]["StaffName"].ToString() + " (" + Convert.ToDateTime(MobileNo.Rows[n]["AtDate"].ToString()).ToString("HH:mm") + ")";
+                                    Information.Rows[l]["StaffName"] = Information.Rows[l]["StaffName"].ToString() + " (" + Convert.ToDateTime(AttendanceRows.Rows[n]["AtDate"].ToString()).ToString("HH:mm") + ")";
                                     Information.Rows[l]["IsPresent"] = "True";
-                                    Information.Rows[l]["Type"] = MobileNo.Rows[n]["IsPresent"].ToString().Trim().ToUpper();
+                                    Information.Rows[l]["Type"] = AttendanceRows.Rows[n]["IsPresent"].ToString().Trim().ToUpper();
 
                                     break;
                                 }
-                                else if (Information.Rows[l]["Staffid"].ToString() == MobileNo.Rows[n]["Staffid"].ToString() && MobileNo.Rows[n]["IsPresent"].ToString().Trim().ToUpper() != "P")
+                                else if (Information.Rows[l]["Staffid"].ToString() == AttendanceRows.Rows[n]["Staffid"].ToString() && AttendanceRows.Rows[n]["IsPresent"].ToString().Trim().ToUpper() != "P")
                                 {
                                     Information.Rows[l]["IsPresent"] = "False";
-                                    Information.Rows[l]["Type"] = MobileNo.Rows[n]["IsPresent"].ToString().Trim().ToUpper();
+                                    Information.Rows[l]["Type"] = AttendanceRows.Rows[n]["IsPresent"].ToString().Trim().ToUpper();
 
                                     break;
                                 }
@@ -106,25 +106,25 @@ namespace RestService
                 catch
                 { throw; }
             }
-            RedTea.SchoolId = SchoolId;
+            Attendance.SchoolId = SchoolId;
             if (Information.Rows.Count > 0)
             {
-                RedTea.DepartmentId = Information.Rows[0]["Department"].ToString().Trim();
-                RedTea.DepartmentName = Information.Rows[0]["DepartmentName"].ToString().Trim();
-                RedTea.SchoolName = Information.Rows[0]["Clg_Name"].ToString().Trim();
+                Attendance.DepartmentId = Information.Rows[0]["Department"].ToString().Trim();
+                Attendance.DepartmentName = Information.Rows[0]["DepartmentName"].ToString().Trim();
+                Attendance.SchoolName = Information.Rows[0]["Clg_Name"].ToString().Trim();
 
             }
-            RedTea.AttendanceById = "";
-            RedTea.AttendaceByName = "";
+            Attendance.AttendanceById = "";
+            Attendance.AttendaceByName = "";
 
             try
             {
-                RedTea.AttendanceDate = Convert.ToDateTime(AttendanceDate).ToString("yyyy-MM-dd HH:mm:ss");
+                Attendance.AttendanceDate = Convert.ToDateTime(AttendanceDate).ToString("yyyy-MM-dd HH:mm:ss");
             }
             catch (Exception)
-            { RedTea.AttendanceDate = "1900-01-01 00:00:00"; }
+            { Attendance.AttendanceDate = "1900-01-01 00:00:00"; }
 
-            RedTea.AttendanceData = new List<A_AttendanceData>();
+            Attendance.AttendanceData = new List<A_AttendanceData>();
             for (int i = 0; i < Information.Rows.Count; i++)
             {
                 A_AttendanceData objInfo = new A_AttendanceData();
@@ -143,9 +143,9 @@ namespace RestService
                     objInfo.IsPresent = false;
                 }
                 objInfo.Type = Information.Rows[i]["Type"].ToString().Trim();
-                RedTea.AttendanceData.Add(objInfo);
+                Attendance.AttendanceData.Add(objInfo);
             }
-            return RedTea;
+            return Attendance;
         }
         #endregion
 
@@ -163,11 +163,11 @@ namespace RestService
             try
             {
                 IUD.Query = "SELECT ClgId,Clg_Code,shortname From tbl_college Where ClgId='" + EscapeSqlLiteral(Attendance.SchoolId) + "'";
-                DataTable CultureCode = IUD.FetchToDataBase();
-                if (CultureCode.Rows.Count > 0)
+                DataTable College = IUD.FetchToDataBase();
+                if (College.Rows.Count > 0)
                 {
-                    Attendance.SchoolId = CultureCode.Rows[0]["Clg_Code"].ToString();
-                    Attendance.SchoolName = CultureCode.Rows[0]["shortname"].ToString();
+                    Attendance.SchoolId = College.Rows[0]["Clg_Code"].ToString();
+                    Attendance.SchoolName = College.Rows[0]["shortname"].ToString();
                 }
                 Attendance.AttendanceDate = DateTime.ParseExact(Attendance.AttendanceDate, "dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
 
@@ -191,12 +191,12 @@ namespace RestService
 
                         if (IUD.FetchToDataBase().Rows.Count > 0)
                         {
-                            check = IUD.teacher_attandance_Update(Attendance.AttendanceData[u].DepartmentId, DateTime.Now.Date.ToString("yyyy-MM-dd"), Attendance.AttendanceDate, Attendance.AttendanceData[u].TeacherId, CultureCode.Rows[0]["ClgId"].ToString(), Attendance.SchoolId, "SCHOOL", Attendance.AttendanceData[u].Type, Type);
+                            check = IUD.teacher_attandance_Update(Attendance.AttendanceData[u].DepartmentId, DateTime.Now.Date.ToString("yyyy-MM-dd"), Attendance.AttendanceDate, Attendance.AttendanceData[u].TeacherId, College.Rows[0]["ClgId"].ToString(), Attendance.SchoolId, "SCHOOL", Attendance.AttendanceData[u].Type, Type);
                         }
                         else
                         {
 
-                            check = IUD.teacher_attandance_Insert(Attendance.AttendanceData[u].DepartmentId, DateTime.Now.Date.ToString("yyyy-MM-dd"), Attendance.AttendanceDate, Attendance.AttendanceData[u].TeacherId, CultureCode.Rows[0]["ClgId"].ToString(), Attendance.SchoolId, "SCHOOL", Attendance.AttendanceData[u].Type, Type);
+                            check = IUD.teacher_attandance_Insert(Attendance.AttendanceData[u].DepartmentId, DateTime.Now.Date.ToString("yyyy-MM-dd"), Attendance.AttendanceDate, Attendance.AttendanceData[u].TeacherId, College.Rows[0]["ClgId"].ToString(), Attendance.SchoolId, "SCHOOL", Attendance.AttendanceData[u].Type, Type);
                         }
                         Saved += check == "1" ? 1 : 0;
 
@@ -227,13 +227,13 @@ namespace RestService
         }
         #endregion
 
-        #region GetFeeDetails/StudentDetails={StudentId}
+        #region GetFeeDetails/StudentId={StudentId}
 
         [WebInvoke(Method = "GET", ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "GetFeeDetails/StudentId={StudentId}")]
         public A_StudentFeeMaster GetFeeDetails(string StudentId)
         {
             DataTable Information = new DataTable();
-            A_StudentFeeMaster RedTea = new A_StudentFeeMaster();
+            A_StudentFeeMaster FeeMaster = new A_StudentFeeMaster();
 
             string qry = @"SELECT Student.ClgId,Student.Student_name, Student.Roll_No, Student.Fathers_Name, FEE_STUDENT_MASTER.FEE_TOTAL, FEE_STUDENT_MASTER.MCSID, FEE_DETAILS_STUDENTS.Fee, FEE_DETAILS_STUDENTS.FTime, 
                          FEE_DETAILS_STUDENTS.FTotal, FEE_DETAILS_STUDENTS.FREC_AMT, FEE_DETAILS_STUDENTS.F_ADJ, FEE_DETAILS_STUDENTS.FBAL_AMT, 
@@ -252,24 +252,18 @@ namespace RestService
 
             if (Information.Rows.Count > 0)
             {
-                #region Line No. of 136-162
-
-
-
-
-                RedTea.StudentId = Information.Rows[0]["StudentId"].ToString().Trim();
-                RedTea.StudentName = Information.Rows[0]["Student_name"].ToString().Trim();
-                RedTea.FatherName = Information.Rows[0]["Fathers_Name"].ToString().Trim();
-                RedTea.ClassId = Information.Rows[0]["MCSID"].ToString().Trim();
-                RedTea.ClassName = Information.Rows[0]["ClassName"].ToString().Trim();
-                RedTea.RollNo = Information.Rows[0]["Roll_No"].ToString().Trim();
-                RedTea.FEE_TOTAL = Information.Rows[0]["FEE_TOTAL"].ToString().Trim();
-                RedTea.DepAmt = "0";
-                RedTea.DisAmt = "0";
-                #endregion
-                RedTea.FeeDetails = new List<A_FeeDetails>();
-                RedTea.FeeDepositHistory = new List<A_FeeDepositHistory>();
-                DataTable Installment = BindImage2(RedTea.StudentId, RedTea.ClassId);
+                FeeMaster.StudentId = Information.Rows[0]["StudentId"].ToString().Trim();
+                FeeMaster.StudentName = Information.Rows[0]["Student_name"].ToString().Trim();
+                FeeMaster.FatherName = Information.Rows[0]["Fathers_Name"].ToString().Trim();
+                FeeMaster.ClassId = Information.Rows[0]["MCSID"].ToString().Trim();
+                FeeMaster.ClassName = Information.Rows[0]["ClassName"].ToString().Trim();
+                FeeMaster.RollNo = Information.Rows[0]["Roll_No"].ToString().Trim();
+                FeeMaster.FEE_TOTAL = Information.Rows[0]["FEE_TOTAL"].ToString().Trim();
+                FeeMaster.DepAmt = "0";
+                FeeMaster.DisAmt = "0";
+                FeeMaster.FeeDetails = new List<A_FeeDetails>();
+                FeeMaster.FeeDepositHistory = new List<A_FeeDepositHistory>();
+                DataTable Installment = FeeHeads(FeeMaster.StudentId, FeeMaster.ClassId);
 
 
                 string qry1 = @"SELECT  Clg_Code, FeeShowMobile, ClgId FROM tbl_college WHERE (FeeShowMobile = 1) AND (ClgId = " + Information.Rows[0]["ClgId"].ToString().Trim() + ")";
@@ -279,7 +273,6 @@ namespace RestService
 
                 if (Show.Rows.Count > 0)
                 {
-                    #region ----------------------------------------------------------------------
                     for (int i = 0; i < Installment.Rows.Count; i++)
                     {
                         A_FeeDetails FeeDetails = new A_FeeDetails();
@@ -293,14 +286,13 @@ namespace RestService
                         FeeDetails.Adjest = Convert.ToDouble(Installment.Rows[i]["ADJ"]).ToString().Trim();
                         FeeDetails.Balance = Convert.ToDouble(Installment.Rows[i]["BAL"]).ToString().Trim();
 
-                        RedTea.FeeDetails.Add(FeeDetails);
+                        FeeMaster.FeeDetails.Add(FeeDetails);
 
                     }
-                    #endregion
                 }
                 else
                 {
-                    RedTea.FEE_TOTAL = "0";
+                    FeeMaster.FEE_TOTAL = "0";
                 }
 
 
@@ -318,23 +310,23 @@ namespace RestService
                         fd.PayAmount = dtfd.Rows[i]["PayAmount"].ToString().Trim();
                         fd.PaymentType = dtfd.Rows[i]["PaymentType"].ToString().Trim();
                         fd.Adjment = dtfd.Rows[i]["Adjment"].ToString().Trim();
-                        RedTea.FeeDepositHistory.Add(fd);
+                        FeeMaster.FeeDepositHistory.Add(fd);
                     }
                 }
 
 
             }
-            return RedTea;
+            return FeeMaster;
         }
         #endregion
 
-        #region GetFeeDetailsPTA/StudentDetails={StudentId}
+        #region GetFeeDetailsPTA/StudentId={StudentId}
 
         [WebInvoke(Method = "GET", ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "GetFeeDetailsPTA/StudentId={StudentId}")]
         public A_StudentFeeMaster GetFeeDetailsPTA(string StudentId)
         {
             DataTable Information = new DataTable();
-            A_StudentFeeMaster RedTea = new A_StudentFeeMaster();
+            A_StudentFeeMaster FeeMaster = new A_StudentFeeMaster();
 
             string qry = @"SELECT ISNULL(StudentGroupMaster.GroupCode,'0') GroupCode,Student.StudentId,Student.ScholarNo, Student.Student_name, Student.Fathers_Name, Student.Contact_No, Student.Roll_No, 
                           SUM(ISNULL(StudentPTAFeeDeposit.PTA_Fee,0)) AS FEE_TOTAL, 0 AS BalFee,
@@ -359,23 +351,17 @@ namespace RestService
 
             if (Information.Rows.Count > 0)
             {
-                #region Line No. of 136-162
-
-
-
-
-                RedTea.StudentId = Information.Rows[0]["StudentId"].ToString().Trim();
-                RedTea.StudentName = Information.Rows[0]["Student_name"].ToString().Trim();
-                RedTea.FatherName = Information.Rows[0]["Fathers_Name"].ToString().Trim();
-                RedTea.ClassId = Information.Rows[0]["MCSID"].ToString().Trim();
-                RedTea.ClassName = Information.Rows[0]["ClassName"].ToString().Trim();
-                RedTea.RollNo = Information.Rows[0]["Roll_No"].ToString().Trim();
-                RedTea.FEE_TOTAL = Information.Rows[0]["FEE_TOTAL"].ToString().Trim();
-                RedTea.DepAmt = "0";
-                RedTea.DisAmt = "0";
-                #endregion
-                RedTea.FeeDetails = new List<A_FeeDetails>();
-                RedTea.FeeDepositHistory = new List<A_FeeDepositHistory>();
+                FeeMaster.StudentId = Information.Rows[0]["StudentId"].ToString().Trim();
+                FeeMaster.StudentName = Information.Rows[0]["Student_name"].ToString().Trim();
+                FeeMaster.FatherName = Information.Rows[0]["Fathers_Name"].ToString().Trim();
+                FeeMaster.ClassId = Information.Rows[0]["MCSID"].ToString().Trim();
+                FeeMaster.ClassName = Information.Rows[0]["ClassName"].ToString().Trim();
+                FeeMaster.RollNo = Information.Rows[0]["Roll_No"].ToString().Trim();
+                FeeMaster.FEE_TOTAL = Information.Rows[0]["FEE_TOTAL"].ToString().Trim();
+                FeeMaster.DepAmt = "0";
+                FeeMaster.DisAmt = "0";
+                FeeMaster.FeeDetails = new List<A_FeeDetails>();
+                FeeMaster.FeeDepositHistory = new List<A_FeeDepositHistory>();
 
 
                 IUD.Query = @"select id,RecieptNo,clgId,StudentId,PTA_Fee,deposit_remark,deposit_type,deposit_date,deposit_by,deposit_by_roll
@@ -393,18 +379,18 @@ namespace RestService
                         fd.PayAmount = dtfd.Rows[i]["PTA_Fee"].ToString().Trim();
                         fd.PaymentType = dtfd.Rows[i]["deposit_type"].ToString().Trim();
                         fd.Adjment = "0";
-                        RedTea.FeeDepositHistory.Add(fd);
+                        FeeMaster.FeeDepositHistory.Add(fd);
                     }
                 }
 
 
             }
-            return RedTea;
+            return FeeMaster;
         }
         #endregion
 
-        #region BindImage2: the student's fee heads, one row each, for GetFeeDetails and CalculateAmount
-        protected DataTable BindImage2(string StudentId, string ClassId)
+        #region FeeHeads: the student's fee heads, one row each, for GetFeeDetails and CalculateAmount
+        protected DataTable FeeHeads(string StudentId, string ClassId)
         {
             IUD.Query = @"SELECT '1' AS Status, Class_Wise_Fee_Structure.FeeCode, Class_Wise_Fee_Structure.FeeType, FEE_DETAILS_STUDENTS.Fee, FEE_DETAILS_STUDENTS.FTime,
                          FEE_DETAILS_STUDENTS.FREC_AMT AS REC, FEE_DETAILS_STUDENTS.F_ADJ AS ADJ, FEE_DETAILS_STUDENTS.FBAL_AMT AS BAL, '0' AS BTotal, '0' AS DepAdj, '0' AS DepFee,
