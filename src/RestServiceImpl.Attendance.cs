@@ -321,9 +321,9 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
         {
             string Status = "";
             int Saved = 0;
-            var outh = (HttpRequestMessageProperty)OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name];
-            var hds = outh.Headers.Count;
-            int length = int.Parse(outh.Headers["Content-Length"]);
+            var httpRequest = (HttpRequestMessageProperty)OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name];
+            int headersCount = httpRequest.Headers.Count;
+            int contentLength = int.Parse(httpRequest.Headers["Content-Length"]);
             Sucessfully S = new Sucessfully();
             try
             {
@@ -504,7 +504,7 @@ UriTemplate = "GETALLDepartmentSchoolWise/SchoolId={SchoolId}")]
 
             SqlDataAdapter da = new SqlDataAdapter(" SELECT DISTINCT DepartmentId,DepartmentName FROM department WHERE ClgId=@SchoolId", con);
             da.SelectCommand.Parameters.AddWithValue("@SchoolId", SchoolId ?? "");
-            List<A_AllDepartment> Office = new List<A_AllDepartment>();
+            List<A_AllDepartment> Departments = new List<A_AllDepartment>();
             con.Open();
             da.Fill(dt);
             con.Close();
@@ -513,12 +513,12 @@ UriTemplate = "GETALLDepartmentSchoolWise/SchoolId={SchoolId}")]
                 A_AllDepartment p = new A_AllDepartment();
                 p.DepartmentID = dt.Rows[i]["DepartmentId"].ToString();
                 p.DepartmentName = dt.Rows[i]["DepartmentName"].ToString().Replace("-None", "");
-                Office.Add(p);
+                Departments.Add(p);
 
             }
 
 
-            return Office.ToArray();
+            return Departments.ToArray();
 
 
 

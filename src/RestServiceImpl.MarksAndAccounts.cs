@@ -39,7 +39,7 @@ namespace RestService
         {
             System.Data.DataTable dt = new System.Data.DataTable();
 
-            List<A_MarksUpdateSubjectWise> Assignment = new List<A_MarksUpdateSubjectWise>();
+            List<A_MarksUpdateSubjectWise> Marks = new List<A_MarksUpdateSubjectWise>();
             if (SchoolId.Length == 10)
             {
 
@@ -166,8 +166,8 @@ namespace RestService
                 std.SubjectWiseStudentList.Add(stu);
             }
 
-            Assignment.Add(std);
-            return Assignment.ToArray();
+            Marks.Add(std);
+            return Marks.ToArray();
         }
 
 
@@ -179,22 +179,22 @@ namespace RestService
         public Success PostSubjectWiseMarks(A_MarksUpdateSubjectWise Stu_MarksUpdate)
         {
             HttpRequestMessageProperty httpRequest = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
-            int value = httpRequest.Headers.Count;
-            int mybody = Int32.Parse(httpRequest.Headers["Content-Length"]);
+            int headersCount = httpRequest.Headers.Count;
+            int contentLength = Int32.Parse(httpRequest.Headers["Content-Length"]);
             Success suc = new Success();
 
             int Saved = 0;
             for (int i = 0; i < Stu_MarksUpdate.SubjectWiseStudentList.Count; i++)
             {
-                string Grde = Grade(Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Pra.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Pra.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Orl.ToString());
+                string ResultGrade = Grade(Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Pra.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Pra.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Orl.ToString());
 
                 if (Stu_MarksUpdate.SubjectWiseStudentList[i].MAUTOID == "0")
                 {
-                    Saved += IUD.result_Insert(Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].ClassId, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].ScholarNo, Stu_MarksUpdate.SubjectWiseStudentList[i].RollNo, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectId, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectName, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Pra.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Pra.ToString(), Grde.Substring(1), Grde.Substring(0, 1), Stu_MarksUpdate.SubjectWiseStudentList[i].TermId, DateTime.Now.ToString("MMM"), Stu_MarksUpdate.SchoolId, Stu_MarksUpdate.SubjectWiseStudentList[i].StudentId, Stu_MarksUpdate.SubjectWiseStudentList[i].Status) != "0" ? 1 : 0;
+                    Saved += IUD.result_Insert(Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].ClassId, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].ScholarNo, Stu_MarksUpdate.SubjectWiseStudentList[i].RollNo, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectId, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectName, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Pra.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Pra.ToString(), ResultGrade.Substring(1), ResultGrade.Substring(0, 1), Stu_MarksUpdate.SubjectWiseStudentList[i].TermId, DateTime.Now.ToString("MMM"), Stu_MarksUpdate.SchoolId, Stu_MarksUpdate.SubjectWiseStudentList[i].StudentId, Stu_MarksUpdate.SubjectWiseStudentList[i].Status) != "0" ? 1 : 0;
                 }
                 else
                 {
-                    Saved += IUD.result_Update(Stu_MarksUpdate.SubjectWiseStudentList[i].ClassId, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].ScholarNo, Stu_MarksUpdate.SubjectWiseStudentList[i].RollNo, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectId, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectName, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Pra.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Pra.ToString(), Grde.Substring(1), Grde.Substring(0, 1), Stu_MarksUpdate.SubjectWiseStudentList[i].TermId, DateTime.Now.ToString("MMM"), Stu_MarksUpdate.SchoolId, Stu_MarksUpdate.SubjectWiseStudentList[i].MAUTOID, Stu_MarksUpdate.SubjectWiseStudentList[i].Status) != "0" ? 1 : 0;
+                    Saved += IUD.result_Update(Stu_MarksUpdate.SubjectWiseStudentList[i].ClassId, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Orl.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Act.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].ScholarNo, Stu_MarksUpdate.SubjectWiseStudentList[i].RollNo, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectId, Stu_MarksUpdate.SubjectWiseStudentList[i].SubjectName, Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Obt.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Max_Pra.ToString(), Stu_MarksUpdate.SubjectWiseStudentList[i].Pra.ToString(), ResultGrade.Substring(1), ResultGrade.Substring(0, 1), Stu_MarksUpdate.SubjectWiseStudentList[i].TermId, DateTime.Now.ToString("MMM"), Stu_MarksUpdate.SchoolId, Stu_MarksUpdate.SubjectWiseStudentList[i].MAUTOID, Stu_MarksUpdate.SubjectWiseStudentList[i].Status) != "0" ? 1 : 0;
                 }
 
 
@@ -212,7 +212,7 @@ namespace RestService
 
         protected string Grade(string Max_Obt , string Max_Pra, string Max_Act, string Max_Orl, string Obt_Obt, string Obt_Pra, string Obt_Act, string Obt_Orl)
         {
-            string Abc = "1E2";
+            string ResultGrade = "1E2";
             try
             {
                 int TotalMarks = Convert.ToInt32(Max_Obt) + Convert.ToInt32(Max_Pra) + Convert.ToInt32(Max_Act) + Convert.ToInt32(Max_Orl);
@@ -221,47 +221,47 @@ namespace RestService
 
                 if (obmark > 90)
                 {
-                    Abc = "0A1";
+                    ResultGrade = "0A1";
                 }
                 else if (obmark > 80)
                 {
-                    Abc = "0A2";
+                    ResultGrade = "0A2";
                 }
                 else if (obmark > 70)
                 {
-                    Abc = "0B1";
+                    ResultGrade = "0B1";
                 }
                 else if (obmark > 60)
                 {
-                    Abc = "0B2";
+                    ResultGrade = "0B2";
                 }
                 else if (obmark > 50)
                 {
-                    Abc = "0C1";
+                    ResultGrade = "0C1";
                 }
                 else if (obmark > 40)
                 {
-                    Abc = "0C2";
+                    ResultGrade = "0C2";
                 }
                 else if (obmark > 30)
                 {
                     if (obmark >= 33)
                     {
-                        Abc = "0D";
+                        ResultGrade = "0D";
                     }
                     else
                     {
-                        Abc = "1D";
+                        ResultGrade = "1D";
                     }
 
                 }
                 else if (obmark > 20)
                 {
-                    Abc = "1E1";
+                    ResultGrade = "1E1";
                 }
                 else
                 {
-                    Abc = "1E2";
+                    ResultGrade = "1E2";
                 }
             }
             catch
@@ -269,7 +269,7 @@ namespace RestService
 
             }
 
-            return Abc;
+            return ResultGrade;
         }
 
         [WebInvoke(Method = "GET",
@@ -293,7 +293,7 @@ namespace RestService
                     SchoolId = dtClgCode.Rows[0]["Clg_Code"].ToString();
                 }
             }
-            List<A_Notification> Assignment = new List<A_Notification>();
+            List<A_Notification> Students = new List<A_Notification>();
             string Query = "SELECT Student.Contact_No,Student.StudentId, 'False' AS IsPresent, Student.Student_name,  Student.ScholarNo, Student.DateOfAdmission, Student.Roll_No, Student.DOB, Student.MCSID, Student.Section, MasterClass.Class_Name AS ClassName, tbl_college.Clg_Name FROM  MasterClass INNER JOIN Master_Class_Stream ON MasterClass.Class_Code = Master_Class_Stream.Class_Code INNER JOIN  MasterStream ON Master_Class_Stream.Stre_Code = MasterStream.Stre_Code INNER JOIN Student INNER JOIN tbl_college ON Student.ClgId = tbl_college.ClgId ON Master_Class_Stream.Class_Stre_Code = Student.MCSID ";
 
             if (ClassID.ToString() != "0")
@@ -325,29 +325,29 @@ namespace RestService
 
             for (int i = 0; i < dt1.Rows.Count; i++)
             {
-                A_Notification teach = new A_Notification();
+                A_Notification student = new A_Notification();
 
-                teach.SchoolId = SchoolId;
+                student.SchoolId = SchoolId;
 
                 if(dt1.Rows.Count > 0)
                 {
-                    teach.ClassName = dt1.Rows[i]["ClassName"].ToString().Trim();
-                    teach.SchoolName = dt1.Rows[i]["Clg_Name"].ToString().Trim();
+                    student.ClassName = dt1.Rows[i]["ClassName"].ToString().Trim();
+                    student.SchoolName = dt1.Rows[i]["Clg_Name"].ToString().Trim();
                 }
 
-                teach.ClassId = dt1.Rows[i]["MCSID"].ToString().Trim();
-                teach.SectionId = dt1.Rows[i]["Section"].ToString().Trim();
-                teach.StudentId = dt1.Rows[i]["StudentId"].ToString().Trim();
-                teach.StudentName = dt1.Rows[i]["Student_name"].ToString().Trim();
-                teach.Mobile = dt1.Rows[i]["Contact_No"].ToString().Trim();
+                student.ClassId = dt1.Rows[i]["MCSID"].ToString().Trim();
+                student.SectionId = dt1.Rows[i]["Section"].ToString().Trim();
+                student.StudentId = dt1.Rows[i]["StudentId"].ToString().Trim();
+                student.StudentName = dt1.Rows[i]["Student_name"].ToString().Trim();
+                student.Mobile = dt1.Rows[i]["Contact_No"].ToString().Trim();
 
-                teach.RollNo = dt1.Rows[i]["Roll_No"].ToString().Trim();
-                teach.RegNo = dt1.Rows[i]["ScholarNo"].ToString().Trim();
+                student.RollNo = dt1.Rows[i]["Roll_No"].ToString().Trim();
+                student.RegNo = dt1.Rows[i]["ScholarNo"].ToString().Trim();
 
-                Assignment.Add(teach);
+                Students.Add(student);
             }
 
-            return Assignment.ToArray();
+            return Students.ToArray();
         }
 
 
@@ -359,7 +359,7 @@ namespace RestService
 
         public Sucessfully ForgetPassword(string Mob)
         {
-            string Statut = "";
+            string Status = "";
             Sucessfully sus = new Sucessfully();
 
             try
@@ -404,7 +404,7 @@ namespace RestService
                                 new SMS(Mob, SmsMessage, dt.Rows[0]["ClgId"].ToString());
 
                                 IUD.Query = "INSERT INTO SmsSend (Type, MobileNo, Message, Status, clgid) VALUES ('ForgetPassword','" + EscapeSqlLiteral(Mob) + "',N'" + EscapeSqlLiteral(SmsMessage) + "','Send','" + dt.Rows[0]["ClgId"].ToString() + "')";
-                                Statut = IUD.Insert().ToString();
+                                Status = IUD.Insert().ToString();
                             }
                         }
                     }
@@ -414,7 +414,7 @@ namespace RestService
                     throw;
                 }
 
-                if (Statut == "1")
+                if (Status == "1")
                 {
                     sus.Status = "Sucess";
                     sus.Message = "Password Is Send Your Register Mobile No. Please Check SMS Inbox!";
@@ -606,8 +606,8 @@ namespace RestService
         public Success PostSignUpUser(A_SignUp SignUp)
         {
             HttpRequestMessageProperty httpRequest = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
-            int value = httpRequest.Headers.Count;
-            int mybody = Int32.Parse(httpRequest.Headers["Content-Length"]);
+            int headersCount = httpRequest.Headers.Count;
+            int contentLength = Int32.Parse(httpRequest.Headers["Content-Length"]);
 
             Success suc = new Success();
 
@@ -660,8 +660,8 @@ namespace RestService
         public Success PostUserEditProfile(A_SignUp SignUp)
         {
             HttpRequestMessageProperty httpRequest = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
-            int value = httpRequest.Headers.Count;
-            int mybody = Int32.Parse(httpRequest.Headers["Content-Length"]);
+            int headersCount = httpRequest.Headers.Count;
+            int contentLength = Int32.Parse(httpRequest.Headers["Content-Length"]);
 
             Success suc = new Success();
 
