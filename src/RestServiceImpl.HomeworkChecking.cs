@@ -230,7 +230,6 @@ namespace RestService
 
                         P_Stu_HW.Check_Url = "http://login.school-portal.example/HomeworkCheckStudents/" + @dt.Rows[i]["StuRet_H_W_ID"].ToString() + ".jpg";
                         P_Stu_HW.Check_BaseImage = Convert.ToBase64String(data);
-                        P_Stu_HW.Check_BaseImage = P_Stu_HW.Check_BaseImage.Replace('+', '-').Replace('/', '_').Replace('-', '+').Replace('_', '/');
                     }
                     catch (Exception)
                     {
@@ -264,7 +263,6 @@ namespace RestService
 
                             P_Stu_HW.Tech_Url = "http://login.school-portal.example/HomeworkCheckStudents/" + @dt.Rows[i]["StuRet_H_W_ID"].ToString() + "_R.jpg";
                             P_Stu_HW.Tech_BaseImage = Convert.ToBase64String(_data);
-                            P_Stu_HW.Tech_BaseImage = P_Stu_HW.Tech_BaseImage.Replace('+', '-').Replace('/', '_').Replace('-', '+').Replace('_', '/');
                         }
                         catch (Exception)
                         {
@@ -311,7 +309,7 @@ namespace RestService
 
             try
             {
-                int Falg = 1;
+                int Flag = 1;
                 string Table = "HomeWorkSbmitStudentsWise";
                 if ((PStu_HW.Stu_HW_Id ?? "").Contains("V"))
                 {
@@ -321,12 +319,12 @@ namespace RestService
                 if (!string.IsNullOrEmpty(PStu_HW.Check_BaseImage))
                 {
                     Byte[] Image = Convert.FromBase64String(PStu_HW.Check_BaseImage.ToString().Replace('-', '+').Replace('_', '/'));
-                    Falg = 2;
+                    Flag = 2;
                     System.IO.File.WriteAllBytes(@"C:\Solnora Com\eduindialogin\HomeworkCheckStudents/" + Path.GetFileName(PStu_HW.Stu_HW_Id) + "_R.jpg", Image);
                     PStu_HW.Check_BaseImage = "True";
                 }
 
-                IUD.Query = "UPDATE " + Table + " SET HFleg=" + Falg.ToString() + ", Tech_Text =N'" + (PStu_HW.Check_Text ?? "").Replace("'", "''") + "', Tech_BaseImage ='" + PStu_HW.Check_BaseImage + "', Tech_HWDate ='" + DateTime.Now.ToString("dd-MMM-yyyy") + "' WHERE (StuRet_H_W_ID = '" + (PStu_HW.Stu_HW_Id ?? "").Replace("'", "''") + "') ";
+                IUD.Query = "UPDATE " + Table + " SET HFleg=" + Flag.ToString() + ", Tech_Text =N'" + (PStu_HW.Check_Text ?? "").Replace("'", "''") + "', Tech_BaseImage ='" + PStu_HW.Check_BaseImage + "', Tech_HWDate ='" + DateTime.Now.ToString("dd-MMM-yyyy") + "' WHERE (StuRet_H_W_ID = '" + (PStu_HW.Stu_HW_Id ?? "").Replace("'", "''") + "') ";
 
                 if (IUD.Update() > 0)
                 {

@@ -26,7 +26,7 @@ namespace RestService
         public Sucessfully SENDASSIGNMENTDATA(PictureData imageData)
         {
             WebHeaderCollection myWebHeaderCollection = WebOperationContext.Current.IncomingRequest.Headers;
-            int VE = 0;
+            int Visible = 0;
 
             //By UserName
             if (imageData.SchoolId.Length == 10)
@@ -41,19 +41,17 @@ namespace RestService
             }
 
             ///////////--------------Homework By Pass or Date Wise-----////////////
-            VE = 0;
-
             IUD.Query = "SELECT MobileByHomeWork.HWByPass, tbl_college.Clg_Code FROM MobileByHomeWork INNER JOIN  tbl_college ON MobileByHomeWork.ClgId = tbl_college.ClgId WHERE  (tbl_college.Clg_Code = @SchoolId)";
             DataTable dtHWForm = IUD.FetchToDataBase(new SqlParameter("@SchoolId", imageData.SchoolId));
             if (dtHWForm.Rows.Count > 0)
             {
                 if (dtHWForm.Rows[0]["HWByPass"].ToString().ToUpper() == "TRUE")
                 {
-                    VE = 1;
+                    Visible = 1;
                 }
                 else
                 {
-                    VE = 0;
+                    Visible = 0;
                 }
             }
 
@@ -86,7 +84,7 @@ namespace RestService
                     for (int i = 0; i < dtSec.Rows.Count; i++)
                     {
                         IUD.Query = HomeworkInsert;
-                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, dtSec.Rows[i]["SectionID"].ToString(), imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, VE));
+                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, dtSec.Rows[i]["SectionID"].ToString(), imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, Visible));
                     }
 
                 }
@@ -96,7 +94,7 @@ namespace RestService
                     for (int i = 0; i < SectionNo.Length; i++)
                     {
                         IUD.Query = HomeworkInsert;
-                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, SectionNo[i].ToString(), imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, VE));
+                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, SectionNo[i].ToString(), imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, Visible));
                     }
                 }
                 else if (imageData.ClassID.ToString().Contains("::"))
@@ -147,14 +145,14 @@ namespace RestService
                     for (int i = 0; i < dt1.Rows.Count; i++)
                     {
                         IUD.Query = HomeworkInsert;
-                        r = IUD.Insert(HomeworkValues(imageData, dt1.Rows[i]["MCSID"].ToString(), dt1.Rows[i]["SectionID"].ToString(), dt1.Rows[i]["SubjectId"].ToString(), USER_ID, PASSWORD, version, PHONE_NO, User_Agent, VE));
+                        r = IUD.Insert(HomeworkValues(imageData, dt1.Rows[i]["MCSID"].ToString(), dt1.Rows[i]["SectionID"].ToString(), dt1.Rows[i]["SubjectId"].ToString(), USER_ID, PASSWORD, version, PHONE_NO, User_Agent, Visible));
                     }
                 }
 
                 else
                 {
                     IUD.Query = HomeworkInsert;
-                    r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, imageData.Section, imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, VE));
+                    r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, imageData.Section, imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, Visible));
                 }
 
                 if (r != 0)
@@ -218,7 +216,7 @@ namespace RestService
 
             IUD.Query = "SELECT MobileByHomeWork.HWByPass, tbl_college.Clg_Code FROM MobileByHomeWork INNER JOIN  tbl_college ON MobileByHomeWork.ClgId = tbl_college.ClgId WHERE  (tbl_college.Clg_Code = @SchoolId)";
             DataTable dtHWForm = IUD.FetchToDataBase(new SqlParameter("@SchoolId", imageData.SchoolId));
-            int VE = dtHWForm.Rows.Count > 0 && dtHWForm.Rows[0]["HWByPass"].ToString().ToUpper() == "TRUE" ? 1 : 0;
+            int Visible = dtHWForm.Rows.Count > 0 && dtHWForm.Rows[0]["HWByPass"].ToString().ToUpper() == "TRUE" ? 1 : 0;
 
             try
             {
@@ -248,7 +246,7 @@ namespace RestService
                     for (int i = 0; i < dtSec.Rows.Count; i++)
                     {
                         IUD.Query = HomeworkInsert;
-                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, dtSec.Rows[i]["SectionID"].ToString(), imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, VE));
+                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, dtSec.Rows[i]["SectionID"].ToString(), imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, Visible));
                     }
 
                 }
@@ -258,13 +256,13 @@ namespace RestService
                     for (int i = 0; i < SectionNo.Length; i++)
                     {
                         IUD.Query = HomeworkInsert;
-                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, SectionNo[i].ToString(), imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, VE));
+                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, SectionNo[i].ToString(), imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, Visible));
                     }
                 }
                 else
                 {
                     IUD.Query = HomeworkInsert;
-                    r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, imageData.Section, imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, VE));
+                    r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, imageData.Section, imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, Visible));
                 }
                 if (r != 0)
                 {
@@ -302,12 +300,12 @@ namespace RestService
         // Inserts one homework row; HomeworkValues gives its parameters.
         const string HomeworkInsert = "INSERT INTO HomeWork_Class_DateWise (SchoolId, ClassID,Section, Subject, Type, Text, LinkUrl, BaseImage,HWDate,USER_ID,PASSWORD,VERSION,PHONE_NO,User_Agent,Visible) VALUES (@SchoolId,@ClassID,@Section,@Subject,@Type,@Text,@LinkUrl,@BaseImage,@HWDate,@USER_ID,@PASSWORD,@VERSION,@PHONE_NO,@User_Agent,@Visible)";
 
-        private static SqlParameter[] HomeworkValues(PictureData imageData, string ClassID, string Section, string Subject, string USER_ID, string PASSWORD, string version, string PHONE_NO, string User_Agent, int VE)
+        private static SqlParameter[] HomeworkValues(PictureData imageData, string ClassID, string Section, string Subject, string USER_ID, string PASSWORD, string version, string PHONE_NO, string User_Agent, int Visible)
         {
             return new[] { new SqlParameter("@SchoolId", imageData.SchoolId), new SqlParameter("@ClassID", ClassID), new SqlParameter("@Section", Section), new SqlParameter("@Subject", Subject),
                 new SqlParameter("@Type", imageData.Type), new SqlParameter("@Text", imageData.Text.Replace("'", "@123")), new SqlParameter("@LinkUrl", imageData.Hyperlink), new SqlParameter("@BaseImage", imageData.Base64),
                 new SqlParameter("@HWDate", imageData.HWDate), new SqlParameter("@USER_ID", USER_ID), new SqlParameter("@PASSWORD", PASSWORD), new SqlParameter("@VERSION", version),
-                new SqlParameter("@PHONE_NO", PHONE_NO), new SqlParameter("@User_Agent", User_Agent), new SqlParameter("@Visible", VE.ToString()) };
+                new SqlParameter("@PHONE_NO", PHONE_NO), new SqlParameter("@User_Agent", User_Agent), new SqlParameter("@Visible", Visible.ToString()) };
         }
 
         // The password header is kept only as a salted PBKDF2 hash (salt and hash in base64, joined by ':').
