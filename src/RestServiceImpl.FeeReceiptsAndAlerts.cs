@@ -21,7 +21,6 @@ namespace RestService
         UriTemplate = "GetFeeDepositDetailsForReceipt/StudentId={StudentId}")]
         public A_StudentFeeDepositDetail GetFeeDepositDetailsForReceipt(string StudentId)
         {
-            DataTable DT = new DataTable();
             A_StudentFeeDepositDetail studentfee = new A_StudentFeeDepositDetail();
 
             #region Getting Student Receipt Details
@@ -60,7 +59,6 @@ namespace RestService
             DataTable StudentData = IUD.FetchToDataBase();
             if (StudentData.Rows.Count > 0)
             {
-                studentfee.StudentId = StudentData.Rows[0]["StudentId"].ToString().Trim();
                 studentfee.SchoolName = StudentData.Rows[0]["SchoolName"].ToString().Trim();
                 studentfee.SchoolAddress = StudentData.Rows[0]["SchoolAddress"].ToString().Trim();
                 studentfee.SchoolMobileNo = StudentData.Rows[0]["SchoolMobileNo"].ToString().Trim();
@@ -116,7 +114,6 @@ namespace RestService
         UriTemplate = "GetFeeDepositDetailsForReceiptGroup/SchoolId={SchoolId},GroupCode={GroupCode}")]
         public A_StudentFeeDepositDetail[] GetFeeDepositDetailsForReceiptGroup(string SchoolId, string GroupCode)
         {
-            DataTable DT = new DataTable();
             List<A_StudentFeeDepositDetail> studentfeelist = new List<A_StudentFeeDepositDetail>();
 
             #region Getting Student Receipt Details
@@ -157,7 +154,6 @@ namespace RestService
             for (int j = 0; j < ReceiptData.Rows.Count; j++)
             {
                 A_StudentFeeDepositDetail studentfee = new A_StudentFeeDepositDetail();
-                studentfee.StudentId = ReceiptData.Rows[j]["StudentId"].ToString().Trim();
                 studentfee.SchoolName = ReceiptData.Rows[j]["SchoolName"].ToString().Trim();
                 studentfee.SchoolAddress = ReceiptData.Rows[j]["SchoolAddress"].ToString().Trim();
                 studentfee.SchoolMobileNo = ReceiptData.Rows[j]["SchoolMobileNo"].ToString().Trim();

@@ -16,7 +16,7 @@ namespace RestService
 {
     public partial class RestServiceImpl : IRestServiceImpl
     {
-        #region Homework==getHomework
+        #region GetAllUploadVideo_Pdf_Audio
 
         [WebInvoke(Method = "GET",
                    ResponseFormat = WebMessageFormat.Json,
@@ -25,12 +25,11 @@ namespace RestService
 
         public A_GetAllUploadVideo_Pdf_Audio[] GetAllUploadVideo_Pdf_Audio(string SchoolId, string ClassID, string Subject,string FDate,string ToDate)
         {
-            string SchoolCode;
-            SchoolCode = SchoolId;
+            string UserName = SchoolId;
 
             // === Get Data from DataBase ===
             DataTable dt = new DataTable();
-            List<A_GetAllUploadVideo_Pdf_Audio> Ternlist = new List<A_GetAllUploadVideo_Pdf_Audio>();
+            List<A_GetAllUploadVideo_Pdf_Audio> Uploads = new List<A_GetAllUploadVideo_Pdf_Audio>();
 
             if (SchoolId.Length==10)
             {
@@ -44,16 +43,14 @@ namespace RestService
                 }
             }
 
-            Ternlist = new List<A_GetAllUploadVideo_Pdf_Audio>();
-
             string query = "SELECT DISTINCT \r\n                         HomeWork_Class_DateWise.H_W_ID, HomeWork_Class_DateWise.SchoolId, HomeWork_Class_DateWise.ClassID, HomeWork_Class_DateWise.Subject, HomeWork_Class_DateWise.Section, \r\n                         HomeWork_Class_DateWise.Type, HomeWork_Class_DateWise.Text, HomeWork_Class_DateWise.LinkUrl, HomeWork_Class_DateWise.BaseImage, HomeWork_Class_DateWise.HWDate, \r\n                         HomeWork_Class_DateWise.RectimeStam, tbl_college.ClgId, SubjectInfo.Sub_Code, SubjectInfo.SubjectName, HomeWorkSbmitStudentsWise.StuRet_H_W_ID, \r\n                         CASE WHEN Isnull(HomeWorkSbmitStudentsWise.StuRet_H_W_ID, 0) > 0 THEN CASE WHEN (HomeWorkSbmitStudentsWise.Tech_Text IS NULL) AND (HomeWorkSbmitStudentsWise.HFleg = '1') \r\n                         THEN 'Submitted' ELSE 'Checked' END ELSE 'Incomplete' END AS Status, MasterClass.Class_Name, Section.SectionName\r\n" +
                          
                             "FROM            HomeWorkSbmitStudentsWise INNER JOIN\r\n                         Section ON HomeWorkSbmitStudentsWise.Section = Section.SectionID AND HomeWorkSbmitStudentsWise.ClassID = Section.MCSID RIGHT OUTER JOIN\r\n                         HomeWork_Class_DateWise INNER JOIN\r\n                         tbl_college ON HomeWork_Class_DateWise.SchoolId = tbl_college.Clg_Code INNER JOIN\r\n                         SubjectInfo ON HomeWork_Class_DateWise.Subject = SubjectInfo.SubjectId AND HomeWork_Class_DateWise.ClassID = SubjectInfo.MCSID AND tbl_college.ClgId = SubjectInfo.ClgId INNER JOIN\r\n                         MasterClass INNER JOIN\r\n                         Master_Class_Stream ON MasterClass.Class_Code = Master_Class_Stream.Class_Code ON HomeWork_Class_DateWise.ClassID = Master_Class_Stream.Class_Stre_Code ON \r\n                         Section.ClgId = tbl_college.ClgId AND HomeWorkSbmitStudentsWise.H_W_ID = HomeWork_Class_DateWise.H_W_ID\r\n"+ 
                         " Where (HomeWork_Class_DateWise.SchoolId='"+EscapeSqlLiteral(SchoolId)+"' OR tbl_college.ClgId='" + EscapeSqlLiteral(SchoolId) + "') AND (HomeWork_Class_DateWise.HWDate Between'" + EscapeSqlLiteral(FDate) + "' And '" + EscapeSqlLiteral(ToDate) + "') AND (HomeWork_Class_DateWise.Visible = 1) ";
 
-            if (SchoolCode.Length == 10)
+            if (UserName.Length == 10)
             {
-                query = query + "  AND (HomeWork_Class_DateWise.USER_ID='" + EscapeSqlLiteral(SchoolCode) + "') ";
+                query = query + "  AND (HomeWork_Class_DateWise.USER_ID='" + EscapeSqlLiteral(UserName) + "') ";
             }
             if (ClassID != "0")
             {
@@ -104,7 +101,7 @@ namespace RestService
                 {
                     if (i ==1)
                     {
-                        Ternlist[j - 1].SubjectName = Ternlist[j - 1].SubjectName + " PART-" + i.ToString() + ", Sec-" + dt.Rows[j]["SectionName"].ToString().Trim();
+                        Uploads[j - 1].SubjectName = Uploads[j - 1].SubjectName + " PART-" + i.ToString() + ", Sec-" + dt.Rows[j]["SectionName"].ToString().Trim();
                     }
                     Fillobj.SubjectName = dt.Rows[j]["SubjectName"].ToString().Trim() + "  PART-" + (i+1).ToString() + ", Sec-" + dt.Rows[j]["SectionName"].ToString().Trim();
                     i=i + 1;
@@ -115,16 +112,16 @@ namespace RestService
                     Fillobj.SubjectName = dt.Rows[j]["SubjectName"].ToString().Trim() + ", Sec-" + dt.Rows[j]["SectionName"].ToString().Trim();
                 }
                 SubjectName = dt.Rows[j]["SubjectName"].ToString().Trim() + ", Sec-" + dt.Rows[j]["SectionName"].ToString().Trim();
-                Ternlist.Add(Fillobj);
+                Uploads.Add(Fillobj);
             }
 
 
             IUD.Query = "SELECT   'V' + CAST(UploadVideoByApp.VH_W_ID AS varchar) AS H_W_ID, UploadVideoByApp.SchoolId, UploadVideoByApp.ClassID, UploadVideoByApp.Section, UploadVideoByApp.Subject, SubjectInfo.Sub_Code, \r\n                         UploadVideoByApp.VHWDate, UploadVideoByApp.FileName, UploadVideoByApp.FileEXT, UploadVideoByApp.Hyperlink, UploadVideoByApp.Title, SubjectInfo.SubjectName, MasterClass.Class_Name, \r\n                         Master_Class_Stream.Class_Stre_Code\r\n"+
                         "FROM            MasterClass INNER JOIN\r\n                         Master_Class_Stream ON MasterClass.Class_Code = Master_Class_Stream.Class_Code INNER JOIN\r\n                         UploadVideoByApp INNER JOIN\r\n                         SubjectInfo ON UploadVideoByApp.Subject = SubjectInfo.SubjectId AND UploadVideoByApp.ClassID = SubjectInfo.MCSID INNER JOIN\r\n                         tbl_college ON UploadVideoByApp.SchoolId = tbl_college.Clg_Code AND SubjectInfo.ClgId = tbl_college.ClgId ON Master_Class_Stream.Class_Stre_Code = UploadVideoByApp.ClassID" +
                         " WHERE  (UploadVideoByApp.SchoolId = '"+EscapeSqlLiteral(SchoolId)+"') And (UploadVideoByApp.Visibility = 'True') And (UploadVideoByApp.VHWDate Between '"+Convert.ToDateTime(FDate).ToString("dd-MMM-yyyy")+"' And '"+Convert.ToDateTime(ToDate).ToString("dd-MMM-yyyy")+"') ";
-            if (SchoolCode.Length == 10)
+            if (UserName.Length == 10)
             {
-                IUD.Query = IUD.Query + "  AND (UploadVideoByApp.USER_ID='" + EscapeSqlLiteral(SchoolCode) + "') ";
+                IUD.Query = IUD.Query + "  AND (UploadVideoByApp.USER_ID='" + EscapeSqlLiteral(UserName) + "') ";
             }
             if (ClassID != "0")
             {
@@ -156,11 +153,11 @@ namespace RestService
                 {
                     Fillobj.FileUrl = "http://login.school-portal.example/Homework/NoDoc.png";
                 }
-                Ternlist.Add(Fillobj);
+                Uploads.Add(Fillobj);
             }
 
 
-            return Ternlist.ToArray();
+            return Uploads.ToArray();
         }
         #endregion
 
@@ -307,7 +304,7 @@ namespace RestService
         }
         #endregion
 
-        #region GetStudentWiseLiveStream ==Get Stream
+        #region GetStudentWiseLiveStream
         [WebInvoke(Method = "GET",
                  ResponseFormat = WebMessageFormat.Json,
                  BodyStyle = WebMessageBodyStyle.Bare,
@@ -316,7 +313,7 @@ namespace RestService
         { 
             // === Get Data from DataBase ===
             DataTable dt = new DataTable();
-            List<A_GetStudentWiseLiveStream> Ternlist = new List<A_GetStudentWiseLiveStream>();
+            List<A_GetStudentWiseLiveStream> LiveStreams = new List<A_GetStudentWiseLiveStream>();
 
             if (SchoolId.Length == 10)
             {
@@ -329,8 +326,6 @@ namespace RestService
                     SchoolId = dtClgId.Rows[0]["Clg_Code"].ToString();
                 }
             }
-
-            Ternlist = new List<A_GetStudentWiseLiveStream>();
 
             IUD.Query = "SELECT DISTINCT " +
                         "OnlineLiveStream.Live_ID, OnlineLiveStream.SchoolId, OnlineLiveStream.ClassID, OnlineLiveStream.Subject, OnlineLiveStream.Section, OnlineLiveStream.Title, OnlineLiveStream.Stram_Url, " +
@@ -393,9 +388,9 @@ namespace RestService
 
                 }
 
-                Ternlist.Add(Fillobj);
+                LiveStreams.Add(Fillobj);
             }
-            return Ternlist.ToArray();
+            return LiveStreams.ToArray();
         }
         #endregion
 
@@ -444,7 +439,7 @@ namespace RestService
         }
         #endregion
 
-        #region Gettern==GetTern
+        #region GetAllTerm
         [WebInvoke(Method = "GET",
                    ResponseFormat = WebMessageFormat.Json,
                    BodyStyle = WebMessageBodyStyle.Bare,
@@ -452,44 +447,42 @@ namespace RestService
 
         public A_Term[] GetAllTerm()
         {
-            DataTable dt = new DataTable();
-            List<A_Term> Ternlist = new List<A_Term>();
+            List<A_Term> Terms = new List<A_Term>();
 
             A_Term Fillobj = new A_Term();
-            Fillobj = new A_Term();
             Fillobj.TermID = "1";
             Fillobj.TermText = "I Term";
-            Ternlist.Add(Fillobj);
+            Terms.Add(Fillobj);
             Fillobj = new A_Term();
             Fillobj.TermID = "2";
             Fillobj.TermText = "II Term";
-            Ternlist.Add(Fillobj);
+            Terms.Add(Fillobj);
             Fillobj = new A_Term();
             Fillobj.TermID = "3";
             Fillobj.TermText = "III Term";
-            Ternlist.Add(Fillobj);
+            Terms.Add(Fillobj);
             Fillobj = new A_Term();
             Fillobj.TermID = "4";
             Fillobj.TermText = "IV Term";
-            Ternlist.Add(Fillobj);
+            Terms.Add(Fillobj);
             Fillobj = new A_Term();
             Fillobj.TermID = "5";
             Fillobj.TermText = "Class Test Ist";
-            Ternlist.Add(Fillobj);
+            Terms.Add(Fillobj);
             Fillobj = new A_Term();
             Fillobj.TermID = "6";
             Fillobj.TermText = "Class Test IInd";
-            Ternlist.Add(Fillobj);
+            Terms.Add(Fillobj);
             Fillobj = new A_Term();
             Fillobj.TermID = "7";
             Fillobj.TermText = "Unit Test Ist";
-            Ternlist.Add(Fillobj);
+            Terms.Add(Fillobj);
             Fillobj = new A_Term();
             Fillobj.TermID = "8";
             Fillobj.TermText = "Unit Test IInd";
-            Ternlist.Add(Fillobj);
+            Terms.Add(Fillobj);
 
-            return Ternlist.ToArray();
+            return Terms.ToArray();
         }
         #endregion
 
