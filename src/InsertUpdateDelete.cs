@@ -204,7 +204,7 @@ public class InsertUpdateDelete
             }
             return a.ToString();
         }
-        public string result_Update(string CLASSID, string MAXORAL, string OBTORAL, string ACTIVITYMARKS, string OBTAINACTIVITY, string SCHOLARNO, string ROLLNO, string SUBCODE, string SUBNAME, string MAXMARKS, string OBTANMARKS, string PRACICALMARKS, string OBTAINPRACTICAL, string GRADE, string RESULT, string RTYPE, string RMONTH, string CLGID, string StuId, string Absent)
+        public string result_Update(string CLASSID, string MAXORAL, string OBTORAL, string ACTIVITYMARKS, string OBTAINACTIVITY, string SCHOLARNO, string ROLLNO, string SUBCODE, string SUBNAME, string MAXMARKS, string OBTANMARKS, string PRACICALMARKS, string OBTAINPRACTICAL, string GRADE, string RESULT, string RTYPE, string RMONTH, string CLGID, string MAUTOID, string Absent)
         {
             if (!IsColumnSuffix(RTYPE))
             {
@@ -214,7 +214,7 @@ public class InsertUpdateDelete
             {
                 cmd1 = new SqlCommand("Update  MARKS2 SET MAXORAL" + RTYPE + "=@MAXORAL" + RTYPE + ",OBTORAL" + RTYPE + "=@OBTORAL" + RTYPE + ", " +
                              "ACTIVITYMARKS" + RTYPE + "=@ACTIVITYMARKS" + RTYPE + ",OBTAINACTIVITY" + RTYPE + "=@OBTAINACTIVITY" + RTYPE + "," +
-                           "MAXMARKS" + RTYPE + "=@MAXMARKS" + RTYPE + ",OBTANMARKS" + RTYPE + "=@OBTANMARKS" + RTYPE + ",PRACICALMARKS" + RTYPE + "=@PRACICALMARKS" + RTYPE + ",OBTAINPRACTICAL" + RTYPE + "=@OBTAINPRACTICAL" + RTYPE + ",GRADE" + RTYPE + "=@GRADE" + RTYPE + ",RESULT" + RTYPE + "=@RESULT" + RTYPE + ",RMONTH=@RMONTH,RTYPE" + RTYPE + "=@RTYPE" + RTYPE + ", Absent" + RTYPE + "=@Absent" + RTYPE + " Where MAUTOID=@StuId " +
+                           "MAXMARKS" + RTYPE + "=@MAXMARKS" + RTYPE + ",OBTANMARKS" + RTYPE + "=@OBTANMARKS" + RTYPE + ",PRACICALMARKS" + RTYPE + "=@PRACICALMARKS" + RTYPE + ",OBTAINPRACTICAL" + RTYPE + "=@OBTAINPRACTICAL" + RTYPE + ",GRADE" + RTYPE + "=@GRADE" + RTYPE + ",RESULT" + RTYPE + "=@RESULT" + RTYPE + ",RMONTH=@RMONTH,RTYPE" + RTYPE + "=@RTYPE" + RTYPE + ", Absent" + RTYPE + "=@Absent" + RTYPE + " Where MAUTOID=@MAUTOID " +
                            "AND RTRIM(SUBCODE)=@SUBCODE and CLGID=@CLGID AND MCSID=@CLASSID ", con);
                
                 if (con.State == ConnectionState.Open)
@@ -242,7 +242,7 @@ public class InsertUpdateDelete
                 cmd1.Parameters.AddWithValue("@RTYPE" + RTYPE, RTYPE);
                 cmd1.Parameters.AddWithValue("@Absent" + RTYPE, Absent);
                 cmd1.Parameters.AddWithValue("@RMONTH", RMONTH);
-                cmd1.Parameters.AddWithValue("@StuId", StuId);
+                cmd1.Parameters.AddWithValue("@MAUTOID", MAUTOID);
                 cmd1.Parameters.AddWithValue("@CLGID", CLGID);
                 cmd1.Transaction = trans;
                 a = cmd1.ExecuteNonQuery();
