@@ -189,7 +189,7 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
                            "LEFT OUTER JOIN MyVillage ON Student.VillAutoID= MyVillage.VillAutoID\r\n" +
                            " where tbl_college.ClgId = @SchoolId AND P.LoginId = @LoginId AND P.LoginRole = @LoginRole ";
 
-            if (ClassID.ToString() != "" && ClassID.ToString() != "0")
+            if (ClassID != "" && ClassID != "0")
             {
                 if (query.Contains("where"))
                 {
@@ -200,7 +200,7 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
                     query = query + "where Student.MCSID in(" + InsertUpdateDelete.InList("@ClassID", ClassID, Values) + ")";
                 }
             }
-            if (Section.ToString() != "" && Section.ToString() != "0")
+            if (Section != "" && Section != "0")
             {
                 if (query.Contains("where"))
                 {
@@ -346,7 +346,7 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
                         Boolean IsPresent = false;
                         Boolean IsHindi = false;
 
-                        if (Attendance.SMSLanguage.ToString().ToUpper() == "HINDI")
+                        if (Attendance.SMSLanguage.ToUpper() == "HINDI")
                         {
                             IsHindi = true;
 
@@ -439,7 +439,7 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
                                                     }
                                                     IUD.Query = "INSERT INTO SmsSend (Type, MobileNo, Message, Status, clgid) " +
                                                                       "VALUES ('AttendanceSendSMS',@MobileNo,@Message,'Send',@clgid)";
-                                                    IUD.Insert(new SqlParameter("@MobileNo", Attendance.AttendanceData[i].Mobile.ToString()), new SqlParameter("@Message", strurl), new SqlParameter("@clgid", dtx.Rows[0]["ClgId"].ToString()));
+                                                    IUD.Insert(new SqlParameter("@MobileNo", Attendance.AttendanceData[i].Mobile), new SqlParameter("@Message", strurl), new SqlParameter("@clgid", dtx.Rows[0]["ClgId"].ToString()));
 
                                                 }
                                             }
@@ -460,7 +460,7 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
                                 {
                                     IUD.Query = "INSERT INTO SmsSend (Type, MobileNo, Message, Status, clgid) " +
                                                        "VALUES ('AttendanceSendSMS',@MobileNo,@Message,'Spam',@clgid)";
-                                    IUD.Insert(new SqlParameter("@MobileNo", Attendance.AttendanceData[i].Mobile.ToString()), new SqlParameter("@Message", strurl), new SqlParameter("@clgid", dtx.Rows[0]["ClgId"].ToString()));
+                                    IUD.Insert(new SqlParameter("@MobileNo", Attendance.AttendanceData[i].Mobile), new SqlParameter("@Message", strurl), new SqlParameter("@clgid", dtx.Rows[0]["ClgId"].ToString()));
                                 }
                                 catch (Exception ex)
                                 { }
@@ -489,7 +489,7 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
             catch (Exception ex)
             {
                 S.Status = "Faild";
-                S.Message = ex.Message.ToString();
+                S.Message = ex.Message;
                 S.Id = "";
             }
 

@@ -470,7 +470,7 @@ namespace RestService
                 if (IUD.FetchToDataBase().Rows.Count > 0)
                     Visibility = "True";
 
-                if (Section.ToString() == "0" && !Section.ToString().Contains("::") && !ClassID.ToString().Contains("::"))
+                if (Section == "0" && !Section.Contains("::") && !ClassID.Contains("::"))
                 {
                     IUD.Query = "SELECT DISTINCT Section.SectionName, Section.SectionID FROM tbl_college INNER JOIN " +
                                 "Student ON tbl_college.ClgId = Student.ClgId INNER JOIN " +
@@ -485,7 +485,7 @@ namespace RestService
                         IUD.Insert();
                     }
                 }
-                else if (Section.ToString().Contains("::") && !ClassID.ToString().Contains("::"))
+                else if (Section.Contains("::") && !ClassID.Contains("::"))
                 {
                     string[] SplitSection = Section.Replace("::", ":").Split(':');
                     for (int i = 0; i < SplitSection.Length; i++)
@@ -495,15 +495,15 @@ namespace RestService
                         IUD.Insert();
                     }
                 }
-                else if (ClassID.ToString().Contains("::"))
+                else if (ClassID.Contains("::"))
                 {
                     string[] SplitClass = ClassID.Replace("::", ",").Split(',');
                     for (int i = 0; i < SplitClass.Length; i++)
                     {
                         if (i == 0)
-                            ClassID = "'" + SplitClass[i].ToString() + "'";
+                            ClassID = "'" + SplitClass[i] + "'";
                         else
-                            ClassID = ClassID + ",'" + SplitClass[i].ToString() + "'";
+                            ClassID = ClassID + ",'" + SplitClass[i] + "'";
                     }
 
                     string[] SplitSection = Section.Replace("::", ",").Split(',');

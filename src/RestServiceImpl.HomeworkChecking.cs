@@ -52,7 +52,7 @@ namespace RestService
                 {
                     if (Chk_Hw[0].Section != "0")
                     {
-                        IUD.Query += "And HomeWorkSbmitStudentsWise.Section='" + Chk_Hw[0].Section.ToString().Replace("'", "''") + "' ";
+                        IUD.Query += "And HomeWorkSbmitStudentsWise.Section='" + Chk_Hw[0].Section.Replace("'", "''") + "' ";
                     }
                 }
 
@@ -60,7 +60,7 @@ namespace RestService
                 {
                     if (Chk_Hw[0].ClassID != "0")
                     {
-                        IUD.Query += "And HomeWorkSbmitStudentsWise.ClassID='" + Chk_Hw[0].ClassID.ToString().Replace("'", "''") + "' ";
+                        IUD.Query += "And HomeWorkSbmitStudentsWise.ClassID='" + Chk_Hw[0].ClassID.Replace("'", "''") + "' ";
                     }
                 }
 
@@ -68,15 +68,15 @@ namespace RestService
                 {
                     if (Chk_Hw[0].Subject != "0")
                     {
-                        IUD.Query += "And HomeWorkSbmitStudentsWise.Subject='" + Chk_Hw[0].Subject.ToString().Replace("'", "''") + "' ";
+                        IUD.Query += "And HomeWorkSbmitStudentsWise.Subject='" + Chk_Hw[0].Subject.Replace("'", "''") + "' ";
                     }
                 }
 
-                if (Chk_Hw[0].HCheck.ToString().ToUpper() == "FALSE")
+                if (Chk_Hw[0].HCheck.ToUpper() == "FALSE")
                 {
                     IUD.Query += "AND (HomeWorkSbmitStudentsWise.HFleg = '1') AND (HomeWorkSbmitStudentsWise.Tech_Text IS NULL) ";
                 }
-                else if (Chk_Hw[0].HCheck.ToString().ToUpper() == "TRUE")
+                else if (Chk_Hw[0].HCheck.ToUpper() == "TRUE")
                 {
                     IUD.Query += "AND ((HomeWorkSbmitStudentsWise.HFleg = '2') OR (HomeWorkSbmitStudentsWise.Tech_Text IS NOT NULL)) ";
                 }
@@ -100,7 +100,7 @@ namespace RestService
                 {
                     if (Chk_Hw[0].Section != "0")
                     {
-                        IUD.Query += "And UploadVideoByAppSubmitByStudents.Section='" + Chk_Hw[0].Section.ToString().Replace("'", "''") + "' ";
+                        IUD.Query += "And UploadVideoByAppSubmitByStudents.Section='" + Chk_Hw[0].Section.Replace("'", "''") + "' ";
                     }
                 }
 
@@ -108,7 +108,7 @@ namespace RestService
                 {
                     if (Chk_Hw[0].ClassID != "0")
                     {
-                        IUD.Query += "And UploadVideoByAppSubmitByStudents.ClassID='" + Chk_Hw[0].ClassID.ToString().Replace("'", "''") + "' ";
+                        IUD.Query += "And UploadVideoByAppSubmitByStudents.ClassID='" + Chk_Hw[0].ClassID.Replace("'", "''") + "' ";
                     }
                 }
 
@@ -116,15 +116,15 @@ namespace RestService
                 {
                     if (Chk_Hw[0].Subject != "0")
                     {
-                        IUD.Query += "And UploadVideoByAppSubmitByStudents.Subject='" + Chk_Hw[0].Subject.ToString().Replace("'", "''") + "' ";
+                        IUD.Query += "And UploadVideoByAppSubmitByStudents.Subject='" + Chk_Hw[0].Subject.Replace("'", "''") + "' ";
                     }
                 }
 
-                if (Chk_Hw[0].HCheck.ToString().ToUpper() == "FALSE")
+                if (Chk_Hw[0].HCheck.ToUpper() == "FALSE")
                 {
                     IUD.Query += "AND (UploadVideoByAppSubmitByStudents.HFleg = '1') AND (UploadVideoByAppSubmitByStudents.Tech_Text IS NULL) ";
                 }
-                else if (Chk_Hw[0].HCheck.ToString().ToUpper() == "TRUE")
+                else if (Chk_Hw[0].HCheck.ToUpper() == "TRUE")
                 {
                     IUD.Query += "AND ((UploadVideoByAppSubmitByStudents.HFleg = '2') OR (UploadVideoByAppSubmitByStudents.Tech_Text IS NOT NULL)) ";
                 }
@@ -226,9 +226,9 @@ namespace RestService
                 {
                     try
                     {
-                        byte[] data = File.ReadAllBytes(@"C:\Solnora Com\eduindialogin\HomeworkCheckStudents/" + @dt.Rows[i]["StuRet_H_W_ID"].ToString() + ".jpg");
+                        byte[] data = File.ReadAllBytes(@"C:\Solnora Com\eduindialogin\HomeworkCheckStudents/" + dt.Rows[i]["StuRet_H_W_ID"].ToString() + ".jpg");
 
-                        P_Stu_HW.Check_Url = "http://login.school-portal.example/HomeworkCheckStudents/" + @dt.Rows[i]["StuRet_H_W_ID"].ToString() + ".jpg";
+                        P_Stu_HW.Check_Url = "http://login.school-portal.example/HomeworkCheckStudents/" + dt.Rows[i]["StuRet_H_W_ID"].ToString() + ".jpg";
                         P_Stu_HW.Check_BaseImage = Convert.ToBase64String(data);
                     }
                     catch (Exception)
@@ -259,9 +259,9 @@ namespace RestService
                     {
                         try
                         {
-                            byte[] _data = File.ReadAllBytes(@"C:\Solnora Com\eduindialogin\HomeworkCheckStudents/" + @dt.Rows[i]["StuRet_H_W_ID"].ToString() + "_R.jpg");
+                            byte[] _data = File.ReadAllBytes(@"C:\Solnora Com\eduindialogin\HomeworkCheckStudents/" + dt.Rows[i]["StuRet_H_W_ID"].ToString() + "_R.jpg");
 
-                            P_Stu_HW.Tech_Url = "http://login.school-portal.example/HomeworkCheckStudents/" + @dt.Rows[i]["StuRet_H_W_ID"].ToString() + "_R.jpg";
+                            P_Stu_HW.Tech_Url = "http://login.school-portal.example/HomeworkCheckStudents/" + dt.Rows[i]["StuRet_H_W_ID"].ToString() + "_R.jpg";
                             P_Stu_HW.Tech_BaseImage = Convert.ToBase64String(_data);
                         }
                         catch (Exception)
@@ -318,7 +318,7 @@ namespace RestService
                 }
                 if (!string.IsNullOrEmpty(PStu_HW.Check_BaseImage))
                 {
-                    Byte[] Image = Convert.FromBase64String(PStu_HW.Check_BaseImage.ToString().Replace('-', '+').Replace('_', '/'));
+                    Byte[] Image = Convert.FromBase64String(PStu_HW.Check_BaseImage.Replace('-', '+').Replace('_', '/'));
                     Flag = 2;
                     System.IO.File.WriteAllBytes(@"C:\Solnora Com\eduindialogin\HomeworkCheckStudents/" + Path.GetFileName(PStu_HW.Stu_HW_Id) + "_R.jpg", Image);
                     PStu_HW.Check_BaseImage = "True";
@@ -341,7 +341,7 @@ namespace RestService
             catch (Exception ex)
             {
                 SUCCESS.Status = "Faild";
-                SUCCESS.Message = ex.Message.ToString();
+                SUCCESS.Message = ex.Message;
             }
 
             return SUCCESS;
@@ -373,9 +373,9 @@ namespace RestService
                 {
                     if (dt.Rows[i]["HFleg"].ToString() == "2")
                     {
-                        byte[] data = File.ReadAllBytes(@"C:\Solnora Com\eduindialogin\HomeworkCheckStudents/" + @dt.Rows[i]["StuRet_H_W_ID"].ToString() + "_R.jpg");
+                        byte[] data = File.ReadAllBytes(@"C:\Solnora Com\eduindialogin\HomeworkCheckStudents/" + dt.Rows[i]["StuRet_H_W_ID"].ToString() + "_R.jpg");
                         P_Stu_HW.Check_BaseImage = Convert.ToBase64String(data).Replace('+', '-').Replace('/', '_');
-                        P_Stu_HW.Check_Url = "http://login.school-portal.example/HomeworkCheckStudents/" + @dt.Rows[i]["StuRet_H_W_ID"].ToString() + "_R.jpg";
+                        P_Stu_HW.Check_Url = "http://login.school-portal.example/HomeworkCheckStudents/" + dt.Rows[i]["StuRet_H_W_ID"].ToString() + "_R.jpg";
                     }
                     else
                     {
@@ -408,12 +408,12 @@ namespace RestService
             if (H_W_ID.Contains("V"))
             {
                 StrSql = "SELECT 'V' + CAST(VH_W_ID AS varchar) AS H_W_ID, SchoolId, ClassID, Section, Subject, VHWDate AS HWDate, NULL AS BaseImage, UPPER(REPLACE(FileEXT, '.', '')) AS Type, Title AS Text, FileName AS Url, Hyperlink As LinkUrl FROM  UploadVideoByApp WHERE (VH_W_ID = @H_W_ID)";
-                IdValue = H_W_ID.ToString().Replace("V", "");
+                IdValue = H_W_ID.Replace("V", "");
             }
             else if (H_W_ID.Contains("L"))
             {
                 StrSql = "SELECT 'L' + CAST(Live_ID AS varchar) AS H_W_ID, SchoolId, ClassID, Section, Subject, Live_Class_Date AS HWDate, NULL AS BaseImage, 'Live Class' AS Type, Title AS Text, '' AS Url, Stram_Url As LinkUrl FROM  OnlineLiveStream WHERE (Live_ID = @H_W_ID)";
-                IdValue = H_W_ID.ToString().Replace("L", "");
+                IdValue = H_W_ID.Replace("L", "");
             }
             else
             {
@@ -445,9 +445,9 @@ namespace RestService
                     {
                         try
                         {
-                            byte[] data = File.ReadAllBytes(@"C:\Solnora Com\eduindialogin\Homework/" + @dt.Rows[i]["H_W_ID"].ToString() + ".jpg");
+                            byte[] data = File.ReadAllBytes(@"C:\Solnora Com\eduindialogin\Homework/" + dt.Rows[i]["H_W_ID"].ToString() + ".jpg");
 
-                            sendAssignmentData.Url = "http://login.school-portal.example/Homework/" + @dt.Rows[i]["H_W_ID"].ToString() + ".jpg";
+                            sendAssignmentData.Url = "http://login.school-portal.example/Homework/" + dt.Rows[i]["H_W_ID"].ToString() + ".jpg";
                             sendAssignmentData.BaseImage = Convert.ToBase64String(data);
                             sendAssignmentData.BaseImage = sendAssignmentData.BaseImage.Replace('+', '-').Replace('/', '_');
                         }

@@ -296,7 +296,7 @@ namespace RestService
             List<A_Notification> Students = new List<A_Notification>();
             string Query = "SELECT Student.Contact_No,Student.StudentId, 'False' AS IsPresent, Student.Student_name,  Student.ScholarNo, Student.DateOfAdmission, Student.Roll_No, Student.DOB, Student.MCSID, Student.Section, MasterClass.Class_Name AS ClassName, tbl_college.Clg_Name FROM  MasterClass INNER JOIN Master_Class_Stream ON MasterClass.Class_Code = Master_Class_Stream.Class_Code INNER JOIN  MasterStream ON Master_Class_Stream.Stre_Code = MasterStream.Stre_Code INNER JOIN Student INNER JOIN tbl_college ON Student.ClgId = tbl_college.ClgId ON Master_Class_Stream.Class_Stre_Code = Student.MCSID ";
 
-            if (ClassID.ToString() != "0")
+            if (ClassID != "0")
             {
                 if (Query.Contains("where"))
                 {
@@ -307,7 +307,7 @@ namespace RestService
                     Query = Query + "where Student.MCSID ='" + EscapeSqlLiteral(ClassID) + "' ";
                 }
             }
-            if (Section.ToString() != "0")
+            if (Section != "0")
             {
                 if (Query.Contains("where"))
                 {
@@ -424,7 +424,7 @@ namespace RestService
             catch (Exception ex)
             {
                 sus.Status = "Faild";
-                sus.Message = ex.Message.ToString();
+                sus.Message = ex.Message;
                 sus.Id = "";
             }
 
@@ -632,7 +632,7 @@ namespace RestService
             catch (Exception ex)
             {
                 suc.Status = "Faild";
-                suc.Message = ex.Message.ToString();
+                suc.Message = ex.Message;
             }
 
             if (Result != 0)
@@ -686,7 +686,7 @@ namespace RestService
             catch (Exception ex)
             {
                 suc.Status = "Faild";
-                suc.Message = ex.Message.ToString();
+                suc.Message = ex.Message;
             }
 
             if (Result != 0)

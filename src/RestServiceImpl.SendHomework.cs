@@ -77,7 +77,7 @@ namespace RestService
             {
                 DataTable dt = new DataTable();
                 int r = 0;
-                if (imageData.Section.ToString() == "0" && !imageData.Section.ToString().Contains("::") && !imageData.ClassID.ToString().Contains("::"))
+                if (imageData.Section == "0" && !imageData.Section.Contains("::") && !imageData.ClassID.Contains("::"))
                 {
                     IUD.Query = "SELECT DISTINCT Section.SectionName, Section.SectionID FROM tbl_college INNER JOIN Student ON tbl_college.ClgId = Student.ClgId INNER JOIN  Section ON Student.MCSID = Section.MCSID AND Student.Section = Section.SectionID WHERE (tbl_college.Clg_Code = @SchoolId) AND (Student.MCSID = @ClassID)";
                     DataTable dtSec = IUD.FetchToDataBase(new SqlParameter("@SchoolId", imageData.SchoolId), new SqlParameter("@ClassID", imageData.ClassID));
@@ -88,27 +88,27 @@ namespace RestService
                     }
 
                 }
-                else if (imageData.Section.ToString().Contains("::") && !imageData.ClassID.ToString().Contains("::"))
+                else if (imageData.Section.Contains("::") && !imageData.ClassID.Contains("::"))
                 {
-                    String[] SectionNo = imageData.Section.ToString().Replace("::", ":").Split(':');
+                    String[] SectionNo = imageData.Section.Replace("::", ":").Split(':');
                     for (int i = 0; i < SectionNo.Length; i++)
                     {
                         IUD.Query = HomeworkInsert;
-                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, SectionNo[i].ToString(), imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, Visible));
+                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, SectionNo[i], imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, Visible));
                     }
                 }
-                else if (imageData.ClassID.ToString().Contains("::"))
+                else if (imageData.ClassID.Contains("::"))
                 {
                     String[] ClassID = imageData.ClassID.Replace("::", ",").Split(',');
                     for (int i = 0; i < ClassID.Length; i++)
                     {
                         if (i == 0)
                         {
-                            imageData.ClassID = "'" + ClassID[i].ToString() + "'";
+                            imageData.ClassID = "'" + ClassID[i] + "'";
                         }
                         else
                         {
-                            imageData.ClassID = imageData.ClassID + ",'" + ClassID[i].ToString() + "'";
+                            imageData.ClassID = imageData.ClassID + ",'" + ClassID[i] + "'";
                         }
                     }
 
@@ -119,11 +119,11 @@ namespace RestService
                     {
                         if (i == 0)
                         {
-                            imageData.Section = SectionNo[i].ToString();
+                            imageData.Section = SectionNo[i];
                         }
                         else
                         {
-                            imageData.Section = imageData.Section + "," + SectionNo[i].ToString();
+                            imageData.Section = imageData.Section + "," + SectionNo[i];
                         }
                     }
 
@@ -182,7 +182,7 @@ namespace RestService
             catch (Exception ie)
             {
                 sucessfully.Status = "Faild";
-                sucessfully.Message = ie.Message.ToString();
+                sucessfully.Message = ie.Message;
                 sucessfully.Id = "";
             }
             return sucessfully;
@@ -239,7 +239,7 @@ namespace RestService
             {
                 DataTable dt = new DataTable();
                 int r = 0;
-                if (imageData.Section.ToString() == "0")
+                if (imageData.Section == "0")
                 {
                     IUD.Query = "SELECT DISTINCT Section.SectionName, Section.SectionID FROM tbl_college INNER JOIN Student ON tbl_college.ClgId = Student.ClgId INNER JOIN  Section ON Student.MCSID = Section.MCSID AND Student.Section = Section.SectionID WHERE (tbl_college.Clg_Code = @SchoolId) AND (Student.MCSID = @ClassID)";
                     DataTable dtSec = IUD.FetchToDataBase(new SqlParameter("@SchoolId", imageData.SchoolId), new SqlParameter("@ClassID", imageData.ClassID));
@@ -250,13 +250,13 @@ namespace RestService
                     }
 
                 }
-                else if (imageData.Section.ToString().Contains("::") && !imageData.ClassID.ToString().Contains("::"))
+                else if (imageData.Section.Contains("::") && !imageData.ClassID.Contains("::"))
                 {
-                    String[] SectionNo = imageData.Section.ToString().Replace("::", ":").Split(':');
+                    String[] SectionNo = imageData.Section.Replace("::", ":").Split(':');
                     for (int i = 0; i < SectionNo.Length; i++)
                     {
                         IUD.Query = HomeworkInsert;
-                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, SectionNo[i].ToString(), imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, Visible));
+                        r = IUD.Insert(HomeworkValues(imageData, imageData.ClassID, SectionNo[i], imageData.Subject, USER_ID, PASSWORD, version, PHONE_NO, User_Agent, Visible));
                     }
                 }
                 else
@@ -291,7 +291,7 @@ namespace RestService
             catch (Exception ie)
             {
                 sucessfully.Status = "Faild";
-                sucessfully.Message = ie.Message.ToString();
+                sucessfully.Message = ie.Message;
                 sucessfully.Id = "";
             }
             return sucessfully;
@@ -455,7 +455,7 @@ namespace RestService
             catch (Exception ie)
             {
                 sucessfully.Status = "Faild";
-                sucessfully.Message = ie.Message.ToString();
+                sucessfully.Message = ie.Message;
                 sucessfully.Id = "";
             }
             return sucessfully;

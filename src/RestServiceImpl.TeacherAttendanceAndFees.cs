@@ -43,7 +43,7 @@ namespace RestService
                             INNER JOIN department ON employee.Department=Department.DepartmentID
                             where tbl_college.ClgId = '" + EscapeSqlLiteral(SchoolId) + "'";
 
-            if (DepartmentID.ToString() != "" && DepartmentID.ToString() != "0")
+            if (DepartmentID != "" && DepartmentID != "0")
             {
                 if (qry.Contains("where") == true)
                 {
@@ -220,7 +220,7 @@ namespace RestService
             catch (Exception ex)
             {
                 rs.Status = "Faild";
-                rs.Message = ex.Message.ToString();
+                rs.Message = ex.Message;
                 rs.Id = "";
             }
             return rs;

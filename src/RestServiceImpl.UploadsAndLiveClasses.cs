@@ -204,7 +204,7 @@ namespace RestService
 
                 try
                 {
-                    if (StudentWiseLiveStream.Section.ToString() == "0" && !StudentWiseLiveStream.Section.ToString().Contains("::") && !StudentWiseLiveStream.ClassID.ToString().Contains("::"))
+                    if (StudentWiseLiveStream.Section == "0" && !StudentWiseLiveStream.Section.Contains("::") && !StudentWiseLiveStream.ClassID.Contains("::"))
                     {
                         IUD.Query = "SELECT DISTINCT Section.SectionName, Section.SectionID " +
                                     "FROM tbl_college INNER JOIN Student ON tbl_college.ClgId = Student.ClgId INNER JOIN  Section ON Student.MCSID = Section.MCSID AND Student.Section = Section.SectionID " +
@@ -220,42 +220,42 @@ namespace RestService
                             IUD.Insert();
                         }
                     }
-                    else if (StudentWiseLiveStream.Section.ToString().Contains("::") && !StudentWiseLiveStream.ClassID.ToString().Contains("::"))
+                    else if (StudentWiseLiveStream.Section.Contains("::") && !StudentWiseLiveStream.ClassID.Contains("::"))
                     {
-                        string[] x = StudentWiseLiveStream.Section.ToString().Replace("::", ":").Split(':');
-                        for (int k = 0; k < x.Length; k++)
+                        string[] SplitSection = StudentWiseLiveStream.Section.Replace("::", ":").Split(':');
+                        for (int k = 0; k < SplitSection.Length; k++)
                         {
                             IUD.Query = "INSERT INTO OnlineLiveStream (SchoolId, ClassID, Section, Subject, Live_Class_Date, Title, Stram_Url, StaffID, StartTime, EndTime,VERSION,USER_ID,PHONE_NO,PASSWORD,User_Agent) " +
-                            "VALUES ('" + EscapeSqlLiteral(StudentWiseLiveStream.SchoolId) + "','" + EscapeSqlLiteral(StudentWiseLiveStream.ClassID) + "','" + EscapeSqlLiteral(x[k].ToString()) + "','" + EscapeSqlLiteral(StudentWiseLiveStream.Subject) + "','" + Convert.ToDateTime(StudentWiseLiveStream.HWDate).ToString("dd-MMM-yyyy") + "'," +
+                            "VALUES ('" + EscapeSqlLiteral(StudentWiseLiveStream.SchoolId) + "','" + EscapeSqlLiteral(StudentWiseLiveStream.ClassID) + "','" + EscapeSqlLiteral(SplitSection[k]) + "','" + EscapeSqlLiteral(StudentWiseLiveStream.Subject) + "','" + Convert.ToDateTime(StudentWiseLiveStream.HWDate).ToString("dd-MMM-yyyy") + "'," +
                              "'" + EscapeSqlLiteral(StudentWiseLiveStream.Text) + "','" + EscapeSqlLiteral(StudentWiseLiveStream.Hyperlink) + "','" + EscapeSqlLiteral(StudentWiseLiveStream.StaffID) + "','" + EscapeSqlLiteral(StudentWiseLiveStream.StartTime) + "','" + EscapeSqlLiteral(StudentWiseLiveStream.EndTime) + "','" + VERSION + "','" + USER_ID + "','" + PHONE_NO + "','" + PASSWORD + "','" + User_Agent + "')";
                             IUD.Insert();
                         }
                     }
-                    else if (StudentWiseLiveStream.ClassID.ToString().Contains("::"))
+                    else if (StudentWiseLiveStream.ClassID.Contains("::"))
                     {
-                        string[] y = StudentWiseLiveStream.ClassID.ToString().Replace("::", ",").Split(',');
-                        for (int k = 0; k < y.Length; k++)
+                        string[] SplitClass = StudentWiseLiveStream.ClassID.Replace("::", ",").Split(',');
+                        for (int k = 0; k < SplitClass.Length; k++)
                         {
                             if (k == 0)
                             {
-                                StudentWiseLiveStream.ClassID = "'" + EscapeSqlLiteral(y[k].ToString()) + "'";
+                                StudentWiseLiveStream.ClassID = "'" + EscapeSqlLiteral(SplitClass[k]) + "'";
                             }
                             else
                             {
-                                StudentWiseLiveStream.ClassID = StudentWiseLiveStream.ClassID + ",'" + EscapeSqlLiteral(y[k].ToString()) + "'";
+                                StudentWiseLiveStream.ClassID = StudentWiseLiveStream.ClassID + ",'" + EscapeSqlLiteral(SplitClass[k]) + "'";
                             }
                         }
 
-                        string[] z = StudentWiseLiveStream.Section.ToString().Replace("::", ",").Split(',');
-                        for (int k = 0; k < z.Length; k++)
+                        string[] SplitSection = StudentWiseLiveStream.Section.Replace("::", ",").Split(',');
+                        for (int k = 0; k < SplitSection.Length; k++)
                         {
                             if (k == 0)
                             {
-                                StudentWiseLiveStream.Section = "'" + EscapeSqlLiteral(z[k].ToString()) + "'";
+                                StudentWiseLiveStream.Section = "'" + EscapeSqlLiteral(SplitSection[k]) + "'";
                             }
                             else
                             {
-                                StudentWiseLiveStream.Section = StudentWiseLiveStream.Section + ",'" + EscapeSqlLiteral(z[k].ToString()) + "'";
+                                StudentWiseLiveStream.Section = StudentWiseLiveStream.Section + ",'" + EscapeSqlLiteral(SplitSection[k]) + "'";
                             }
                         }
                         IUD.Query = "SELECT DISTINCT Student.MCSID, Section.SectionID, SubjectInfo.SubjectId, SubjectInfo.Sub_Code FROM MasterClass INNER JOIN\r\n                         Master_Class_Stream ON MasterClass.Class_Code = Master_Class_Stream.Class_Code INNER JOIN\r\n                         MasterStream ON Master_Class_Stream.Stre_Code = MasterStream.Stre_Code INNER JOIN\r\n                         tbl_college INNER JOIN\r\n                         Student ON tbl_college.ClgId = Student.ClgId INNER JOIN\r\n                         Section ON Student.MCSID = Section.MCSID AND Student.Section = Section.SectionID ON Master_Class_Stream.Class_Stre_Code = Student.MCSID INNER JOIN\r\n                         SubjectInfo ON Student.MCSID = SubjectInfo.MCSID AND Student.ClgId = SubjectInfo.ClgId\r\n" +
@@ -291,14 +291,14 @@ namespace RestService
                 catch(Exception ex)
                 {
                     msg.Status = "Faild";
-                    msg.Message = ex.Message.ToString();
+                    msg.Message = ex.Message;
                     return msg;
                 }
             }
             catch(Exception ex)
             {
                 msg.Status = "Faild";
-                msg.Message = ex.Message.ToString();
+                msg.Message = ex.Message;
                 return msg;
             }
         }
