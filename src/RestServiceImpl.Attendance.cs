@@ -40,7 +40,7 @@ UriTemplate = "GetASSIGNMENTDATA_AllSubject/SchoolId={SchoolId},StudentId={Stude
             }
 
             DataTable dt = new DataTable();
-            List<A_SENDASSIGNMENTDATAALLSUBJECT> o = new List<A_SENDASSIGNMENTDATAALLSUBJECT>();
+            List<A_SENDASSIGNMENTDATAALLSUBJECT> HomeworkList = new List<A_SENDASSIGNMENTDATAALLSUBJECT>();
 
             SqlDataAdapter da = new SqlDataAdapter("SELECT   Distinct     HomeWork_Class_DateWise.H_W_ID, HomeWork_Class_DateWise.SchoolId, HomeWork_Class_DateWise.ClassID, HomeWork_Class_DateWise.Subject, HomeWork_Class_DateWise.Section, \r\n                         HomeWork_Class_DateWise.Type, HomeWork_Class_DateWise.Text, HomeWork_Class_DateWise.BaseImage, HomeWork_Class_DateWise.HWDate, HomeWork_Class_DateWise.RectimeStam, \r\n                         Student.StudentId, tbl_college.ClgId, SubjectInfo.Sub_Code, SubjectInfo.SubjectName,HomeWorkSbmitStudentsWise.StuRet_H_W_ID, \r\n                         CASE WHEN Isnull(HomeWorkSbmitStudentsWise.StuRet_H_W_ID, 0) > 0 THEN CASE WHEN (HomeWorkSbmitStudentsWise.Tech_Text IS NULL) AND (HomeWorkSbmitStudentsWise.HFleg = '1') THEN 'Submitted' ELSE 'Checked' END ELSE 'Incomplete' END AS Status\r\nFROM            HomeWork_Class_DateWise INNER JOIN\r\n                         Student ON HomeWork_Class_DateWise.ClassID = Student.MCSID AND HomeWork_Class_DateWise.Section = Student.Section INNER JOIN\r\n                         tbl_college ON HomeWork_Class_DateWise.SchoolId = tbl_college.Clg_Code INNER JOIN\r\n                         SubjectInfo ON HomeWork_Class_DateWise.Subject = SubjectInfo.SubjectId AND HomeWork_Class_DateWise.ClassID = SubjectInfo.MCSID AND tbl_college.ClgId = SubjectInfo.ClgId LEFT OUTER JOIN\r\n                         HomeWorkSbmitStudentsWise ON HomeWork_Class_DateWise.H_W_ID = HomeWorkSbmitStudentsWise.H_W_ID AND Student.StudentId = HomeWorkSbmitStudentsWise.StudentId Where (HomeWork_Class_DateWise.SchoolId=@SchoolId OR tbl_college.ClgId=@SchoolId) AND (Student.StudentId=@StudentId) AND (HomeWork_Class_DateWise.HWDate=@Date) AND (HomeWork_Class_DateWise.Visible = 1) ORDER BY SubjectInfo.SubjectName,HomeWork_Class_DateWise.H_W_ID", con);
             da.SelectCommand.Parameters.AddWithValue("@SchoolId", SchoolId ?? "");
@@ -90,8 +90,8 @@ UriTemplate = "GetASSIGNMENTDATA_AllSubject/SchoolId={SchoolId},StudentId={Stude
                 {
                     if (Part == 1)
                     {
-                        o[i - 1].SubjectName = o[i - 1].SubjectName + " PART-" + Part.ToString();
-                        SubjectUpdate = SubjectUpdate + "UPDATE HomeWork_Class_DateWise SET Remark = '" + o[i - 1].SubjectName + "' WHERE (H_W_ID = " + o[i - 1].H_W_ID + "); ";
+                        HomeworkList[i - 1].SubjectName = HomeworkList[i - 1].SubjectName + " PART-" + Part.ToString();
+                        SubjectUpdate = SubjectUpdate + "UPDATE HomeWork_Class_DateWise SET Remark = '" + HomeworkList[i - 1].SubjectName + "' WHERE (H_W_ID = " + HomeworkList[i - 1].H_W_ID + "); ";
                     }
                     p.SubjectName = dt.Rows[i]["SubjectName"].ToString().Trim() + "  PART-" + (Part + 1).ToString();
                     Part = Part + 1;
@@ -105,7 +105,7 @@ UriTemplate = "GetASSIGNMENTDATA_AllSubject/SchoolId={SchoolId},StudentId={Stude
 
                 SubNm = dt.Rows[i]["SubjectName"].ToString().Trim();
 
-                o.Add(p);
+                HomeworkList.Add(p);
 
             }
 
@@ -129,7 +129,7 @@ UriTemplate = "GetASSIGNMENTDATA_AllSubject/SchoolId={SchoolId},StudentId={Stude
                
 
 
-                o.Add(p);
+                HomeworkList.Add(p);
 
             }
 
@@ -140,7 +140,7 @@ UriTemplate = "GetASSIGNMENTDATA_AllSubject/SchoolId={SchoolId},StudentId={Stude
             }
 
 
-            return o.ToArray();
+            return HomeworkList.ToArray();
         }
 
         [WebInvoke(Method = "GET", ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare,

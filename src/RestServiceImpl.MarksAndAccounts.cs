@@ -15,7 +15,6 @@ namespace RestService
         SqlConnection con = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["conWellato"].ToString());
         InsertUpdateDelete IUD
             = new InsertUpdateDelete();
-        System.Data.DataTable dtfee = new System.Data.DataTable();
 
         private static bool IsPlainToken(string value)
         {
