@@ -37,7 +37,13 @@ public class Common
         cmd.Parameters.AddWithValue("@val", NewNo);
         cmd.Parameters.AddWithValue("@RecTimeStamp", DateTime.Now);
         con.Open();
-        cmd.ExecuteNonQuery();
-        con.Close();
+        try
+        {
+            cmd.ExecuteNonQuery();
+        }
+        finally
+        {
+            con.Close();
+        }
     }
 }

@@ -85,8 +85,14 @@ public class InsertUpdateDelete
             SqlCommand cmd = new SqlCommand(Query, con);
             AddParameters(cmd, parameters);
             con.Open();
-            cmd.ExecuteNonQuery();
-			con.Close();
+            try
+            {
+                cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                con.Close();
+            }
 		}
        
         // Adds the parameters to the command; a null value stands for the empty text that concatenating it gave.
@@ -132,7 +138,7 @@ public class InsertUpdateDelete
         {
             if (!IsColumnSuffix(RTYPE))
             {
-                return a.ToString();
+                return "0";
             }
             try
             {
@@ -199,7 +205,10 @@ public class InsertUpdateDelete
             catch (Exception)
             {
                 a = 0;
-                trans.Rollback();
+                if (trans != null && trans.Connection != null)
+                {
+                    trans.Rollback();
+                }
                 con.Close();
             }
             return a.ToString();
@@ -208,7 +217,7 @@ public class InsertUpdateDelete
         {
             if (!IsColumnSuffix(RTYPE))
             {
-                return a.ToString();
+                return "0";
             }
             try
             {
@@ -252,7 +261,10 @@ public class InsertUpdateDelete
             catch
             {
                 a = 0;
-                trans.Rollback();
+                if (trans != null && trans.Connection != null)
+                {
+                    trans.Rollback();
+                }
                 con.Close();
             }
             return a.ToString();
@@ -308,6 +320,7 @@ public class InsertUpdateDelete
                     }
                     catch
                     {
+                        con.Close();
                     }
                 }
 
@@ -345,7 +358,10 @@ public class InsertUpdateDelete
             catch (Exception)
             {
                 a = 0;
-                trans.Rollback();
+                if (trans != null && trans.Connection != null)
+                {
+                    trans.Rollback();
+                }
                 con.Close();
             }
             return a.ToString();
@@ -384,7 +400,10 @@ public class InsertUpdateDelete
             catch (Exception)
             {
                 a = 0;
-                trans.Rollback();
+                if (trans != null && trans.Connection != null)
+                {
+                    trans.Rollback();
+                }
                 con.Close();
             }
             return a.ToString();
@@ -424,7 +443,10 @@ public class InsertUpdateDelete
             catch
             {
                 a = 0;
-                trans.Rollback();
+                if (trans != null && trans.Connection != null)
+                {
+                    trans.Rollback();
+                }
                 con.Close();
             }
             return a.ToString();
@@ -463,7 +485,10 @@ public class InsertUpdateDelete
             catch (Exception)
             {
                 a = 0;
-                trans.Rollback();
+                if (trans != null && trans.Connection != null)
+                {
+                    trans.Rollback();
+                }
                 con.Close();
             }
             return a.ToString();
@@ -496,7 +521,10 @@ public class InsertUpdateDelete
             catch
             {
                 a = 0;
-                trans.Rollback();
+                if (trans != null && trans.Connection != null)
+                {
+                    trans.Rollback();
+                }
                 con.Close();
             }
             return a.ToString();

@@ -179,7 +179,7 @@ namespace RestService
         {
             HttpRequestMessageProperty httpRequest = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
             int headersCount = httpRequest.Headers.Count;
-            int contentLength = Int32.Parse(httpRequest.Headers["Content-Length"]);
+            int contentLength = Int32.Parse(httpRequest.Headers["Content-Length"] ?? "0");
             Success suc = new Success();
 
             int Saved = 0;
@@ -606,7 +606,7 @@ namespace RestService
         {
             HttpRequestMessageProperty httpRequest = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
             int headersCount = httpRequest.Headers.Count;
-            int contentLength = Int32.Parse(httpRequest.Headers["Content-Length"]);
+            int contentLength = Int32.Parse(httpRequest.Headers["Content-Length"] ?? "0");
 
             Success suc = new Success();
 
@@ -660,7 +660,7 @@ namespace RestService
         {
             HttpRequestMessageProperty httpRequest = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
             int headersCount = httpRequest.Headers.Count;
-            int contentLength = Int32.Parse(httpRequest.Headers["Content-Length"]);
+            int contentLength = Int32.Parse(httpRequest.Headers["Content-Length"] ?? "0");
 
             Success suc = new Success();
 
