@@ -194,7 +194,7 @@ namespace RestService
         {
             HttpRequestMessageProperty request = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
             var len = request.Headers.Count;
-            var contentLength = int.Parse(request.Headers["Content-Length"]);
+            var contentLength = int.Parse(request.Headers["Content-Length"] ?? "0");
             Sucessfully reply = new Sucessfully();
             try
             {
@@ -221,9 +221,10 @@ namespace RestService
                     reply.Message = "Invalid Uname";
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                reply.Message = "Invalid Uname";
+                reply.Status = "Faild";
+                reply.Message = ex.Message;
             }
             return reply;
         }
@@ -240,8 +241,14 @@ namespace RestService
             List<A_Alerts> Alerts = new List<A_Alerts>();
             SqlDataAdapter SDA = new SqlDataAdapter("SELECT * FROM Alerts Where AssignedTo = '" + EscapeSqlLiteral(UserID) + "' Order By AutoId", con);
             con.Open();
-            SDA.Fill(DT);
-            con.Close();
+            try
+            {
+                SDA.Fill(DT);
+            }
+            finally
+            {
+                con.Close();
+            }
             for (int i = 0; i < DT.Rows.Count; i++)
             {
                 A_Alerts alerts = new A_Alerts();
@@ -268,7 +275,7 @@ namespace RestService
         {
             HttpRequestMessageProperty request = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
             var len = request.Headers.Count;
-            var contentLength = int.Parse(request.Headers["Content-Length"]);
+            var contentLength = int.Parse(request.Headers["Content-Length"] ?? "0");
             Sucessfully reply = new Sucessfully();
             try
             {
@@ -286,9 +293,10 @@ namespace RestService
                     reply.Id = "";
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                reply.Message = "Invalid Uname";
+                reply.Status = "Faild";
+                reply.Message = ex.Message;
             }
             return reply;
         }

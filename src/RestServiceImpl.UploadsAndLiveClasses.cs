@@ -64,8 +64,14 @@ namespace RestService
             query = query + " ORDER BY SubjectInfo.SubjectName,HomeWork_Class_DateWise.H_W_ID ";
             SqlDataAdapter da = new SqlDataAdapter(query, con);
             con.Open();
-            da.Fill(dt);
-            con.Close();
+            try
+            {
+                da.Fill(dt);
+            }
+            finally
+            {
+                con.Close();
+            }
 
             string SubjectName = "";
             int i=1;
@@ -188,7 +194,7 @@ namespace RestService
                 System.ServiceModel.Channels.HttpRequestMessageProperty httpRequest = OperationContext.Current.IncomingMessageProperties[System.ServiceModel.Channels.HttpRequestMessageProperty.Name] as System.ServiceModel.Channels.HttpRequestMessageProperty;
 
                 int count = httpRequest.Headers.Count;
-                int size = int.Parse(httpRequest.Headers["Content-Length"]);
+                int size = int.Parse(httpRequest.Headers["Content-Length"] ?? "0");
 
                 if (StudentWiseLiveStream.SchoolId.Length == 10)
                 {
@@ -412,6 +418,7 @@ namespace RestService
                     NewImage = System.Drawing.Image.FromStream(ms);
                     // The image reads from its stream: copy it before the stream is closed.
                     bmpInput = new Bitmap(NewImage);
+                    NewImage.Dispose();
                 }
 
                 ImageCodecInfo CodecInfo = GetEncoder(ImageFormat.Jpeg);
@@ -421,6 +428,7 @@ namespace RestService
                 NewEncoderParameters.Param[0] = NewEncoderParameter;
 
                 bmpInput.Save(ImagePathWithImageName, CodecInfo, NewEncoderParameters);
+                bmpInput.Dispose();
 
                 return true;
             }
