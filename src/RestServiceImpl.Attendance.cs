@@ -48,8 +48,14 @@ UriTemplate = "GetASSIGNMENTDATA_AllSubject/SchoolId={SchoolId},StudentId={Stude
             da.SelectCommand.Parameters.AddWithValue("@Date", Date ?? "");
 
             con.Open();
-            da.Fill(dt);
-            con.Close();
+            try
+            {
+                da.Fill(dt);
+            }
+            finally
+            {
+                con.Close();
+            }
             string SubNm = "";
             int Part = 1;
 
@@ -323,7 +329,7 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
             int Saved = 0;
             var httpRequest = (HttpRequestMessageProperty)OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name];
             int headersCount = httpRequest.Headers.Count;
-            int contentLength = int.Parse(httpRequest.Headers["Content-Length"]);
+            int contentLength = int.Parse(httpRequest.Headers["Content-Length"] ?? "0");
             Sucessfully S = new Sucessfully();
             try
             {
@@ -436,6 +442,11 @@ UriTemplate = "GetAttendance/SchoolId={SchoolId},LoginId={LoginId},LoginRole={Lo
                                                     else if (Attendance.SMSTo.ToUpper() == "BOTH")
                                                     {
                                                         SMS sms = new SMS(strurl);
+                                                    }
+                                                    else
+                                                    {
+                                                        // No SMS goes to this student: none is logged as sent.
+                                                        continue;
                                                     }
                                                     IUD.Query = "INSERT INTO SmsSend (Type, MobileNo, Message, Status, clgid) " +
                                                                       "VALUES ('AttendanceSendSMS',@MobileNo,@Message,'Send',@clgid)";

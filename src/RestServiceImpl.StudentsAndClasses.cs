@@ -106,12 +106,17 @@ FROM            Hostelers INNER JOIN
                         int newWidth = (int)(image.Width * scale);
                         int newHeight = (int)(image.Height * scale);
                         Bitmap newImage = new Bitmap(newWidth, newHeight);
-                        Graphics.FromImage(newImage)
-                               .DrawImage(image, 0, 0, newWidth, newHeight);
+                        using (Graphics graphics = Graphics.FromImage(newImage))
+                        {
+                            graphics.DrawImage(image, 0, 0, newWidth, newHeight);
+                        }
                         Bitmap _bitmap = new Bitmap(newImage);
 
                         ImageConverter _imageConverter = new ImageConverter();
                         imageBytes = (byte[])_imageConverter.ConvertTo(_bitmap, typeof(byte[]));
+                        _bitmap.Dispose();
+                        newImage.Dispose();
+                        image.Dispose();
 
                         string data = Convert.ToBase64String(imageBytes, 0, imageBytes.Length);
                         a.Photo = data;
@@ -195,7 +200,7 @@ FROM            Hostelers INNER JOIN
             HttpRequestMessageProperty httpRequest = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
 
             int cnt = httpRequest.Headers.Count;
-            int cntlength = Int32.Parse(httpRequest.Headers["Content-Length"]);
+            int cntlength = Int32.Parse(httpRequest.Headers["Content-Length"] ?? "0");
             Success s = new Success();
 
             IUD.Query = "SELECT AttendanceID FROM Attendance WHERE (StudentId = @StudentId) AND (Date = '" + DateTime.Now.ToString("dd-MMM-yyyy") + "')";
@@ -217,6 +222,11 @@ FROM            Hostelers INNER JOIN
                     IUD.Insert();
                     s.Status = "Success";
                     s.Message = "Attendace Update Successfully";
+                }
+                else
+                {
+                    s.Status = "Faild";
+                    s.Message = "Attendance Not Saved!";
                 }
             }
             return s;

@@ -158,7 +158,7 @@ namespace RestService
             int Saved = 0;
             HttpRequestMessageProperty httpRequest = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
             int headersCount = httpRequest.Headers.Count;
-            int contentLength = int.Parse(httpRequest.Headers["Content-Length"]);
+            int contentLength = int.Parse(httpRequest.Headers["Content-Length"] ?? "0");
             Sucessfully rs = new Sucessfully();
             try
             {
