@@ -20,7 +20,7 @@ namespace RestService
         {
             var requestProperty = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
             int headerCount = requestProperty.Headers.Count;
-            int contentLength = int.Parse(requestProperty.Headers["Content-Length"]);
+            int contentLength = int.Parse(requestProperty.Headers["Content-Length"] ?? "0");
 
             List<C_Student_HomeWork> Stu_HW = new List<C_Student_HomeWork>();
 
@@ -174,7 +174,7 @@ namespace RestService
             }
             catch (Exception)
             {
-
+                throw;
             }
 
 
@@ -303,7 +303,7 @@ namespace RestService
         {
             var requestProperty = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
             int headerCount = requestProperty.Headers.Count;
-            int contentLength = int.Parse(requestProperty.Headers["Content-Length"]);
+            int contentLength = int.Parse(requestProperty.Headers["Content-Length"] ?? "0");
 
             Success SUCCESS = new Success();
 
@@ -424,8 +424,14 @@ namespace RestService
             SqlDataAdapter da = new SqlDataAdapter(StrSql, con);
             da.SelectCommand.Parameters.AddWithValue("@H_W_ID", IdValue);
             con.Open();
-            da.Fill(dt);
-            con.Close();
+            try
+            {
+                da.Fill(dt);
+            }
+            finally
+            {
+                con.Close();
+            }
 
             for (int i = 0; i < dt.Rows.Count; i++)
             {

@@ -70,7 +70,7 @@ namespace RestService
 
             HttpRequestMessageProperty requestProps = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
             int headerCount = requestProps.Headers.Count;
-            int ContentLength = int.Parse(requestProps.Headers["Content-Length"]);
+            int ContentLength = int.Parse(requestProps.Headers["Content-Length"] ?? "0");
 
             Sucessfully sucessfully = new Sucessfully();
             try
@@ -158,7 +158,8 @@ namespace RestService
                 if (r != 0)
                 {
                     ImageResize();
-                    SqlDataAdapter ada = new SqlDataAdapter(@"SELECT TOP (1) H_W_ID, SchoolId, ClassID, Subject, Type, Text, BaseImage, HWDate, RectimeStam FROM HomeWork_Class_DateWise ORDER BY H_W_ID DESC", con);
+                    SqlDataAdapter ada = new SqlDataAdapter(@"SELECT TOP (1) H_W_ID, SchoolId, ClassID, Subject, Type, Text, BaseImage, HWDate, RectimeStam FROM HomeWork_Class_DateWise WHERE USER_ID = @USER_ID ORDER BY H_W_ID DESC", con);
+                    ada.SelectCommand.Parameters.AddWithValue("@USER_ID", USER_ID ?? "");
                     con.Open();
                     ada.Fill(dt);
                     con.Close();
@@ -232,7 +233,7 @@ namespace RestService
 
             HttpRequestMessageProperty requestProps = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
             int headerCount = requestProps.Headers.Count;
-            int ContentLength = int.Parse(requestProps.Headers["Content-Length"]);
+            int ContentLength = int.Parse(requestProps.Headers["Content-Length"] ?? "0");
 
             Sucessfully sucessfully = new Sucessfully();
             try
@@ -267,7 +268,8 @@ namespace RestService
                 if (r != 0)
                 {
                     ImageResize();
-                    SqlDataAdapter ada = new SqlDataAdapter(@"SELECT TOP (1) H_W_ID, SchoolId, ClassID, Subject, Type, Text, BaseImage, HWDate, RectimeStam FROM HomeWork_Class_DateWise ORDER BY H_W_ID DESC", con);
+                    SqlDataAdapter ada = new SqlDataAdapter(@"SELECT TOP (1) H_W_ID, SchoolId, ClassID, Subject, Type, Text, BaseImage, HWDate, RectimeStam FROM HomeWork_Class_DateWise WHERE USER_ID = @USER_ID ORDER BY H_W_ID DESC", con);
+                    ada.SelectCommand.Parameters.AddWithValue("@USER_ID", USER_ID ?? "");
                     con.Open();
                     ada.Fill(dt);
                     con.Close();
@@ -391,7 +393,7 @@ namespace RestService
             }
             HttpRequestMessageProperty requestProps = OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name] as HttpRequestMessageProperty;
             int headerCount = requestProps.Headers.Count;
-            int ContentLength = int.Parse(requestProps.Headers["Content-Length"]);
+            int ContentLength = int.Parse(requestProps.Headers["Content-Length"] ?? "0");
 
             Sucessfully sucessfully = new Sucessfully();
             try
@@ -418,13 +420,14 @@ namespace RestService
                     if (r > 0)
                     {
                         ImageResizeStudents();
-                        String q = "SELECT TOP (1) StuRet_H_W_ID,H_W_ID, SchoolId, ClassID, Subject,  Text, BaseImage, HWDate, RectimeStam FROM HomeWorkSbmitStudentsWise ORDER BY StuRet_H_W_ID DESC";
+                        String q = "SELECT TOP (1) StuRet_H_W_ID,H_W_ID, SchoolId, ClassID, Subject,  Text, BaseImage, HWDate, RectimeStam FROM HomeWorkSbmitStudentsWise WHERE StudentId = @StudentId ORDER BY StuRet_H_W_ID DESC";
                         if (imageData.H_W_ID.Contains("V"))
                         {
-                            q = "SELECT TOP (1) StuRet_H_W_ID,VH_W_ID As H_W_ID, SchoolId, ClassID, Subject,  Text, BaseImage, HWDate, RectimeStam FROM UploadVideoByAppSubmitByStudents ORDER BY StuRet_H_W_ID DESC";
+                            q = "SELECT TOP (1) StuRet_H_W_ID,VH_W_ID As H_W_ID, SchoolId, ClassID, Subject,  Text, BaseImage, HWDate, RectimeStam FROM UploadVideoByAppSubmitByStudents WHERE StudentId = @StudentId ORDER BY StuRet_H_W_ID DESC";
                         }
 
                         SqlDataAdapter ada = new SqlDataAdapter(q, con);
+                        ada.SelectCommand.Parameters.AddWithValue("@StudentId", imageData.StudentId ?? "");
                         con.Open();
                         ada.Fill(dt);
                         con.Close();
