@@ -118,6 +118,15 @@ public class InsertUpdateDelete
             return names;
         }
 
+        // Rolls back the last transaction begun, unless it was never begun or is already committed or rolled back.
+        private void RollbackOpenTransaction()
+        {
+            if (trans != null && trans.Connection != null)
+            {
+                trans.Rollback();
+            }
+        }
+
         private static bool IsColumnSuffix(string value)
         {
             if (value == null)
@@ -205,10 +214,7 @@ public class InsertUpdateDelete
             catch (Exception)
             {
                 a = 0;
-                if (trans != null && trans.Connection != null)
-                {
-                    trans.Rollback();
-                }
+                RollbackOpenTransaction();
                 con.Close();
             }
             return a.ToString();
@@ -261,10 +267,7 @@ public class InsertUpdateDelete
             catch
             {
                 a = 0;
-                if (trans != null && trans.Connection != null)
-                {
-                    trans.Rollback();
-                }
+                RollbackOpenTransaction();
                 con.Close();
             }
             return a.ToString();
@@ -358,10 +361,7 @@ public class InsertUpdateDelete
             catch (Exception)
             {
                 a = 0;
-                if (trans != null && trans.Connection != null)
-                {
-                    trans.Rollback();
-                }
+                RollbackOpenTransaction();
                 con.Close();
             }
             return a.ToString();
@@ -400,10 +400,7 @@ public class InsertUpdateDelete
             catch (Exception)
             {
                 a = 0;
-                if (trans != null && trans.Connection != null)
-                {
-                    trans.Rollback();
-                }
+                RollbackOpenTransaction();
                 con.Close();
             }
             return a.ToString();
@@ -443,10 +440,7 @@ public class InsertUpdateDelete
             catch
             {
                 a = 0;
-                if (trans != null && trans.Connection != null)
-                {
-                    trans.Rollback();
-                }
+                RollbackOpenTransaction();
                 con.Close();
             }
             return a.ToString();
@@ -485,10 +479,7 @@ public class InsertUpdateDelete
             catch (Exception)
             {
                 a = 0;
-                if (trans != null && trans.Connection != null)
-                {
-                    trans.Rollback();
-                }
+                RollbackOpenTransaction();
                 con.Close();
             }
             return a.ToString();
@@ -521,10 +512,7 @@ public class InsertUpdateDelete
             catch
             {
                 a = 0;
-                if (trans != null && trans.Connection != null)
-                {
-                    trans.Rollback();
-                }
+                RollbackOpenTransaction();
                 con.Close();
             }
             return a.ToString();
